@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace jalnenia
+{
+    /// <summary>
+    /// Empty component.
+    /// </summary>
+    public class ClearPlayerPrefs : MonoBehaviour
+    {
+    }
+}
