@@ -55,6 +55,14 @@ namespace IntegrationGameplayEventModule
 
             LocalDate foundDate = new LocalDate();
 
+            // Each event definition registered for this Twitch event runs, logged in the events UI.
+            foreach (IntegrationEventDefinition definition in eventDefinitions.Where(d => d.twitchEventName == twitchApiData.twitchEventName))
+            {
+                definition.TriggerEvent(twitchApiData);
+                if (EventsUI.instance != null)
+                    EventsUI.instance.UpdateEventsLog(twitchApiData.twitchEventName, "Twitch");
+            }
+
             // When the opponent toggle is off, every event just raises the alert and goes on to
             // reconnect.
             if (!App.MuxyManager.IsOpponentPollActive)

@@ -73,7 +73,7 @@ namespace jalnenia
         public int RoundsBoxed => sceneController.CurrentRound;
 
         // Returns the amount of HP added. Is less given negative value if the boxer has < value current HP.
-        public float AddHP(float value, bool countForScoring)
+        public float AddHP(float value, bool countForScoring = false)
         {
             float prevVal = CurHP;
 

@@ -1210,7 +1210,7 @@ namespace jalnenia
             {
                 // isCrit is assigned inside the conditional, so the out parameter is set on this
                 // path too.
-                damage = (isJab ? 0.7f : 1f) * (isCrit = UnityEngine.Random.value <= attacker.Model.CriticalChance * attacker.GetCritChanceMultiplier(defender) ?
+                damage = (isJab ? 0.7f : 1f) * ((isCrit = UnityEngine.Random.value <= attacker.Model.CriticalChance * attacker.GetCritChanceMultiplier(defender)) ?
                               attacker.Model.CriticalDamage : attacker.Model.BaseDamage);
             }
         }

@@ -501,9 +501,9 @@ namespace jalnenia
         /// <summary>
         /// Price of a workout, from the boxer's current values of the stats it raises: the minor
         /// stat costs 10, 25, 45, 65, 90 or 120 and the major stat costs 15, 35, 65, 95, 135 or
-        /// 180, in bands of 0-30, 30-45, 45-60, 60-75, 75-90 and above 90. Example: a minor stat of
-        /// 50 and a major stat of 20 cost 45 + 15 = 60. A value of exactly 90, or below 0, falls in
-        /// no band and adds 0.
+        /// 180, in bands of 0-30, 30-45, 45-60, 60-75, 75-90 and 90 or more. Example: a minor stat
+        /// of 50 and a major stat of 20 cost 45 + 15 = 60. A value below 0 falls in no band and
+        /// adds 0.
         /// </summary>
         public int CalculateCost(StatsTrainingSO statTraining)
         {
@@ -518,7 +518,7 @@ namespace jalnenia
                 else if (45 <= val && val < 60) minorIncrease = 45;
                 else if (60 <= val && val < 75) minorIncrease = 65;
                 else if (75 <= val && val < 90) minorIncrease = 90;
-                else if (val > 90) minorIncrease = 120;
+                else if (val >= 90) minorIncrease = 120;
             }
 
             if (statTraining.majorIncrease != TrainingAttribute.Null)
@@ -529,7 +529,7 @@ namespace jalnenia
                 else if (45 <= val && val < 60) majorIncrease = 65;
                 else if (60 <= val && val < 75) majorIncrease = 95;
                 else if (75 <= val && val < 90) majorIncrease = 135;
-                else if (val > 90) majorIncrease = 180;
+                else if (val >= 90) majorIncrease = 180;
 
             }
 

@@ -253,16 +253,17 @@ namespace jalnenia
                 var response = await checkTask;
                 if (response != null && response.Content != null)
                 {
-                    // The body is never deserialized in this method, so status and message are
-                    // whatever accessTokenData already held.
                     if ((response != null && response.StatusCode == HttpStatusCode.OK)
                         || (response != null && response.StatusCode == HttpStatusCode.BadRequest))
                     {
+                        // As in AsyncVerifyDeviceCode, a 200 and a 400 are parsed into the same model.
+                        this.accessTokenData = JsonNetSerializer.DeserializeResponse<AccessTokenData>(response.Content);
                         if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
-                            // Ciphers the stored value again without reading a new token from the
-                            // response, and nothing in this method saves it back to PlayerPrefs.
+                            // The new token is ciphered before SaveTokens, so PlayerPrefs only ever
+                            // holds the ciphered value.
                             this.accessTokenData.accessToken = this.accessTokenData.GetEncryptedToken();
+                            this.SaveTokens(accessToken: this.accessTokenData.accessToken, refreshToken: this.accessTokenData.refreshToken);
                             this.isAuthenticated = true;
                             this.twitchIntegrationStatus = TwitchIntegrationStatus.Connected;
                             UpdateMenu(this.twitchIntegrationStatus);
@@ -400,8 +401,8 @@ namespace jalnenia
                     if ((response != null && response.StatusCode == HttpStatusCode.OK)
                         || (response != null && response.StatusCode == HttpStatusCode.BadRequest))
                     {
-                        // The fresh token arrives in plain form and is saved without being
-                        // ciphered, unlike the device-code path.
+                        // The fresh token arrives in plain form and is ciphered before it is
+                        // saved, as on the device-code path.
                         this.accessTokenData = JsonNetSerializer.DeserializeResponse<AccessTokenData>(response.Content);
                         if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
@@ -409,6 +410,7 @@ namespace jalnenia
                             // memory.
                             if (accessTokenData != null && accessTokenData.accessToken != "" && updateLocalData)
                             {
+                                this.accessTokenData.accessToken = this.accessTokenData.GetEncryptedToken();
                                 this.updateAccessToken();
                                 this.ClosePanel();
                             }

@@ -58,8 +58,8 @@ namespace jalnenia
         {
             this._api = new TwitchLib.Unity.Api();
             this._api.Settings.ClientId = this.twitchApiAuth.ClientId;
-            // The stored token is the ciphered form from TwitchApiAuth and is passed as it is.
-            this._api.Settings.AccessToken = PlayerPrefs.GetString(TWITCH_PLAYERPREF_ACCESS_TOKEN, "");
+            // The stored token is the ciphered form from TwitchApiAuth; the API client gets it deciphered.
+            this._api.Settings.AccessToken = new AccessTokenData { accessToken = PlayerPrefs.GetString(TWITCH_PLAYERPREF_ACCESS_TOKEN, "") }.GetDecryptedToken();
             this._username = PlayerPrefs.GetString(TWITCH_PLAYERPREF_USERNAME, "");
 
             // Keeps InitializeTwitchAPI, which runs again from Update, from starting a second
@@ -96,6 +96,7 @@ namespace jalnenia
                 {
                     Debug.Log("Twitch API is Authenticated");
                     InitializeTwitchAPI();
+                    StartCoroutine(GetUserDetails(this._username));
                 }
             }
         }
@@ -121,6 +122,7 @@ namespace jalnenia
             // Assumes a non-empty user list; an unknown login would throw here.
             this._broadcasterId = getUsersResponse.Users[0].Id;
             Debug.Log("Twitch ID - " + this._broadcasterId + ":" + getUsersResponse.Users[0].Login);
+            yield return GetChannelPointCustomRewards(this._broadcasterId);
         }
 
         private IEnumerator GetChannelPointCustomRewards(string broadcasterId, List<string> ids = null)

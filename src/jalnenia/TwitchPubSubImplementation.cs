@@ -176,8 +176,8 @@ namespace jalnenia
             client.ListenToRewards(twitchUserId);
             client.ListenToChannelPoints(twitchUserId);
 
-            // Uses the ciphered token from PlayerPrefs as the PubSub token.
-            client.SendTopics(twitchAccessToken, false);
+            // PlayerPrefs holds the ciphered token; PubSub gets it deciphered.
+            client.SendTopics(new AccessTokenData { accessToken = twitchAccessToken }.GetDecryptedToken(), false);
 
             // Clearing this stops the per-frame retries until the connection closes.
             waitForTwitchInfo = false;

@@ -1,0 +1,13 @@
+namespace jalnenia
+{
+    public enum BoxerAttributes
+    {
+        Strength,
+        Blocking,
+        Endurance,
+        Footwork,
+        Accuracy,
+        Speed,
+        Technique
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace jalnenia
+{
+    [Serializable]
+    public class BoxerMatchResults
+    {
+        public FightType fightType;
+        public FightResult fightResult;
+    }
+}

@@ -1,0 +1,9 @@
+namespace jalnenia
+{
+    public enum CalendarEventType
+    {
+        FightEvent,
+        SkillTrainingEvent,
+        StatTrainingEvent
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace jalnenia
+{
+    [Serializable]
+    public class Doctor : Staff
+    {
+    }
+}

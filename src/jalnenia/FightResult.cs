@@ -1,0 +1,10 @@
+namespace jalnenia
+{
+    public enum FightResult
+    {
+        None,
+        Winner,
+        Loser,
+        Draw
+    }
+}

@@ -1,0 +1,8 @@
+namespace jalnenia
+{
+    public enum GameMode
+    {
+        CareerMode,
+        StoryMode
+    }
+}

@@ -1,0 +1,11 @@
+namespace jalnenia
+{
+    public enum JALNENIAControlScheme
+    {
+        Keyboard,
+        Gamepad,
+        XBOX,
+        Playstation,
+        Switch
+    }
+}

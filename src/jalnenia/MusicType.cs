@@ -1,0 +1,9 @@
+namespace jalnenia
+{
+    public enum MusicType
+    {
+        Title,
+        Office,
+        Fight
+    }
+}

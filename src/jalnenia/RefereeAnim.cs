@@ -1,0 +1,9 @@
+namespace jalnenia
+{
+    public enum RefereeAnim
+    {
+        PlayerWin,
+        OpponentWin,
+        Draw
+    }
+}

@@ -1,0 +1,7 @@
+namespace jalnenia
+{
+    public static class TrainingAttributes
+    {
+        public const TrainingAttribute None = TrainingAttribute.Null;
+    }
+}

@@ -1,0 +1,9 @@
+namespace jalnenia
+{
+    public enum TrinketRarity
+    {
+        Common,
+        Rare,
+        Masterwork
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace jalnenia
+{
+    [Serializable]
+    public class UnlockedTrainingNotification
+    {
+        public string boxerName;
+        public string workoutName;
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Linq;
+using jalnenia;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class FightTests
+{
+    /// <summary>
+    /// A new career from the Sandbox (its Test button books an exhibition on day 1), then the Fight
+    /// scene at 3x speed, with fightType booked instead when given. Returns the scene's controller.
+    /// </summary>
+    private static FightSceneController OpenBookedFight(FightType? fightType = null)
+    {
+        TestGame.Boot("Sandbox");
+        TestGame.Run("click InitGame");
+        // The load reads the save file asynchronously; its buttons open once it is done.
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (TestGame.Run("click TestNewGame") != "" && clock.Elapsed.TotalSeconds < 10)
+            TestGame.Seconds(0.1f);
+        if (fightType == null)
+        {
+            TestGame.Run("click Test");
+        }
+        else
+        {
+            Boxer boxer = GameData.GetOwnedBoxers()[0];
+            GameData.AddCalendarEvent(new CalendarEvent(GameData.GetCurrentDate(), CalendarEventType.FightEvent, new Fight(fightType.Value, boxer.GetId())));
+        }
+        PlayerPrefs.SetInt(FightSpeedHandler.SPEED_PREF, 2);
+        TestGame.Run("scene Fight");
+        return UnityEngine.Object.FindObjectOfType<FightSceneController>();
+    }
+
+    /// <summary>Presses Enter (0.2 s apart) until the condition holds.</summary>
+    private static bool EnterUntil(Func<bool> condition, int maxPresses = 3000)
+    {
+        for (int i = 0; i < maxPresses && !condition(); i++)
+            TestGame.Run("key Enter");
+        return condition();
+    }
+
+    private static string Captured(Action action)
+    {
+        TextWriter original = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); }
+        finally { Console.SetOut(original); }
+        return writer.ToString();
+    }
+
+    [Fact]
+    public void BookedExhibitionIsFoughtWithKeysAndSettledBackToTheOffice()
+    {
+        FightSceneController fight = OpenBookedFight();
+        Boxer player = fight.BoxerPlayer;
+        int cashBefore = GameData.GetCash();
+        float energyBefore = player.GetEnergy();
+        Assert.True(fight.IsPreMatchOpen);
+        Assert.Contains("Exhibition", TestGame.Run("show"));
+
+        string log = Captured(() => Assert.True(EnterUntil(() => GameObject.Find("ContinueResults") != null)));
+
+        Assert.Contains("Results: " + player.GetFullName(), log);
+        FightResult result = player.GetLastMatchResults().fightResult;
+        Assert.NotEqual(FightResult.None, result);
+        Assert.Equal(FightType.Exhibition, player.GetLastMatchResults().fightType);
+        Assert.Equal(cashBefore + FightResultsController.GetPrize(FightType.Exhibition, player.GetBoxerRank(), result, false), GameData.GetCash());
+        Assert.True(player.GetEnergy() < energyBefore);
+
+        Assert.True(EnterUntil(() => SceneManager.GetSceneByName("Office").isLoaded, 20));
+        Assert.DoesNotContain(GameData.GetCalendar(), e => e.calendarEvent == CalendarEventType.FightEvent && e.fight.scheduledBoxerId == player.GetId());
+        if (log.Contains("Scorecards:"))
+            Assert.Contains("Judges: round 10 ", log);
+        if (result == FightResult.Winner)
+            Assert.Contains("First Punch", log);
+    }
+
+    [Fact]
+    public void KnockdownMinigameLostWithoutMashingLosesByKnockout()
+    {
+        FightSceneController fight = OpenBookedFight();
+        Assert.True(EnterUntil(() => fight.IsFightOngoing && !App.TutorialManager.IsOpen));
+        Boxer player = fight.BoxerPlayer;
+        float reputationBefore = player.GetReputation();
+
+        fight.PlayerController.TakeHit(9999, 9999, false, false, fight.OpponentController);
+        Assert.True(EngineLoop.RunUntil(() => fight.koMinigame.minigameEnabled || App.TutorialManager.IsOpen, 5f));
+        if (App.TutorialManager.IsOpen)
+            TestGame.Run("key Enter");
+        Assert.True(EngineLoop.RunUntil(() => fight.koMinigame.minigameEnabled, 5f));
+        Assert.True(EngineLoop.RunUntil(() => !fight.koMinigame.minigameEnabled, 5f));
+
+        Assert.True(fight.MinigamePlayed);
+        Assert.True(fight.PlayerKnocked);
+        Assert.Equal(FightResult.Loser, fight.GetFightResult);
+        Assert.True(EnterUntil(() => SceneManager.GetSceneByName("Office").isLoaded));
+        Assert.Equal(FightResult.Loser, player.GetLastMatchResults().fightResult);
+        Assert.Equal(Math.Max(0f, reputationBefore - 5f), player.GetReputation(), 3);
+    }
+
+    [Fact]
+    public void KnockdownMinigameMashedGetsThePlayerUpWithSomeHp()
+    {
+        FightSceneController fight = OpenBookedFight();
+        Assert.True(EnterUntil(() => fight.IsFightOngoing && !App.TutorialManager.IsOpen));
+
+        fight.PlayerController.TakeHit(9999, 9999, false, false, fight.OpponentController);
+        Assert.True(EnterUntil(() => fight.MinigamePlayed, 60));
+
+        Assert.True(fight.PlayerController.CurHP > 0);
+        Assert.False(fight.PlayerKnocked);
+        Assert.True(EngineLoop.RunUntil(() => fight.IsFightOngoing, 5f));
+    }
+
+    [Fact]
+    public void TournamentWinnerGoesOnToTheNextStageAgainstAWinnerOfTheBracket()
+    {
+        FightSceneController fight = OpenBookedFight(FightType.WeeklyTournament);
+        FightManager manager = fight.FightManager;
+        Assert.Equal(FightManager.COMPETITION_STAGES, manager.StagesCount);
+        Assert.Equal(16, manager.Entrants.Count);
+        Assert.Same(fight.BoxerPlayer, manager.Entrants[0]);
+        Assert.Same(manager.Entrants[1], fight.BoxerOpponent);
+
+        Assert.True(EnterUntil(() => fight.IsFightOngoing && !App.TutorialManager.IsOpen));
+        fight.OpponentController.AddHP(-9999);
+        fight.KnockedOut();
+        Assert.True(EnterUntil(() => manager.CurrentStage == 1 && fight.IsPreMatchOpen, 400));
+
+        Assert.Equal(8, manager.Entrants.Count);
+        Assert.Same(fight.BoxerPlayer, manager.Entrants[0]);
+        Assert.Same(manager.Entrants[1], fight.BoxerOpponent);
+        Assert.Contains(manager.StageResults[0], m => m.Winner == fight.BoxerOpponent);
+        Assert.False(manager.IsCompetitionLastStage);
+        Assert.Equal(FightResult.Winner, fight.BoxerPlayer.GetLastMatchResults().fightResult);
+    }
+
+    [Theory]
+    [InlineData(FightResult.Winner, false, 200)]
+    [InlineData(FightResult.Winner, true, 600)]
+    [InlineData(FightResult.Draw, false, 100)]
+    [InlineData(FightResult.Loser, false, 40)]
+    public void PurseDependsOnResultAndOpponentTier(FightResult result, bool competitionWon, int prize)
+    {
+        Assert.Equal(prize, FightResultsController.GetPrize(FightType.Exhibition, (BoxerTier)1, result, competitionWon));
+    }
+
+    [Fact]
+    public void ReputationRewardsBeatingHigherTiersAndPunishesKnockouts()
+    {
+        Assert.Equal(5f, FightResultsController.GetReputationChange(BoxerTier.Amateur, BoxerTier.Amateur, FightResult.Winner, false, false));
+        Assert.Equal(17f, FightResultsController.GetReputationChange(BoxerTier.Amateur, (BoxerTier)2, FightResult.Winner, true, false));
+        Assert.Equal(-5f, FightResultsController.GetReputationChange(BoxerTier.Amateur, BoxerTier.Amateur, FightResult.Loser, true, false));
+        Assert.Equal(-3f, FightResultsController.GetReputationChange(BoxerTier.Amateur, BoxerTier.Amateur, FightResult.Loser, false, false));
+    }
+}

@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using jalnenia;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Twitch and Muxy through the host's streaming objects, against the stand-in server started
+/// in-process on a free port.
+/// </summary>
+public class StreamingTests
+{
+    private const string AccessKey = "TwitchAPIAccessToken", RefreshKey = "TwitchAPIRefreshToken";
+    private static readonly HttpClient http = new HttpClient();
+    private static readonly Lazy<string> server = new Lazy<string>(() =>
+    {
+        string url = StreamServer.StreamServerApp.Start("http://127.0.0.1:0/").Urls.First().TrimEnd('/') + "/";
+        Environment.SetEnvironmentVariable("STREAM_SERVER_URL", url);
+        return url;
+    });
+
+    private static HttpResponseMessage Send(string path, params (string, string)[] form)
+    {
+        return form.Length == 0 ? http.GetAsync(server.Value + path).Result
+            : http.PostAsync(server.Value + path, new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)))).Result;
+    }
+
+    private static JToken Json(string path, params (string, string)[] form)
+    {
+        return JToken.Parse(Send(path, form).Content.ReadAsStringAsync().Result);
+    }
+
+    /// <summary>Frames with a little real time between them, for the sockets and requests.</summary>
+    private static bool Until(Func<bool> condition, double seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds)
+                return false;
+            EngineLoop.Frame();
+            Thread.Sleep(4);
+        }
+        return true;
+    }
+
+    private static void Boot(string scene, bool newCareer = true)
+    {
+        _ = server.Value;
+        TestGame.Boot(scene, newCareer);
+        Until(() => false, 0.5); // MuxyManager's Start waits 3 s before opening GameLink
+        TestGame.Seconds(3);
+    }
+
+    private static void ConnectMuxy(string pin)
+    {
+        TestGame.Run("click StreamingButton");
+        TestGame.Run("type MuxyPinInput " + pin);
+        TestGame.Run("click MuxyConnectButton");
+    }
+
+    private static bool ValidAtHelix(string token)
+    {
+        var request = new HttpRequestMessage(HttpMethod.Get, server.Value + "helix/users");
+        request.Headers.Add("Authorization", "Bearer " + token);
+        return http.SendAsync(request).Result.StatusCode == HttpStatusCode.OK;
+    }
+
+    private static string SavedAccessToken()
+    {
+        return StringCipher.Decrypt(PlayerPrefs.GetString(AccessKey), "PASSPHRASE");
+    }
+
+    /// <summary>Tokens of an approved device code, got the way the game gets them.</summary>
+    /// Each test signs in as its own streamer, as sockets of earlier tests stay open.
+    private static JToken TokensFromServer(string login)
+    {
+        JToken device = Json("oauth2/device", ("client_id", "CLIENT-ID"), ("scopes", "channel:read:redemptions"));
+        Assert.Equal(HttpStatusCode.OK, Send($"activate?user_code={device["user_code"]}&login={login}").StatusCode);
+        return Json("oauth2/token?grant_type=urn:ietf:params:oauth:grant-type:device_code", ("client_id", "CLIENT-ID"), ("device_code", (string)device["device_code"]));
+    }
+
+    /// <summary>Starts with these tokens saved (the access token ciphered), as a later session does.</summary>
+    private static void BootWithSavedTokens(string scene, string access, string refresh)
+    {
+        Boot(scene);
+        PlayerPrefs.SetString(AccessKey, StringCipher.Encrypt(access, "PASSPHRASE"));
+        PlayerPrefs.SetString(RefreshKey, refresh);
+        PlayerPrefs.Save();
+        Boot(scene, newCareer: false);
+    }
+
+    private static bool Listening()
+    {
+        return Until(() => TwitchPubSubImplementation.instance.IsConnectedToTwitchForGameplayPurposes());
+    }
+
+    [Fact]
+    public void WrongPinAlertsAndTheRightPinSavesCipheredTokensAndOpensTwitchSignIn()
+    {
+        Boot("Title");
+        ConnectMuxy("WRONG1");
+        Assert.True(Until(() => App.AlertManager.IsOpen));
+        Assert.Contains("Incorrect PIN", TestGame.Run("show"));
+        Assert.False(App.MuxyManager.IsMuxyAuthenticated);
+        TestGame.Run("click Alert_Confirm");
+
+        TestGame.Run("type MuxyPinInput " + Json("muxy/pin")["pin"]);
+        TestGame.Run("click MuxyConnectButton");
+        Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
+        string refresh = PlayerPrefs.GetString("MuxyGameLinkRefreshToken");
+        Assert.NotEqual("", StringCipher.Decrypt(refresh, ""));
+        Assert.Equal("streamer", StringCipher.Decrypt(PlayerPrefs.GetString("Twitch Login"), ""));
+
+        // The Twitch half follows: a device code is requested and shown.
+        Assert.True(Until(() => !string.IsNullOrEmpty(TwitchApiAuth.Instance.UserCode)));
+        Assert.Contains("input TwitchCodeDisplay: \"" + TwitchApiAuth.Instance.UserCode + "\"", TestGame.Run("show"));
+    }
+
+    [Fact]
+    public void DeviceCodeSignInWaitsThroughAWrongCodeAndConnectsOnTheRightOne()
+    {
+        Boot("Title");
+        ConnectMuxy((string)Json("muxy/pin")["pin"]);
+        Assert.True(Until(() => !string.IsNullOrEmpty(TwitchApiAuth.Instance.UserCode)));
+        string code = TwitchApiAuth.Instance.UserCode;
+
+        Assert.Equal(HttpStatusCode.NotFound, Send("activate?user_code=" + (code == "AAAAAAAA" ? "BBBBBBBB" : "AAAAAAAA")).StatusCode);
+        Until(() => false, 1.5);
+        TestGame.Seconds(6);
+        Assert.False(TwitchApiAuth.Instance.IsAuthenticated);
+        Assert.Contains("TwitchWaitingText", TestGame.Run("show"));
+
+        Assert.Equal(HttpStatusCode.OK, Send($"activate?user_code={code}&login=dana").StatusCode);
+        Assert.True(Until(() => TwitchApiAuth.Instance.IsAuthenticated && PlayerPrefs.GetString("TwitchAPIUserId") != ""));
+        Assert.True(ValidAtHelix(SavedAccessToken()));
+        Assert.Equal("dana", PlayerPrefs.GetString("TwitchAPIUsername"));
+        Assert.Contains("StreamingConnectedText", TestGame.Run("show"));
+        Assert.True(Listening());
+
+        // A redemption reaches the game; the Play As Opponent toggle is off, which it says.
+        Assert.True(Until(() => (int)Json("redeem", ("channel", "dana"), ("viewer", "Ann"), ("reward", "Hydrate"))["delivered"] > 0, 5));
+        Assert.True(Until(() => App.AlertManager.IsOpen));
+        Assert.Contains("Play As Opponent is currently toggled off", TestGame.Run("show"));
+    }
+
+    [Fact]
+    public void SessionIsRestoredFromSavedTokensAndExpiredTokensAreRenewedCiphered()
+    {
+        JToken tokens = TokensFromServer("erin");
+        string first = (string)tokens["access_token"];
+        Send("twitch/expire", ("all", "1"));
+        Assert.False(ValidAtHelix(first));
+
+        BootWithSavedTokens("Title", first, (string)tokens["refresh_token"]);
+        Assert.True(Until(() => TwitchApiAuth.Instance.IsAuthenticated && PlayerPrefs.GetString("TwitchAPIUserId") != ""));
+        string second = SavedAccessToken();
+        Assert.NotEqual(first, second);
+        Assert.True(ValidAtHelix(second));
+        Assert.True(Listening());
+
+        // The token expires during the session: the user lookup's 401 refreshes it.
+        Send("twitch/expire", ("all", "1"));
+        TwitchApiAuth.Instance.CheckAuthenticationStatus();
+        Assert.True(Until(() => SavedAccessToken() != second));
+        Assert.True(ValidAtHelix(SavedAccessToken()));
+
+        // A refresh token the server does not know leaves the game signed out.
+        BootWithSavedTokens("Title", first, "not-a-refresh-token");
+        Until(() => false, 2);
+        Assert.False(TwitchApiAuth.Instance.IsAuthenticated);
+    }
+
+    [Fact]
+    public void PlayAsOpponentRedemptionBooksATwitchExhibitionForAFreeBoxer()
+    {
+        JToken tokens = TokensFromServer("fiona");
+        BootWithSavedTokens("Sandbox", (string)tokens["access_token"], (string)tokens["refresh_token"]);
+        Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
+        GameData.AddBoxer(boxer);
+        App.MuxyManager.StartPlayAsOpponentPoll();
+        Assert.True(App.MuxyManager.IsOpponentPollActive);
+        Assert.True(Listening());
+
+        Assert.True(Until(() => (int)Json("redeem", ("channel", "fiona"), ("viewer", "Viewer1"), ("reward", "Play As Opponent"))["delivered"] > 0, 5));
+        Assert.True(Until(() => GameData.GetCalendar().Any(e => e.date != null && boxer.IsScheduledForFight(e.date))));
+
+        LocalDate today = GameData.GetCurrentDate();
+        CalendarEvent booked = GameData.GetCalendar().Single(e => boxer.IsScheduledForFight(e.date));
+        int days = booked.date.Day - today.Day;
+        Assert.InRange(days, 3, 10);
+        Assert.Contains("Viewer1", App.MuxyManager.TwitchOpponents);
+        Assert.Contains($"A match has been scheduled against Viewer1 in {days} days.", TestGame.Run("show"));
+        if (days < 7 && boxer.GetScheduledTrainings() != null)
+            Assert.Equal(WorkoutType.FightDay, boxer.GetScheduledTrainings()[days].workout);
+    }
+
+    [Fact]
+    public void VotesDecideTheOpponentsTacticAndItemAndAPollNobodyVotedOnGivesItsFirstChoice()
+    {
+        Boot("Sandbox");
+        ConnectMuxy((string)Json("muxy/pin")["pin"]);
+        Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
+
+        // The swab is on cooldown, so the item poll offers three choices and Ice Pack keeps slot 3.
+        App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.TacticAndItem, false, true);
+        Assert.True(Until(() => ((JArray)Json("muxy/polls")).Count == 2));
+        Assert.Equal(new[] { "Vaseline", "Water", "Ice Pack" }, Json("muxy/polls").First(p => (string)p["poll"]["poll_id"] == "opponent-item")["poll"]["options"].ToObject<string[]>());
+        foreach (var (viewer, poll, option) in new[] { ("a", "opponent-tactic", "2"), ("b", "opponent-tactic", "2"), ("c", "opponent-tactic", "1"), ("a", "opponent-item", "2") })
+            Assert.Equal(HttpStatusCode.OK, Send("muxy/vote", ("poll_id", poll), ("option", option), ("viewer", viewer)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, Send("muxy/vote", ("poll_id", "opponent-item"), ("option", "3")).StatusCode);
+
+        Assert.True(Until(() => App.MuxyManager.IsTacticVoted && App.MuxyManager.IsOpponentItemVoted));
+        Assert.Equal(FightTactic.TakeRisks, App.MuxyManager.VotedFightTactic);
+        Assert.Equal(3, App.MuxyManager.VotedOpponentItemIndex);
+        Assert.True(Until(() => !App.MuxyManager.IsPollRunning));
+        Assert.Equal(HttpStatusCode.Conflict, Send("muxy/vote", ("poll_id", "opponent-tactic"), ("option", "0")).StatusCode);
+
+        // Nobody votes on the trinket poll: the first trinket offered is queued for the office.
+        App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.RandomTrinket);
+        Assert.True(Until(() => App.MuxyManager.IsPollRunning));
+        string[] offered = Json("muxy/polls").First(p => (string)p["poll"]["poll_id"] == "random-trinket")["poll"]["options"].ToObject<string[]>();
+        Assert.Equal(4, offered.Length);
+        Assert.Equal(GameData.GetCurrentDate() + 7, GameData.TrinketTriggerDate);
+        Assert.True(Until(() => App.MuxyManager.GetTrinketsQueue().Count == 1));
+        Assert.Equal(offered[0], App.MuxyManager.GetTrinketsQueue()[0].Name);
+    }
+}
