@@ -71,14 +71,17 @@ namespace Host
         }
 
         /// <summary>
-        /// Loads the Initialization scene, then the scene additively, and runs frames until the scene
-        /// has started and its career data is loaded. False for a scene nobody registered.
+        /// Forgets the career in memory, loads the Initialization scene, then the scene additively,
+        /// and runs frames until the scene has started and its career data is loaded. False for a
+        /// scene nobody registered.
         /// </summary>
         public static bool Open(string scene)
         {
             if (!Scenes.Names.Contains(scene))
                 return false;
 
+            // Each start begins with no career in memory: the scene's GameDataDebugger loads the save.
+            DataManager.CloseGame();
             GameData before = GameData.Current;
             SceneManager.LoadScene(SceneName.Initialization.ToString());
             if (scene != SceneName.Initialization.ToString())

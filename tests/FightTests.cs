@@ -15,11 +15,9 @@ public class FightTests
     private static FightSceneController OpenBookedFight(FightType? fightType = null)
     {
         TestGame.Boot("Sandbox");
-        TestGame.Run("click InitGame");
-        // The load reads the save file asynchronously; its buttons open once it is done.
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (TestGame.Run("click TestNewGame") != "" && clock.Elapsed.TotalSeconds < 10)
-            TestGame.Seconds(0.1f);
+        // A new career with its boxers, as the bench's TestNewGame makes it (its button opens only
+        // after the bench's own load).
+        UnityEngine.Object.FindObjectOfType<Sandbox>().TestNewGame();
         if (fightType == null)
         {
             TestGame.Run("click Test");
@@ -71,8 +69,22 @@ public class FightTests
         Assert.Equal(cashBefore + FightResultsController.GetPrize(FightType.Exhibition, player.GetBoxerRank(), result, false), GameData.GetCash());
         Assert.True(player.GetEnergy() < energyBefore);
 
+        // Each judged round goes to the better performance (even within a point is 10-10), and a
+        // decision follows the totals.
+        FightJudges judges = fight.FightJudges;
+        foreach (FightJudges.RoundScore round in judges.Rounds)
+        {
+            float difference = round.PlayerPerformance - round.OpponentPerformance;
+            Assert.Equal(difference > -1f, round.Player == 10);
+            Assert.Equal(difference < 1f, round.Opponent == 10);
+        }
+        if (fight.PlayerController.CurHP > 0 && fight.OpponentController.CurHP > 0)
+            Assert.Equal(judges.GetFightResultFromScores, result);
+
+        var calendar = GameData.GetCalendar();
+        Assert.Contains(fight.FightEvent, calendar);
         Assert.True(EnterUntil(() => SceneManager.GetSceneByName("Office").isLoaded, 20));
-        Assert.DoesNotContain(GameData.GetCalendar(), e => e.calendarEvent == CalendarEventType.FightEvent && e.fight.scheduledBoxerId == player.GetId());
+        Assert.DoesNotContain(fight.FightEvent, calendar);
         if (log.Contains("Scorecards:"))
             Assert.Contains("Judges: round 10 ", log);
         if (result == FightResult.Winner)
@@ -137,6 +149,21 @@ public class FightTests
         Assert.Contains(manager.StageResults[0], m => m.Winner == fight.BoxerOpponent);
         Assert.False(manager.IsCompetitionLastStage);
         Assert.Equal(FightResult.Winner, fight.BoxerPlayer.GetLastMatchResults().fightResult);
+    }
+
+    [Fact]
+    public void HiredSecretaryScoutsTheOpponentOnThePreMatchCard()
+    {
+        FightSceneController fight = OpenBookedFight();
+        Assert.Contains("Unknown - a secretary would scout the opponent.", TestGame.Run("show"));
+
+        GameData.GetSecretary().name = "Rita Jones";
+        GameData.GetSecretary().isHired = true;
+        fight.PreMatch.Show(fight, () => { });
+
+        string shown = TestGame.Run("show");
+        Assert.Contains(Secretary.RevealStats(fight.BoxerOpponent), shown);
+        Assert.Contains($"Strength {fight.BoxerOpponent.GetStrength():0}", shown);
     }
 
     [Theory]

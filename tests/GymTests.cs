@@ -83,6 +83,8 @@ public class GymTests
         // Leaving the gym saves: the career loads again with the workout and the money spent.
         PickWorkout(WorkoutType.Archery);
         Key("Escape");
+        if (App.TutorialManager.IsOpen)
+            Key("Enter");
         Key("Escape");
         Assert.Null(Object.FindObjectOfType<GymSceneController>());
         var load = DataManager.LoadAllAsync(GameMode.CareerMode);

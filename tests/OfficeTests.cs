@@ -281,4 +281,21 @@ public class OfficeTests
         Assert.DoesNotContain("RecordStar", shown);
         Assert.False(GameData.OfficeRecordStar());
     }
+
+    [Fact]
+    public void AClockOutCutShortCarriesOnWhenTheOfficeOpens()
+    {
+        Boxer boxer = OpenOffice();
+        LocalDate today = GameData.GetCurrentDate();
+        GameData.DaysToClockOut = 2;
+        GameData.Save();
+
+        TestGame.Boot("Office", newCareer: false);
+        TestGame.Seconds(4);
+
+        string summary = TestGame.Run("show").Split('\n').First(l => l.Contains("SummaryText"));
+        Assert.Equal(2, summary.Split(boxer.GetFullName() + ": Rest day").Length - 1);
+        Assert.Equal(today.GetElapsedDays + 2, GameData.GetCurrentDate().GetElapsedDays);
+        Assert.Equal(0, GameData.DaysToClockOut);
+    }
 }

@@ -22,7 +22,7 @@ public class StoryTests
     /// </summary>
     private static void StoryAt(string action)
     {
-        BootNewStory();
+        TestGame.Boot("Story");
         Assert.True(EnterUntil(() => !StoryManager.IsDialoguePlaying(), 10));
         for (int scene = 0; scene < 10 && StoryManager.ActionIdentifier != action; scene++)
         {
@@ -31,14 +31,6 @@ public class StoryTests
             Assert.True(EnterUntil(() => !StoryManager.IsDialoguePlaying(), 10));
         }
         Assert.Equal(action, StoryManager.ActionIdentifier);
-    }
-
-    /// <summary>The Story scene opened on its own, on a new story career (not the one in memory).</summary>
-    private static void BootNewStory()
-    {
-        TestGame.Boot("Initialization");
-        DataManager.NewGame(GameMode.StoryMode);
-        TestGame.Run("scene Story");
     }
 
     /// <summary>Goes to the day of the story fight the current scene booked and opens the fight.</summary>
@@ -56,7 +48,7 @@ public class StoryTests
     [Fact]
     public void NewStoryCareerPlaysItsFirstScenesThroughTheGymAndTheOffice()
     {
-        BootNewStory();
+        TestGame.Boot("Story");
         Assert.Equal(GameMode.StoryMode, GameData.GetGameMode());
         Assert.Single(GameData.GetOwnedBoxers());
         Assert.Contains("Welcome back to Brockton", TestGame.Run("show"));
@@ -163,7 +155,7 @@ public class StoryTests
     [Fact]
     public void TheStoryEndsAfterItsLastSceneAndACareerHasNoStory()
     {
-        StoryAt("Waiting_Next_Day");
+        StoryAt("Fight_Ended");
         Assert.True(StoryManager.IsActive());
         bool called = false;
         StoryManager.SetCustomCallback(() => called = true);

@@ -69,6 +69,7 @@ public class StreamingTests
     {
         var request = new HttpRequestMessage(HttpMethod.Get, server.Value + "helix/users");
         request.Headers.Add("Authorization", "Bearer " + token);
+        request.Headers.Add("Client-Id", "CLIENT-ID");
         return http.SendAsync(request).Result.StatusCode == HttpStatusCode.OK;
     }
 
@@ -224,8 +225,9 @@ public class StreamingTests
 
         // Nobody votes on the trinket poll: the first trinket offered is queued for the office.
         App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.RandomTrinket);
-        Assert.True(Until(() => App.MuxyManager.IsPollRunning));
-        string[] offered = Json("muxy/polls").First(p => (string)p["poll"]["poll_id"] == "random-trinket")["poll"]["options"].ToObject<string[]>();
+        JToken trinketPoll = null;
+        Assert.True(Until(() => (trinketPoll = Json("muxy/polls").FirstOrDefault(p => (string)p["poll"]["poll_id"] == "random-trinket")) != null));
+        string[] offered = trinketPoll["poll"]["options"].ToObject<string[]>();
         Assert.Equal(4, offered.Length);
         Assert.Equal(GameData.GetCurrentDate() + 7, GameData.TrinketTriggerDate);
         Assert.True(Until(() => App.MuxyManager.GetTrinketsQueue().Count == 1));

@@ -22,8 +22,9 @@ namespace Host
     /// </summary>
     public static class FightScene
     {
-        public static readonly string[] ItemNames = { "Smelling Salts", "Water Bottle", "Cotton Swab", "Ice Pack" };
-        public static readonly string[] ItemButtons = { "ItemSalts", "ItemWater", "ItemSwab", "ItemIcePack" };
+        // The corner's items, in EndOfRoundUI's item order (the viewers' item poll names them alike).
+        public static readonly string[] ItemNames = { "Vaseline", "Water", "Swab", "Ice Pack" };
+        public static readonly string[] ItemButtons = { "ItemVaseline", "ItemWater", "ItemSwab", "ItemIcePack" };
         private static readonly string[] itemDescriptions =
         {
             "Restores a fifth of your HP at once.",
@@ -74,7 +75,7 @@ namespace Host
 
             // Panels.
             PreMatchUI preMatch = Add<PreMatchUI>(t, "PreMatch", false);
-            Button(preMatch.transform, "BeginFight", preMatch.Begin);
+            Text(Button(preMatch.transform, "BeginFight", preMatch.Begin).transform, "Label", "Begin");
 
             EndOfRoundUI startOfRound = RoundPanel(t, "StartOfRound", fight, null, true);
             EndOfRoundUI endOfRound = RoundPanel(t, "EndOfRound", fight, startOfRound, false);
@@ -86,10 +87,13 @@ namespace Host
             GameObject table = Child(knockout.transform, "Table", false);
             Serialized.Set(knockout, "table", table);
             Serialized.Set(knockout, "tableText", Text(table.transform, "TableText", ""));
-            Serialized.Set(knockout, "continueButton", Button(table.transform, "ContinueTournament", knockout.Continue));
+            Button continueTournament = Button(table.transform, "ContinueTournament", knockout.Continue);
+            Text(continueTournament.transform, "Label", "Continue");
+            Serialized.Set(knockout, "continueButton", continueTournament);
 
             MatchResultLayout matchResult = Add<MatchResultLayout>(t, "MatchResult", false);
             Button continueResults = Button(matchResult.transform, "ContinueResults", matchResult.Submit);
+            Text(continueResults.transform, "Label", "Continue");
             Serialized.Set(matchResult, "controller", fight);
             Serialized.Set(matchResult, "firstSelected", continueResults.gameObject);
             PostMatchLayout postMatch = Add<PostMatchLayout>(t, "PostMatch", false);
@@ -101,7 +105,7 @@ namespace Host
 
             FightSpeedHandler speed = Add<FightSpeedHandler>(t, "FightSpeed");
             Serialized.Set(speed, "speedText", Text(speed.transform, "SpeedText", "1x"));
-            Button(speed.transform, "FightSpeedButton", speed.CycleSpeed);
+            Text(Button(speed.transform, "FightSpeedButton", speed.CycleSpeed).transform, "Label", "Speed");
 
             // The knockdown minigame: Enter mashed to get up before the three seconds run out.
             KnockedOutMinigame minigame = Add<KnockedOutMinigame>(t, "KnockedOutMinigame");
@@ -120,6 +124,7 @@ namespace Host
             RefereeAnimator referee = Add<RefereeAnimator>(t, "Referee", false);
             Animator ringGirl = Add<Animator>(t, "RingGirl");
             Button skipIntro = Button(t, "SkipIntro", fight.SkipRingGirlAnimation);
+            Text(skipIntro.transform, "Label", "Skip");
             skipIntro.gameObject.SetActive(false);
             GameObject subtitles = Child(t, "CommentatorSubtitles");
             Text(subtitles.transform, "Subtitle", "");
@@ -153,7 +158,9 @@ namespace Host
             Serialized.Set(fight, "fightLoading", loading.gameObject);
             Serialized.Set(fight, "fogs", fogs);
             Serialized.Set(fight, "commentatorSubtitles", subtitles);
-            Serialized.Set(fight, "layouts", new LayoutController[] { matchResult, postMatch });
+            // No layout is current during the fight (the event system moves the panels' selection);
+            // the match result becomes current once shown. PostMatch must be layouts[1].
+            Serialized.Set(fight, "layouts", new LayoutController[] { null, postMatch });
 
             // Every other reference of the game's components gets a blank object of its own.
             FillAll(root, endOfRound, startOfRound);
@@ -193,8 +200,8 @@ namespace Host
             GameObject timer = new GameObject("RoundTimer", typeof(TextMeshProUGUI), typeof(TextAnimatorPlayer));
             timer.transform.SetParent(t, false);
 
-            CustomButton[] items = Rows(t, "MedicalContent", ItemButtons, panel, out RectTransform medicalContent);
-            CustomButton[] tactics = Rows(t, "TacticsContent", TacticButtons, panel, out RectTransform tacticsContent);
+            CustomButton[] items = Rows(t, "MedicalContent", ItemButtons, ItemNames, panel, out RectTransform medicalContent);
+            CustomButton[] tactics = Rows(t, "TacticsContent", TacticButtons, TacticNames, panel, out RectTransform tacticsContent);
             if (isStart)
                 medicalContent.gameObject.SetActive(false);
 
@@ -214,7 +221,7 @@ namespace Host
                 item.navigation = nav;
             }
 
-            Button(t, isStart ? "StartFight" : "ReturnToFight", panel.ReturnToFight);
+            Text(Button(t, isStart ? "StartFight" : "ReturnToFight", panel.ReturnToFight).transform, "Label", "Fight!");
 
             Serialized.Set(panel, "animator", go.AddComponent<Animator>());
             Serialized.Set(panel, "maxDuration", 15f);
@@ -251,17 +258,18 @@ namespace Host
         /// Rows under a content object: row i holds button i first and its "applied" tag second;
         /// a click selects and applies that row.
         /// </summary>
-        private static CustomButton[] Rows(Transform parent, string name, string[] buttonNames, EndOfRoundUI panel, out RectTransform content)
+        private static CustomButton[] Rows(Transform parent, string name, string[] buttonNames, string[] labels, EndOfRoundUI panel, out RectTransform content)
         {
             GameObject contentObject = new GameObject(name, typeof(RectTransform));
             contentObject.transform.SetParent(parent, false);
             content = contentObject.GetComponent<RectTransform>();
 
             var buttons = new List<CustomButton>();
-            foreach (string buttonName in buttonNames)
+            for (int i = 0; i < buttonNames.Length; i++)
             {
-                GameObject row = Child(contentObject.transform, buttonName + "Row");
-                CustomButton button = Add<CustomButton>(row.transform, buttonName);
+                GameObject row = Child(contentObject.transform, buttonNames[i] + "Row");
+                CustomButton button = Add<CustomButton>(row.transform, buttonNames[i]);
+                Text(button.transform, "Label", labels[i]);
                 GameObject buttonObject = button.gameObject;
                 button.onClick.AddListener(() => panel.ApplySelection(buttonObject));
                 Child(row.transform, "Applied", false);

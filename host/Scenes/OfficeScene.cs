@@ -12,9 +12,9 @@ namespace Host
     /// achievements, boxer list, records), the date and cash, the clock-out handler and its
     /// transition, the daily event pop-up, the new boxer and new trinket prompts, the summary
     /// report, the boxer dialogue scene with its "No Fights" and "Championship Won" dialogues,
-    /// and the prize-fight quest notice. A GameDataDebugger loads the career (or starts one), the
-    /// starter gives a career without boxers its first one, and then the office opens; a story
-    /// career already in memory is kept as it is.
+    /// and the prize-fight quest notice. With no career in memory (the scene opened on its own) a
+    /// GameDataDebugger loads the career (or starts one) first; the starter gives a career without
+    /// boxers its first one, and then the office opens.
     /// </summary>
     public static class OfficeScene
     {
@@ -82,7 +82,7 @@ namespace Host
             Serialized.Set(office, "newBoxerPrompt", newBoxerPrompt);
             Serialized.Set(office, "newTrinketPrompt", newTrinketPrompt);
             Serialized.Set(office, "newBoxerSpritePrompt", spritePrompt);
-            Serialized.Set(office, "officeBackgrounds", new[] { "Office", "Office_Underdog", "Office_Brockton", "Office_Harlem", "Office_Excitement", "Office_WhiteHouse" });
+            Serialized.Set(office, "officeBackgrounds", new[] { "Office", "Office_Underdog", "Office_Brockton", "Office_Harlem", "Office_Excitement", "Office_WhiteHouse" }.Select(n => new Sprite(n)).ToArray());
             Serialized.Set(office, "summaryReportUI", summaryReport);
             Serialized.Set(office, "storyDialogueUI", dialogueUI);
             Serialized.Set(office, "noFightsDialogues", Assets.LoadAll<OfficeDialogueSO>("Office/Dialogues/NoFights"));
@@ -97,10 +97,11 @@ namespace Host
             starter.SetActive(false);
             starter.AddComponent<StarterBoxer>();
 
-            // A story career in memory (back from a story fight) is used as it is; the debugger
-            // would replace it with the career-mode save.
-            if (GameData.Current != null && GameData.GetGameMode() == GameMode.StoryMode)
+            // A career in memory (coming from the gym or a fight, or a story career) is used as it
+            // is: reloading the career-mode save would drop what was not saved yet.
+            if (GameData.Current != null)
             {
+                starter.SetActive(true);
                 root.SetActive(true);
                 return;
             }
@@ -157,8 +158,8 @@ namespace Host
             GameObject spriteGo = AddChild(panel.transform, "NewBoxerSprite");
             spritePrompt = spriteGo.AddComponent<NewBoxerSpritePrompt>();
             Serialized.Set(spritePrompt, "portrait", AddChild(spriteGo.transform, "NewBoxerPortrait").AddComponent<Image>());
-            Serialized.Set(spritePrompt, "malePortrait", "BoxerPortrait_Male");
-            Serialized.Set(spritePrompt, "femalePortrait", "BoxerPortrait_Female");
+            Serialized.Set(spritePrompt, "malePortrait", new Sprite("BoxerPortrait_Male"));
+            Serialized.Set(spritePrompt, "femalePortrait", new Sprite("BoxerPortrait_Female"));
             Serialized.Set(spritePrompt, "caption", AddText(spriteGo.transform, "NewBoxerCaption", ""));
             Serialized.Set(ui, "spritePrompt", spritePrompt);
 
@@ -199,8 +200,8 @@ namespace Host
             OfficeDialogueUI ui = panel.AddComponent<OfficeDialogueUI>();
             Serialized.Set(ui, "boxerPortrait", AddChild(panel.transform, "DialogueBoxerPortrait").AddComponent<Image>());
             Serialized.Set(ui, "managerPortrait", AddChild(panel.transform, "DialogueManagerPortrait").AddComponent<Image>());
-            Serialized.Set(ui, "maleBoxerSprite", "BoxerPortrait_Male");
-            Serialized.Set(ui, "femaleBoxerSprite", "BoxerPortrait_Female");
+            Serialized.Set(ui, "maleBoxerSprite", new Sprite("BoxerPortrait_Male"));
+            Serialized.Set(ui, "femaleBoxerSprite", new Sprite("BoxerPortrait_Female"));
             Serialized.Set(ui, "speakerText", AddText(panel.transform, "DialogueSpeaker", ""));
             Serialized.Set(ui, "lineText", AddText(panel.transform, "DialogueLine", ""));
             Serialized.Set(ui, "nextButton", AddButton(panel.transform, "Dialogue_Next", "Next", ui.Next));

@@ -9,8 +9,8 @@ namespace Host
     /// <summary>
     /// The Sandbox test bench: the Sandbox component with its init buttons, its grid of Test…
     /// buttons (each named after the method it calls), the clinic and lounge option panels, the
-    /// debug text and the career data from src/Data. A GameDataDebugger loads the career (or
-    /// starts one) and then shows the bench.
+    /// debug text and the career data from src/Data. When no career is in memory, a
+    /// GameDataDebugger loads the career (or starts one) and then shows the bench.
     /// </summary>
     public static class SandboxScene
     {
@@ -62,6 +62,13 @@ namespace Host
             Serialized.Set(sandbox, "gymUpgrades", Assets.Load<FacilitySO>("Career/Facilities/Gym"));
             Serialized.Set(sandbox, "clinicUpgrades", Assets.Load<FacilitySO>("Career/Facilities/Clinic"));
             Serialized.Set(sandbox, "loungeUpgrades", Assets.Load<FacilitySO>("Career/Facilities/Lounge"));
+
+            // A career already in memory (the bench opened from another scene) is kept as it is.
+            if (GameData.Current != null)
+            {
+                root.SetActive(true);
+                return;
+            }
 
             GameObject debugger = new GameObject("GameDataDebugger");
             debugger.SetActive(false);

@@ -46,6 +46,15 @@ namespace jalnenia
         }
 
         /// <summary>
+        /// Forgets the career in memory without writing it; GameData.Current is null until the next
+        /// load or new game.
+        /// </summary>
+        public static void CloseGame()
+        {
+            GameData.Current = null;
+        }
+
+        /// <summary>
         /// Reads the mode's save into GameData.Current and raises OnLoadedAll; the returned task
         /// fails with FileNotFoundException when the slot has no save. Saves are small and are read
         /// and written on the calling (main) thread, so a load never overlaps a save and never

@@ -27,6 +27,7 @@ namespace jalnenia
         private Key lastKey = Key.None;
         private float lastKeyTime = float.NegativeInfinity;
         private float clock;
+        private GameObject storedSelection;
 
         public GameObject LastSelection { get; private set; }
         public bool BlockInputManagerUpdate { get; set; }
@@ -80,6 +81,7 @@ namespace jalnenia
 
         public void StoreSelection(GameObject selection)
         {
+            storedSelection = selection;
             if (EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(selection);
         }
@@ -108,9 +110,14 @@ namespace jalnenia
                 StoreSelection(LastSelection);
         }
 
+        /// <summary>
+        /// The EventSystem's selection, or else the one last stored: a button that turned
+        /// non-interactable (and so lost the EventSystem's selection) still counts as selected.
+        /// </summary>
         public GameObject GetCurrentSelection()
         {
-            return EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            return selected != null ? selected : storedSelection;
         }
     }
 }

@@ -1,4 +1,5 @@
 using TMPro;
+using UnityEngine;
 
 namespace jalnenia
 {
@@ -8,7 +9,7 @@ namespace jalnenia
     /// </summary>
     public class PostMatchLayout : LayoutController
     {
-        [UnityEngine.SerializeField] private TMP_Text rewardsText;
+        [SerializeField] private TMP_Text rewardsText;
 
         public FightResultsController.MatchSummary Summary { get; private set; }
 

@@ -42,7 +42,16 @@ namespace jalnenia
                 : "Unknown - a secretary would scout the opponent.";
 
             gameObject.SetActive(true);
-            Debug.Log($"Pre-match: {titleText.text} - {playerNameText.text} vs {opponentNameText.text}. Press Enter to begin.");
+            Debug.Log($"Pre-match: {titleText.text} - {playerNameText.text} [{RingFigures(controller.PlayerController)}] vs " +
+                      $"{opponentNameText.text} [{RingFigures(controller.OpponentController)}]. Press Enter to begin.");
+        }
+
+        /// <summary>What the boxer's attributes make of him in the ring (FightBoxerModel).</summary>
+        public static string RingFigures(FightBoxerController boxer)
+        {
+            FightBoxerModel model = boxer.Model;
+            return $"HP {model.Hp:0}, stamina {boxer.CurST:0}/{model.Stamina:0}, damage {model.BaseDamage:0.0}, crit {model.CriticalChance * 100:0}%, " +
+                   $"accuracy {model.HitAccuracy * 100:0}%, dodge {model.Dodging * 100:0}%, block {model.BlockChance * 100:0}%, punch every {model.PunchInterval:0.0}s";
         }
 
         private void OnEnable()

@@ -132,8 +132,10 @@ namespace jalnenia
                 return;
             if (App.GameManager != null && App.GameManager.CurrentSceneController != this)
                 return;
-            // An alert on top takes the keys.
+            // An alert or a story scene on top takes the keys.
             if (App.AlertManager != null && App.AlertManager.IsOpen)
+                return;
+            if (StoryManager.IsDialoguePlaying())
                 return;
 
             switch (key)

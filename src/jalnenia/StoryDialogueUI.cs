@@ -73,8 +73,13 @@ namespace jalnenia
 
         private void InputHandler(Key key)
         {
-            if (key == Key.Enter && !PauseGame.IsGamePaused())
-                Continue();
+            if (key != Key.Enter || PauseGame.IsGamePaused())
+                return;
+            // An alert or a tutorial on top takes the keys.
+            if ((App.AlertManager != null && App.AlertManager.IsOpen) || (App.TutorialManager != null && App.TutorialManager.IsOpen))
+                return;
+
+            Continue();
         }
 
         private void ShowNextStep()

@@ -29,6 +29,7 @@ namespace jalnenia
 
         private static TrinketTextSO instance;
 
+        /// <summary>The one asset, loaded from the game's data on first use.</summary>
         private static TrinketTextSO Instance
         {
             get

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's player loop (an extra of the stand-in, see CONTRACT.md):
-// Frame() runs one frame of 1/30 s; the host paces frames to real time, tests run them at once.
+// Stand-in for the Unity engine's player loop (extra, see CONTRACT.md). Frame() runs one frame of
+// 1/30 s; what follows an `await` on the frame thread runs in the next frame.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -10,9 +10,6 @@ namespace UnityEngine
     {
         private static MainThreadContext context = new MainThreadContext();
 
-        /// <summary>True once EngineLoop.Quit (or Application.Quit) has run.</summary>
-        public static bool QuitRequested { get; private set; }
-
         public static void Frame()
         {
             Install();
@@ -21,9 +18,7 @@ namespace UnityEngine
             InputSystem.Mouse.current.BeginFrame();
             SceneManagement.SceneManager.RunPending();
             context.Drain();
-            Invokes.Run();
             Life.RunStarts();
-            Life.RunPhase("FixedUpdate");
             Life.RunPhase("Update");
             Coroutines.Run(false);
             Life.RunPhase("LateUpdate");
@@ -38,52 +33,36 @@ namespace UnityEngine
 
         public static void RunSeconds(float realSeconds) => RunFrames((int)Math.Round(realSeconds * Time.FramesPerSecond));
 
-        /// <summary>Runs frames until the condition holds (checked before each frame); false if maxSeconds of frames pass first.</summary>
+        /// <summary>Runs frames until the condition holds; false if maxSeconds of frames pass first.</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds)
         {
-            var frames = (int)Math.Round(maxSeconds * Time.FramesPerSecond);
-            for (var i = 0; i < frames; i++)
-            {
-                if (condition()) return true;
-                Frame();
-            }
+            for (var i = (int)Math.Round(maxSeconds * Time.FramesPerSecond); i > 0 && !condition(); i--) Frame();
             return condition();
         }
 
-        /// <summary>Destroys every object and scene (without callbacks), clears time, input, PlayerPrefs' cache and loaded assets.</summary>
+        /// <summary>Drops every object and scene (without callbacks), time, input, PlayerPrefs' cache and loaded assets.</summary>
         public static void Reset()
         {
             Life.Reset();
             Coroutines.Reset();
-            Invokes.Reset();
             SceneManagement.SceneManager.Reset();
             PlayerPrefs.ResetCache();
             Assets.Reset();
             Time.Reset();
             InputSystem.Keyboard.current.Clear();
             InputSystem.Mouse.current.Clear();
-            EventSystems.EventSystem.current = null;
-            Cursor.visible = true;
-            Cursor.lockState = CursorLockMode.None;
-            QuitRequested = false;
             context = new MainThreadContext();
             Install();
         }
 
         /// <summary>Calls OnApplicationQuit on every component.</summary>
-        public static void Quit()
-        {
-            if (QuitRequested) return;
-            QuitRequested = true;
-            Life.Quit();
-        }
+        public static void Quit() => Life.Quit();
 
         private static void Install()
         {
             if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
         }
 
-        /// <summary>Posts land in a queue that the next frame runs, on the thread that runs frames.</summary>
         private sealed class MainThreadContext : SynchronizationContext
         {
             private readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
@@ -102,8 +81,7 @@ namespace UnityEngine
 
             public void Drain()
             {
-                var n = queue.Count;
-                while (n-- > 0 && queue.TryDequeue(out var item))
+                for (var n = queue.Count; n > 0 && queue.TryDequeue(out var item); n--)
                 {
                     try { item.callback(item.state); }
                     catch (Exception ex) { Debug.LogException(ex); }

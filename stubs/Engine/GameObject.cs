@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: GameObject (name, activation, components, scene membership).
+// Stand-in for the Unity engine: GameObject (activation, components, scene), Transform and
+// RectTransform (hierarchy; a world position is the parents' positions added up).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,9 +12,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal SceneData sceneData;
         private bool activeFlag = true;
-        private readonly Transform transformComponent;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components) : this(name)
         {
             foreach (var t in components) AddComponent(t);
@@ -21,22 +20,19 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            transformComponent = new RectTransform { go = this };
-            components.Add(transformComponent);
+            transform = new RectTransform { go = this };
+            components.Add(transform);
             sceneData = SceneManager.SceneForNewObjects;
-            Life.Register(this);
+            Life.Objects.Add(this);
         }
 
-        public Transform transform => transformComponent;
+        public Transform transform { get; }
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public bool CompareTag(string t) => tag == t;
-        public Scene scene => new Scene(transformComponent.root.gameObject.sceneData);
-
+        public Scene scene => new Scene(transform.root.gameObject.sceneData);
         public bool activeSelf => activeFlag;
-        public bool activeInHierarchy => !destroyed && activeFlag && (transformComponent.parent == null || transformComponent.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !destroyed && activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
         public void SetActive(bool value)
         {
             if (activeFlag == value || destroyed) return;
@@ -46,107 +42,101 @@ namespace UnityEngine
         internal void SetActiveSilently(bool value) => activeFlag = value;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        /// <summary>Adds the RequireComponent types first; an abstract text type gives a TextMeshProUGUI.</summary>
         public Component AddComponent(Type type)
         {
-            if (type == typeof(Transform) || type == typeof(RectTransform)) return transformComponent;
+            if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(Life.Concrete(need));
-            var c = (Component)Activator.CreateInstance(Life.Concrete(type), true);
+                if (GetComponent(req.type) == null) AddComponent(req.type);
+            if (type == typeof(TMPro.TMP_Text)) type = typeof(TMPro.TextMeshProUGUI);
+            var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
             Life.Sync(c);
             return c;
         }
-        internal void AttachSilently(Component c) { c.go = this; components.Add(c); }
 
-        public T GetComponent<T>()
-        {
-            foreach (var c in components) if (c is T t) return t;
-            return default;
-        }
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
-        }
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(components.OfType<T>()); }
-        public Component[] GetComponents(Type type) => components.Where(type.IsInstanceOfType).ToArray();
-
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
+        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
-            Descend(this, includeInactive).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Descend(this, includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-        public T GetComponentInParent<T>(bool includeInactive = false) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (var t = transformComponent; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.components.OfType<T>());
-            return found.ToArray();
-        }
 
         private static IEnumerable<GameObject> Descend(GameObject g, bool includeInactive)
         {
             if (!includeInactive && !g.activeInHierarchy) yield break;
             yield return g;
-            foreach (var child in g.transformComponent.children.ToArray())
+            foreach (var child in g.transform.children.ToArray())
                 foreach (var d in Descend(child.gameObject, includeInactive)) yield return d;
         }
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var c in components.ToArray())
-            {
-                var m = c.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (m != null) Life.Call(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-        }
-        public void BroadcastMessage(string methodName, object value = null)
-        {
-            foreach (var g in Descend(this, false).ToArray()) g.SendMessage(methodName, value);
-        }
-
-        /// <summary>The first active object of this name; a path "A/B" names an object under A.</summary>
+        /// <summary>The first active object of this name; "A/B" names B under A.</summary>
         public static GameObject Find(string name)
         {
             var parts = name.Trim('/').Split('/');
-            foreach (var g in Life.Objects)
+            foreach (var g in Life.Objects.ToArray())
             {
                 if (g.name != parts[parts.Length - 1] || !g.activeInHierarchy) continue;
-                var t = g.transformComponent;
+                var t = g.transform;
                 var ok = true;
                 for (var i = parts.Length - 2; i >= 0 && ok; i--)
                 {
                     t = t.parent;
                     ok = t != null && t.name == parts[i];
                 }
-                if (ok && (!name.StartsWith("/") || t.parent == null)) return g;
+                if (ok) return g;
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Life.Objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Life.Objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public class Transform : Component
+    {
+        internal Transform parentTransform;
+        internal readonly List<Transform> children = new List<Transform>();
+        internal Vector3 localPos;
+
+        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform root => parentTransform == null ? this : parentTransform.root;
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            var world = position;
+            var scene = root.gameObject.sceneData;
+            parentTransform?.children.Remove(this);
+            parentTransform = p;
+            if (p != null) p.children.Add(this);
+            else gameObject.sceneData = scene;
+            if (worldPositionStays) position = world;
+            Life.SyncTree(gameObject);
+        }
+
+        /// <summary>A child by name; "a/b" walks down.</summary>
+        public Transform Find(string n)
+        {
+            var t = this;
+            foreach (var part in n.Split('/'))
+                if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
+            return t;
+        }
+
+        public Vector3 localPosition { get => localPos; set => localPos = value; }
+        public Vector3 position
+        {
+            get => parentTransform == null ? localPos : parentTransform.position + localPos;
+            set => localPos = parentTransform == null ? value : value - parentTransform.position;
+        }
+        public Vector3 localScale { get; set; } = Vector3.one;
+    }
+
+    /// <summary>Every object's transform; anchoredPosition is localPosition's x and y.</summary>
+    public sealed class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition { get => localPos; set => localPos = new Vector3(value.x, value.y, localPos.z); }
+    }
 }

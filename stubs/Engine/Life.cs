@@ -1,7 +1,8 @@
-// Stand-in for the Unity engine: the object registry and the component lifecycle
-// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit).
-// Lifecycle methods are found by name on the most-derived class, whatever their access.
-// While a scene is being built, Awake/OnEnable wait until the build ends (as a scene loads).
+// Stand-in for the Unity engine: the object registry and the lifecycle. Awake when a component's
+// object is active (else at its first activation), OnEnable/OnDisable as activation changes, Start
+// before the first Update, Update/LateUpdate each frame, OnDestroy. Lifecycle methods are found by
+// name on the most-derived class, whatever their access. While a scene builds (or an object is
+// copied), Awake/OnEnable wait until it is done, as when the engine loads a scene.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,81 +14,52 @@ namespace UnityEngine
     internal static class Life
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
+        internal static readonly List<Object> PendingDestroys = new List<Object>();
         internal static int Suspended;
-        private static readonly List<(Object obj, double at)> pendingDestroys = new List<(Object, double)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-
-        internal static void Register(GameObject g) => Objects.Add(g);
 
         internal static void Reset()
         {
             foreach (var g in Objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             Objects.Clear();
-            pendingDestroys.Clear();
+            PendingDestroys.Clear();
             Suspended = 0;
         }
 
-        internal static MethodInfo Find(Type type, string name)
+        private static MethodInfo Find(Type type, string name)
         {
-            lock (methods)
-            {
-                if (methods.TryGetValue((type, name), out var m)) return m;
-                for (var t = type; t != null && t != typeof(Object); t = t.BaseType)
-                {
-                    m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                    if (m != null) break;
-                }
-                methods[(type, name)] = m;
-                return m;
-            }
+            if (methods.TryGetValue((type, name), out var m)) return m;
+            for (var t = type; t != null && m == null; t = t.BaseType)
+                m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            return methods[(type, name)] = m;
         }
 
+        /// <summary>Calls the method if the object has it; a Start that returns IEnumerator runs as a coroutine.</summary>
         internal static void Call(Object target, string name)
         {
             var m = Find(target.GetType(), name);
-            if (m != null) Call(target, m, null);
-        }
-
-        internal static void Call(Object target, MethodInfo m, object[] args)
-        {
+            if (m == null) return;
             try
             {
-                var result = m.Invoke(target, args);
-                if (result is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
+                if (m.Invoke(target, null) is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
             }
-            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
-        }
-
-        /// <summary>The type AddComponent makes for an abstract component type.</summary>
-        internal static Type Concrete(Type t)
-        {
-            if (!t.IsAbstract) return t;
-            if (typeof(TMPro.TMP_Text).IsAssignableFrom(t)) return typeof(TMPro.TextMeshProUGUI);
-            if (typeof(UI.Graphic).IsAssignableFrom(t)) return typeof(UI.Image);
-            return t;
+            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
         }
 
         /// <summary>Brings a component's Awake/OnEnable/OnDisable in line with its object's activation.</summary>
         internal static void Sync(Component c)
         {
-            if (Suspended > 0 || c.destroyed || c.go == null) return;
-            if (c.go.activeInHierarchy)
+            if (Suspended > 0 || c.destroyed) return;
+            if (c.go.activeInHierarchy && !c.awakened)
             {
-                if (!c.awakened)
-                {
-                    c.awakened = true;
-                    Call(c, "Awake");
-                }
-                if (c is Behaviour b && b.enabled && !c.enabledCalled && !c.destroyed && c.go.activeInHierarchy)
-                {
-                    c.enabledCalled = true;
-                    Call(c, "OnEnable");
-                }
+                c.awakened = true;
+                Call(c, "Awake");
             }
-            if (c.enabledCalled && !(c is Behaviour bb && bb.isActiveAndEnabled))
+            var on = c is Behaviour b && b.isActiveAndEnabled && !c.destroyed;
+            if (on != c.enabledCalled)
             {
-                c.enabledCalled = false;
-                Call(c, "OnDisable");
+                c.enabledCalled = on;
+                Call(c, on ? "OnEnable" : "OnDisable");
             }
             if (c is MonoBehaviour mono && !c.go.activeInHierarchy) Coroutines.StopAll(mono);
         }
@@ -104,12 +76,7 @@ namespace UnityEngine
             foreach (var g in Objects.ToArray()) if (g.transform.parent == null) SyncTree(g);
         }
 
-        internal static IEnumerable<MonoBehaviour> Behaviours()
-        {
-            var list = new List<MonoBehaviour>();
-            foreach (var g in Objects.ToArray()) foreach (var c in g.components) if (c is MonoBehaviour m) list.Add(m);
-            return list;
-        }
+        private static List<MonoBehaviour> Behaviours() => Objects.ToArray().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
         internal static void RunStarts()
         {
@@ -120,65 +87,40 @@ namespace UnityEngine
         internal static void RunPhase(string name)
         {
             foreach (var m in Behaviours())
-                if (m.started && !m.destroyed && m.isActiveAndEnabled) { var mi = Find(m.GetType(), name); if (mi != null) Call(m, mi, null); }
+                if (m.started && !m.destroyed && m.isActiveAndEnabled) Call(m, name);
         }
 
         internal static void Quit()
         {
-            foreach (var m in Behaviours()) if (m.awakened && !m.destroyed) Call(m, "OnApplicationQuit");
-        }
-
-        internal static IEnumerable<T> FindAll<T>(bool includeInactive) => FindAll(typeof(T), includeInactive).OfType<T>();
-        internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
-        {
-            foreach (var g in Objects.ToArray())
-            {
-                if (!includeInactive && !g.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(g)) yield return g;
-                foreach (var c in g.components) if (type.IsInstanceOfType(c)) yield return c;
-            }
-        }
-
-        internal static void ScheduleDestroy(Object obj, float delay)
-        {
-            pendingDestroys.Add((obj, Time.timeAsDouble + delay));
+            foreach (var m in Behaviours()) if (m.awakened) Call(m, "OnApplicationQuit");
         }
 
         internal static void RunDestroys()
         {
-            var due = pendingDestroys.Where(p => p.at <= Time.timeAsDouble + 1e-6).ToList();
-            pendingDestroys.RemoveAll(p => p.at <= Time.timeAsDouble + 1e-6);
-            foreach (var p in due) DestroyNow(p.obj);
+            var due = PendingDestroys.ToArray();
+            PendingDestroys.Clear();
+            foreach (var o in due) DestroyNow(o);
         }
 
         internal static void DestroyNow(Object obj)
         {
-            if (obj is null || obj.destroyed) return;
-            switch (obj)
+            if (obj.destroyed) return;
+            if (obj is GameObject g)
             {
-                case GameObject g:
-                    foreach (var child in g.transform.children.ToArray()) DestroyNow(child.gameObject);
-                    foreach (var c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
-                    g.transform.parentTransform?.children.Remove(g.transform);
-                    g.transform.destroyed = true;
-                    g.destroyed = true;
-                    Objects.Remove(g);
-                    break;
-                case Transform _:
-                    Debug.LogError("Destroying the transform component is not permitted.");
-                    break;
-                case Component c:
-                    if (c.enabledCalled) { c.enabledCalled = false; Call(c, "OnDisable"); }
-                    if (c is MonoBehaviour m) { Coroutines.StopAll(m); Invokes.Cancel(m, null); }
-                    if (c.awakened) Call(c, "OnDestroy");
-                    c.destroyed = true;
-                    c.go?.components.Remove(c);
-                    break;
-                default:
-                    if (obj is ScriptableObject) Call(obj, "OnDestroy");
-                    obj.destroyed = true;
-                    break;
+                foreach (var child in g.transform.children.ToArray()) DestroyNow(child.gameObject);
+                foreach (var c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+                g.transform.parentTransform?.children.Remove(g.transform);
+                g.transform.destroyed = true;
+                Objects.Remove(g);
             }
+            else if (obj is Component c)
+            {
+                if (c.enabledCalled) { c.enabledCalled = false; Call(c, "OnDisable"); }
+                if (c is MonoBehaviour m) Coroutines.StopAll(m);
+                if (c.awakened) Call(c, "OnDestroy");
+                c.go.components.Remove(c);
+            }
+            obj.destroyed = true;
         }
     }
 }

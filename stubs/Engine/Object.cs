@@ -1,80 +1,97 @@
-// Stand-in for the Unity engine: UnityEngine.Object, the base of every engine object.
-// A destroyed object compares equal to null and tests false, as in the engine.
+// Stand-in for the Unity engine: Object (a destroyed object equals null and tests false),
+// Component, Behaviour, MonoBehaviour, ScriptableObject and Sprite (a blank named image).
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.Linq;
 
 namespace UnityEngine
 {
     public class Object
     {
-        private static int nextId;
         internal bool destroyed;
-        private readonly int instanceId = System.Threading.Interlocked.Increment(ref nextId);
-        private string objectName = "";
 
-        public virtual string name { get => objectName; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
+        public virtual string name { get; set; } = "";
         public override string ToString() => name + " (" + GetType().Name + ")";
-        public override int GetHashCode() => instanceId;
+        public override int GetHashCode() => base.GetHashCode();
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
 
         public static bool operator ==(Object a, Object b)
         {
-            bool aNull = a is null, bNull = b is null;
-            if (aNull && bNull) return true;
-            if (bNull) return a.destroyed;
-            if (aNull) return b.destroyed;
+            if (a is null) return b is null || b.destroyed;
+            if (b is null) return a.destroyed;
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
-
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
-        {
-            if (obj is null || obj.destroyed) return;
-            Life.ScheduleDestroy(obj, t);
-        }
-        public static void DestroyImmediate(Object obj) => Life.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Life.DestroyNow(obj);
+        /// <summary>Destroyed at the end of the frame, as in the engine.</summary>
+        public static void Destroy(Object obj) { if (obj) Life.PendingDestroys.Add(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go == null) return;
-            go.transform.root.gameObject.sceneData = SceneManagement.SceneManager.DontDestroyScene;
+            if (go != null) go.transform.root.gameObject.sceneData = SceneManagement.SceneManager.DontDestroyScene;
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = (T)Cloner.Clone(original, null);
-            Cloner.Place(copy, position, rotation);
-            return copy;
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var copy = (T)Cloner.Clone(original, parent);
-            Cloner.Place(copy, position, rotation);
-            return copy;
-        }
 
-        public static T FindObjectOfType<T>() => FindObjectOfType<T>(false);
-        public static T FindObjectOfType<T>(bool includeInactive) => Life.FindAll<T>(includeInactive).FirstOrDefault();
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-        public static Object FindObjectOfType(Type type, bool includeInactive) => Life.FindAll(type, includeInactive).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() => FindObjectsOfType<T>(false);
-        public static T[] FindObjectsOfType<T>(bool includeInactive) => Life.FindAll<T>(includeInactive).ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Life.FindAll(type, false).ToArray();
-        public static T FindFirstObjectByType<T>() => FindObjectOfType<T>(false);
-        public static T FindAnyObjectByType<T>() => FindObjectOfType<T>(false);
+        /// <summary>The first component of that type on an active object.</summary>
+        public static T FindObjectOfType<T>() => Life.Objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awakened, started, enabledCalled;
+
+        public GameObject gameObject => go;
+        public Transform transform => go.transform;
+        public override string name { get => go.name; set => go.name = value; }
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
+        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+    }
+
+    public class Behaviour : Component
+    {
+        private bool enabledFlag = true;
+
+        public bool enabled
+        {
+            get => enabledFlag;
+            set { if (enabledFlag == value) return; enabledFlag = value; Life.Sync(this); }
+        }
+        public bool isActiveAndEnabled => enabledFlag && go.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+    }
+
+    public class ScriptableObject : Object
+    {
+        /// <summary>A new instance; its Awake and OnEnable run if it has them.</summary>
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            var so = (T)Activator.CreateInstance(typeof(T), true);
+            Awaken(so);
+            return so;
+        }
+
+        internal static void Awaken(ScriptableObject so)
+        {
+            Life.Call(so, "Awake");
+            Life.Call(so, "OnEnable");
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Sprite() { }
+        public Sprite(string name) { this.name = name; }
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in extra (CONTRACT.md): what a scene file would set on a component's serialized fields.
+// Stand-in extra (CONTRACT.md): what a scene file sets on a component's serialized fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,93 +9,66 @@ namespace UnityEngine
 {
     public static class Serialized
     {
-        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-        /// <summary>Sets a field by name (private ones included, base classes walked), converting numbers, enums and collections.</summary>
+        /// <summary>Sets a field by name (private ones and base classes' too), converting numbers, enums and collections.</summary>
         public static void Set(object target, string field, object value)
         {
-            var f = FindField(target.GetType(), field);
-            if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
-            var p = target.GetType().GetProperty(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (p == null || !p.CanWrite) throw new ArgumentException("Serialized.Set: " + target.GetType().Name + " has no field '" + field + "'");
-            p.SetValue(target, Convert(value, p.PropertyType));
+            var f = FindField(target.GetType(), field) ?? throw new ArgumentException(target.GetType().Name + " has no field '" + field + "'");
+            f.SetValue(target, Convert(value, f.FieldType));
         }
 
-        public static T Get<T>(object target, string field)
-        {
-            var f = FindField(target.GetType(), field);
-            if (f != null) return (T)f.GetValue(target);
-            var p = target.GetType().GetProperty(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (p == null) throw new ArgumentException("Serialized.Get: " + target.GetType().Name + " has no field '" + field + "'");
-            return (T)p.GetValue(target);
-        }
+        public static T Get<T>(object target, string field) =>
+            (T)(FindField(target.GetType(), field) ?? throw new ArgumentException(target.GetType().Name + " has no field '" + field + "'")).GetValue(target);
 
         /// <summary>
-        /// Fills the component's unset [SerializeField] fields of GameObject or Component type with a blank
-        /// child object named after the field carrying that type, or with the nearest ancestor (itself
-        /// included) that already carries it. Arrays and lists are left alone.
+        /// Fills the component's unset [SerializeField] fields of GameObject or Component type with the
+        /// nearest ancestor (itself included) carrying that type, else a blank child named after the
+        /// field carrying it. Arrays and lists are left alone.
         /// </summary>
         public static void Fill(Component c)
         {
-            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(Fields))
+            for (var t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsDefined(typeof(SerializeField)) || f.IsInitOnly) continue;
                     var ft = f.FieldType;
-                    if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
-                    if (f.GetValue(c) is Object existing && existing) continue;
-                    f.SetValue(c, Blank(c, f.Name, ft));
+                    if (!f.IsDefined(typeof(SerializeField)) || ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft) || (Object)f.GetValue(c)) continue;
+                    object found = null;
+                    if (ft != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(ft))
+                        for (var p = c.transform; p != null && found == null; p = p.parent) found = p.gameObject.GetComponent(ft);
+                    if (found == null)
+                    {
+                        var child = new GameObject(f.Name);
+                        child.transform.SetParent(c.transform, false);
+                        found = ft == typeof(GameObject) ? child : (object)child.AddComponent(ft);
+                    }
+                    f.SetValue(c, found);
                 }
-        }
-
-        private static object Blank(Component owner, string name, Type type)
-        {
-            if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(RectTransform))
-                for (var t = owner.transform; t != null; t = t.parent)
-                {
-                    var found = t.gameObject.GetComponent(type);
-                    if (found != null) return found;
-                }
-            if (type.IsAbstract && Life.Concrete(type).IsAbstract) return null;
-            var child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
-            if (type == typeof(GameObject)) return child;
-            if (type == typeof(Transform) || type == typeof(RectTransform)) return child.transform;
-            return child.AddComponent(type);
         }
 
         internal static FieldInfo FindField(Type type, string name)
         {
             for (var t = type; t != null; t = t.BaseType)
             {
-                var f = t.GetField(name, Fields);
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 if (f != null) return f;
             }
             return null;
         }
 
-        internal static object Convert(object value, Type type)
+        private static object Convert(object value, Type type)
         {
             if (value == null || type.IsInstanceOfType(value)) return value;
             if (type.IsEnum) return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, value);
-            if (type == typeof(Sprite) && value is string n) return new Sprite(n);
-            if (type.IsArray && value is IEnumerable items && !(value is string))
+            if (type == typeof(Sprite) && value is string name) return new Sprite(name);
+            if (value is IEnumerable items && !(value is string))
             {
-                var list = items.Cast<object>().ToList();
-                var arr = Array.CreateInstance(type.GetElementType(), list.Count);
-                for (var i = 0; i < list.Count; i++) arr.SetValue(Convert(list[i], type.GetElementType()), i);
+                var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                var list = items.Cast<object>().Select(i => Convert(i, element)).ToList();
+                if (!type.IsArray) { var l = (IList)Activator.CreateInstance(type); list.ForEach(i => l.Add(i)); return l; }
+                var arr = Array.CreateInstance(element, list.Count);
+                for (var i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
                 return arr;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && value is IEnumerable more && !(value is string))
-            {
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (var item in more) list.Add(Convert(item, type.GetGenericArguments()[0]));
-                return list;
-            }
-            var under = Nullable.GetUnderlyingType(type);
-            if (under != null) return Convert(value, under);
-            if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type)) return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
-            return value;
+            return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -18,8 +18,8 @@ namespace StreamServer
 
         private class User { public string Id, Login, DisplayName; public List<Reward> Rewards = new List<Reward>(); }
         private class Reward { public string Id, Title; public int Cost; }
-        private class DeviceCode { public string Code, UserCode, Scopes; public DateTime Expires; public User ApprovedBy; }
-        private class Token { public string Access, Refresh; public User User; public DateTime Expires; }
+        private class DeviceCode { public string Code, UserCode, Scopes, ClientId; public DateTime Expires; public User ApprovedBy; }
+        private class Token { public string Access, Refresh, ClientId; public User User; public DateTime Expires; }
         private class Listener { public WebSocket Socket; public HashSet<string> Topics = new HashSet<string>(); }
 
         private readonly object gate = new object();
@@ -46,9 +46,9 @@ namespace StreamServer
             return user;
         }
 
-        private Token Issue(User user, string refresh = null)
+        private Token Issue(User user, string clientId, string refresh = null)
         {
-            var token = new Token { Access = StreamServerApp.NewCode(30), Refresh = refresh ?? StreamServerApp.NewCode(50), User = user, Expires = DateTime.UtcNow.AddSeconds(TokenSeconds) };
+            var token = new Token { Access = StreamServerApp.NewCode(30), Refresh = refresh ?? StreamServerApp.NewCode(50), ClientId = clientId, User = user, Expires = DateTime.UtcNow.AddSeconds(TokenSeconds) };
             tokens.Add(token);
             return token;
         }
@@ -58,19 +58,19 @@ namespace StreamServer
             return Results.Json(new { access_token = token.Access, expires_in = TokenSeconds, refresh_token = token.Refresh, scope = scopes.Split(' ', StringSplitOptions.RemoveEmptyEntries), token_type = "bearer" });
         }
 
-        /// <summary>The user of a valid, unexpired access token, or null.</summary>
-        private User Authorize(string accessToken)
+        /// <summary>The user of a valid, unexpired access token (made for clientId if given), or null.</summary>
+        private User Authorize(string accessToken, string clientId = null)
         {
             if (accessToken != null && accessToken.StartsWith("oauth:"))
                 accessToken = accessToken.Substring(6);
-            Token token = tokens.FirstOrDefault(t => t.Access == accessToken && t.Expires > DateTime.UtcNow);
+            Token token = tokens.FirstOrDefault(t => t.Access == accessToken && t.Expires > DateTime.UtcNow && (clientId == null || t.ClientId == clientId));
             return token?.User;
         }
 
         private User Bearer(HttpRequest request)
         {
             string header = request.Headers.Authorization.ToString();
-            return header.StartsWith("Bearer ") ? Authorize(header.Substring(7)) : null;
+            return header.StartsWith("Bearer ") ? Authorize(header.Substring(7), request.Headers["Client-Id"].ToString()) : null;
         }
 
         public void Map(WebApplication app)
@@ -82,7 +82,7 @@ namespace StreamServer
                     return Error(400, "missing client_id");
                 lock (gate)
                 {
-                    var code = new DeviceCode { Code = StreamServerApp.NewCode(40), UserCode = StreamServerApp.NewCode(8, "ABCDEFGHJKLMNPQRSTUVWXYZ"), Scopes = p.Get("scopes"), Expires = DateTime.UtcNow.AddMinutes(30) };
+                    var code = new DeviceCode { Code = StreamServerApp.NewCode(40), UserCode = StreamServerApp.NewCode(8, "ABCDEFGHJKLMNPQRSTUVWXYZ"), Scopes = p.Get("scopes"), ClientId = p.Get("client_id"), Expires = DateTime.UtcNow.AddMinutes(30) };
                     deviceCodes.Add(code);
                     return Results.Json(new { device_code = code.Code, expires_in = 1800, interval = 5, user_code = code.UserCode, verification_uri = $"{request.Scheme}://{request.Host}/activate?user_code={code.UserCode}" });
                 }
@@ -110,20 +110,20 @@ namespace StreamServer
                 {
                     if (p.Get("grant_type") == DeviceGrant)
                     {
-                        DeviceCode code = deviceCodes.FirstOrDefault(c => c.Code == p.Get("device_code") && c.Expires > DateTime.UtcNow);
+                        DeviceCode code = deviceCodes.FirstOrDefault(c => c.Code == p.Get("device_code") && c.ClientId == p.Get("client_id") && c.Expires > DateTime.UtcNow);
                         if (code == null)
                             return Error(400, "invalid device code");
                         if (code.ApprovedBy == null)
                             return Error(400, "authorization_pending");
                         deviceCodes.Remove(code);
-                        return TokenReply(Issue(code.ApprovedBy), code.Scopes);
+                        return TokenReply(Issue(code.ApprovedBy, code.ClientId), code.Scopes);
                     }
                     if (p.Get("grant_type") == "refresh_token")
                     {
-                        Token old = tokens.LastOrDefault(t => t.Refresh == p.Get("refresh_token"));
+                        Token old = tokens.LastOrDefault(t => t.Refresh == p.Get("refresh_token") && t.ClientId == p.Get("client_id"));
                         if (old == null)
                             return Error(400, "invalid refresh code");
-                        return TokenReply(Issue(old.User, old.Refresh), "channel:read:redemptions channel:manage:redemptions");
+                        return TokenReply(Issue(old.User, old.ClientId, old.Refresh), "channel:read:redemptions channel:manage:redemptions");
                     }
                     return Error(400, "unsupported_grant_type");
                 }
