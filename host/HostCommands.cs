@@ -84,15 +84,20 @@ namespace Host
                 return "no active button named " + name;
 
             Button button = target.GetComponent<Button>();
-            if (button != null)
+            if (button != null && !button.interactable)
+                return name + " is not interactable";
+            // As the engine's event system does, an exception in the click's handler is logged and
+            // the game goes on.
+            try
             {
-                if (!button.interactable)
-                    return name + " is not interactable";
-                button.onClick.Invoke();
+                if (button != null)
+                    button.onClick.Invoke();
+                else
+                    target.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(EventSystem.current));
             }
-            else
+            catch (Exception ex)
             {
-                target.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(EventSystem.current));
+                Debug.LogException(ex);
             }
             Program.RunFrames(SettleFrames);
             return "";

@@ -92,6 +92,31 @@ public class FightTests
     }
 
     [Fact]
+    public void ArrowKeysChooseTheTacticAndTheItemOnTheRoundPanels()
+    {
+        FightSceneController fight = OpenBookedFight();
+        TestGame.Run("key Enter");
+        Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 5f));
+        TestGame.Run("key Enter");
+        TestGame.Run("key Down");
+        TestGame.Run("key Down");
+        TestGame.Run("key Enter");
+        Assert.Equal(FightTactic.TakeRisks, fight.PlayerController.CurrentTactic);
+
+        // The speed tutorial opens the round; after it, the items' tutorial and the panel: Down
+        // twice is the Swab, Enter takes it.
+        Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 60f));
+        TestGame.Run("key Enter");
+        Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 60f));
+        TestGame.Run("key Enter");
+        TestGame.Run("key Down");
+        TestGame.Run("key Down");
+        Assert.Contains("SelectedName: Swab", TestGame.Run("show"));
+        TestGame.Run("key Enter");
+        Assert.Contains("TacticRisks \"Take Risks\" [selected]", TestGame.Run("show"));
+    }
+
+    [Fact]
     public void KnockdownMinigameLostWithoutMashingLosesByKnockout()
     {
         FightSceneController fight = OpenBookedFight();

@@ -148,6 +148,7 @@ public class GymTests
         Key("Enter");
         AssertAlert("Not enough energy.");
         Assert.Equal(WorkoutType.RestDay, boxer.GetScheduledTrainings()[0].workout);
+        Assert.Equal(GameData.STARTING_CASH - cost, GameData.GetCash());
         Key("Escape");
         Assert.Same(gym.statTrainingSecondLayout, gym.CurrentLayout);
     }

@@ -234,6 +234,18 @@ public class OfficeTests
         Assert.Contains(seen, s => s.Contains("weeks since my last fight") || s.Contains("nobody to hit"));
         Assert.DoesNotContain("DialogueLine", TestGame.Run("show"));
         Assert.False(Office.BlockInput);
+        TestGame.Run("key Down");
+        Assert.Contains("[selected]", TestGame.Run("show"));
+    }
+
+    [Fact]
+    public void TheMenuKeysStillWorkAfterTheStreamingPanelTakesTheSelection()
+    {
+        OpenOffice();
+        // Three seconds in, MuxyManager selects its hidden "Get a PIN" button.
+        TestGame.Seconds(4);
+        TestGame.Run("key Down");
+        Assert.Contains("\"Gym\" [selected]", TestGame.Run("show"));
     }
 
     [Fact]
@@ -293,7 +305,14 @@ public class OfficeTests
         TestGame.Boot("Office", newCareer: false);
         TestGame.Seconds(4);
 
-        string summary = TestGame.Run("show").Split('\n').First(l => l.Contains("SummaryText"));
+        // A daily event (and its trinket) may come before the summary.
+        string shown = TestGame.Run("show");
+        for (int i = 0; i < 3 && !shown.Contains("SummaryText"); i++)
+        {
+            TestGame.Run("key Enter");
+            shown = TestGame.Run("show");
+        }
+        string summary = shown.Split('\n').First(l => l.Contains("SummaryText"));
         Assert.Equal(2, summary.Split(boxer.GetFullName() + ": Rest day").Length - 1);
         Assert.Equal(today.GetElapsedDays + 2, GameData.GetCurrentDate().GetElapsedDays);
         Assert.Equal(0, GameData.DaysToClockOut);

@@ -87,12 +87,13 @@ public class StreamingTests
         return Json("oauth2/token?grant_type=urn:ietf:params:oauth:grant-type:device_code", ("client_id", "CLIENT-ID"), ("device_code", (string)device["device_code"]));
     }
 
-    /// <summary>Starts with these tokens saved (the access token ciphered), as a later session does.</summary>
+    /// <summary>Starts with these tokens saved (the access token ciphered) and Play As Opponent on, as a later session does.</summary>
     private static void BootWithSavedTokens(string scene, string access, string refresh)
     {
         Boot(scene);
         PlayerPrefs.SetString(AccessKey, StringCipher.Encrypt(access, "PASSPHRASE"));
         PlayerPrefs.SetString(RefreshKey, refresh);
+        PlayerPrefs.SetInt("Play As Opponent Toggle", 1);
         PlayerPrefs.Save();
         Boot(scene, newCareer: false);
     }
@@ -146,9 +147,18 @@ public class StreamingTests
         Assert.True(Listening());
 
         // A redemption reaches the game; the Play As Opponent toggle is off, which it says.
+        string access = SavedAccessToken();
         Assert.True(Until(() => (int)Json("redeem", ("channel", "dana"), ("viewer", "Ann"), ("reward", "Hydrate"))["delivered"] > 0, 5));
         Assert.True(Until(() => App.AlertManager.IsOpen));
         Assert.Contains("Play As Opponent is currently toggled off", TestGame.Run("show"));
+        // The redemption's Reconnect refreshes with the refresh token the sign-in saved.
+        Assert.True(Until(() => SavedAccessToken() != access));
+        Assert.True(ValidAtHelix(SavedAccessToken()));
+
+        // Disconnecting closes the PubSub connection too.
+        TestGame.Run("click Alert_Confirm");
+        TestGame.Run("click StreamingDisconnectButton");
+        Assert.True(Until(() => (int)Json("redeem", ("channel", "dana"), ("viewer", "Ann"), ("reward", "Hydrate"))["delivered"] == 0, 5));
     }
 
     [Fact]
@@ -185,7 +195,6 @@ public class StreamingTests
         BootWithSavedTokens("Sandbox", (string)tokens["access_token"], (string)tokens["refresh_token"]);
         Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
         GameData.AddBoxer(boxer);
-        App.MuxyManager.StartPlayAsOpponentPoll();
         Assert.True(App.MuxyManager.IsOpponentPollActive);
         Assert.True(Listening());
 
@@ -208,6 +217,8 @@ public class StreamingTests
         Boot("Sandbox");
         ConnectMuxy((string)Json("muxy/pin")["pin"]);
         Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
+        App.MuxyManager.ResetToDefault();
+        Assert.False(App.MuxyManager.IsTacticPollActive);
 
         // The swab is on cooldown, so the item poll offers three choices and Ice Pack keeps slot 3.
         App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.TacticAndItem, false, true);
@@ -232,5 +243,29 @@ public class StreamingTests
         Assert.Equal(GameData.GetCurrentDate() + 7, GameData.TrinketTriggerDate);
         Assert.True(Until(() => App.MuxyManager.GetTrinketsQueue().Count == 1));
         Assert.Equal(offered[0], App.MuxyManager.GetTrinketsQueue()[0].Name);
+    }
+
+    [Fact]
+    public void AVotedDailyEventIsShownInTheOfficeAsChosenByChat()
+    {
+        Boot("Office");
+        ConnectMuxy((string)Json("muxy/pin")["pin"]);
+        Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
+        SceneController office = App.GameManager.CurrentSceneController;
+        bool blocked = office.BlockInput;
+
+        App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.RandomEvent);
+        JToken poll = null;
+        Assert.True(Until(() => (poll = Json("muxy/polls").FirstOrDefault(p => (string)p["poll"]["poll_id"] == "random-event" && (string)p["poll"]["status"] == "active")) != null));
+        string voted = (string)poll["poll"]["options"].Last;
+        Assert.Equal(HttpStatusCode.OK, Send("muxy/vote", ("poll_id", "random-event"), ("option", (poll["poll"]["options"].Count() - 1).ToString()), ("viewer", "a")).StatusCode);
+        Assert.True(Until(() => !App.MuxyManager.IsPollRunning));
+
+        string shown = TestGame.Run("show");
+        Assert.Contains("DailyEventTitle: " + voted.Substring(0, voted.IndexOf('_')), shown);
+        Assert.Contains("Chosen by chat", shown);
+        TestGame.Run("click DailyEvent_Continue");
+        Assert.True(Until(() => !TestGame.Run("show").Contains("DailyEventTitle")));
+        Assert.Equal(blocked, office.BlockInput);
     }
 }

@@ -8,6 +8,7 @@ using NoxLibrary;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 namespace Host
@@ -79,6 +80,7 @@ namespace Host
 
             EndOfRoundUI startOfRound = RoundPanel(t, "StartOfRound", fight, null, true);
             EndOfRoundUI endOfRound = RoundPanel(t, "EndOfRound", fight, startOfRound, false);
+            root.AddComponent<PanelNavigation>().Panels = new[] { startOfRound, endOfRound };
 
             RoundAnnouncer announcer = Add<RoundAnnouncer>(t, "RoundAnnouncer", false);
             RoundListUI roundList = Add<RoundListUI>(t, "Scorecards", false);
@@ -158,7 +160,7 @@ namespace Host
             Serialized.Set(fight, "fightLoading", loading.gameObject);
             Serialized.Set(fight, "fogs", fogs);
             Serialized.Set(fight, "commentatorSubtitles", subtitles);
-            // No layout is current during the fight (the event system moves the panels' selection);
+            // No layout is current during the fight (PanelNavigation moves the panels' selection);
             // the match result becomes current once shown. PostMatch must be layouts[1].
             Serialized.Set(fight, "layouts", new LayoutController[] { null, postMatch });
 
@@ -332,6 +334,41 @@ namespace Host
             Button button = Add<Button>(parent, name);
             button.onClick.AddListener(onClick);
             return button;
+        }
+
+        /// <summary>
+        /// Stands in for the scene's UI input module: while a round panel is open, the arrow keys
+        /// move the selection along the selected button's navigation, as EndOfRoundUI sets it up.
+        /// </summary>
+        private class PanelNavigation : MonoBehaviour
+        {
+            public EndOfRoundUI[] Panels;
+
+            private void OnEnable()
+            {
+                if (App.InputManager != null)
+                    App.InputManager.OnInput += Move;
+            }
+
+            private void OnDisable()
+            {
+                if (App.InputManager != null)
+                    App.InputManager.OnInput -= Move;
+            }
+
+            private void Move(Key key)
+            {
+                GameObject selected = App.InputManager.GetCurrentSelection();
+                Selectable current = selected != null ? selected.GetComponent<Selectable>() : null;
+                if (current == null || !Panels.Any(panel => panel.gameObject.activeInHierarchy) || App.TutorialManager.IsOpen || PauseGame.IsGamePaused())
+                    return;
+
+                Navigation nav = current.navigation;
+                Selectable next = key == Key.UpArrow ? nav.selectOnUp : key == Key.DownArrow ? nav.selectOnDown :
+                    key == Key.LeftArrow ? nav.selectOnLeft : key == Key.RightArrow ? nav.selectOnRight : null;
+                if (next != null && next.gameObject.activeInHierarchy)
+                    App.InputManager.StoreSelection(next.gameObject);
+            }
         }
     }
 }

@@ -52,7 +52,12 @@ namespace Host
             GameObject getPin = Button(p, "MuxyGetPinButton", "Get a PIN", muxy.OpenPinURL);
             GameObject connect = Button(p, "MuxyConnectButton", "Connect with PIN", muxy.OnClickAuthWithPIN);
             GameObject instructions = Button(p, "MuxyInstructionsButton", "Instructions", muxy.OpenMuxyInstructionsPanel);
-            GameObject disconnect = Button(p, "StreamingDisconnectButton", "Disconnect", muxy.Disconnect);
+            // The button's event also closes the PubSub connection, which nothing in the code does.
+            GameObject disconnect = Button(p, "StreamingDisconnectButton", "Disconnect", () =>
+            {
+                muxy.Disconnect();
+                TwitchPubSubImplementation.instance.Disconnect();
+            });
             Button(p, "StreamingPanelCloseButton", "Close", apiPanel.EscapeButton);
             var disconnectButtons = new List<GameObject>
             {

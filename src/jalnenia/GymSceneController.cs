@@ -80,7 +80,7 @@ namespace jalnenia
         }
 
         /// <summary>
-        /// Opens the skill-training page from the first page (its button or the east button).
+        /// Opens the skill-training page from the first page's button.
         /// </summary>
         public void GoToSkillTrainingPage()
         {

@@ -118,7 +118,8 @@ namespace jalnenia
                 return;
 
             GameObject selected = App.InputManager.GetCurrentSelection();
-            if (selected == null)
+            // A hidden selection (a closed panel's button) has nowhere to move to either.
+            if (selected == null || !selected.activeInHierarchy)
             {
                 HighlightSelectable();
                 return;

@@ -383,7 +383,8 @@ namespace jalnenia
 			}
 
 			if (Convert.ToBoolean(PlayerPrefs.GetInt(PlayAsOpponentPollToggle, 0))) {
-				IsPlayAsOpponentActive = true;
+				// The toggle and EventMediator use IsOpponentPollActive; the saved state goes there.
+				IsOpponentPollActive = true;
 				playAsOpponentPollToggleOn.SetActive(true);
 				playAsOpponentPollToggleOff.SetActive(false);
 			} else {
@@ -533,6 +534,8 @@ namespace jalnenia
 		/// </summary>
 		public void ResetToDefault() {
 			isOpponentControlActive = true;
+			// StartEnemyControlPoll flips the tactic flag too; left as it was, a reset turned it on.
+			isTacticPollActive = true;
 			isEventPollActive = true;
 			isTrinketPollActive = true;
 			IsOpponentPollActive = true;
@@ -664,7 +667,10 @@ namespace jalnenia
 							string eventName = randomEvents[winnerIndex].Substring(0, strIndex);
 							OfficeSceneController officeSceneController = App.GameManager.CurrentSceneController as OfficeSceneController;
 							if (officeSceneController != null) {
-								officeSceneController.PlayDailyEvent(eventName);
+								// Shown as chosen by chat, as the queued path does; without the flag an
+								// event that gives no trinket shows nothing, and the toggle below then
+								// leaves the office's input blocked.
+								officeSceneController.PlayDailyEvent(eventName, true);
 								officeSceneController.BlockInput = !officeSceneController.BlockInput;
 							} 
 							else {

@@ -217,6 +217,8 @@ namespace jalnenia
             
             float energyCost = 0;
             float currentEnergy = Controller.SelectedBoxer.GetEnergy();
+            // The loop below moves money day by day; a refused load gives it back.
+            int cashBefore = GameData.GetCash();
             // Workout drain plus 4 extra for that trainer. Example: a drain of 10 becomes 14.
             float defaultEnergyDecrease = Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_WORKOUT) + (GameData.GetTrainer().name == "Jeanne Patel" ? 4f : 0f);
 
@@ -269,8 +271,6 @@ namespace jalnenia
                 }
             }
             
-            // Money has already moved in the loop above even when this check fails and the
-            // no-energy prompt is shown.
             if(currentEnergy + energyCost >= 0)
             {
                 for (int j = 0; j < currentTrainings.Length; j++)
@@ -300,6 +300,7 @@ namespace jalnenia
             }
             else
             {
+                GameData.SetCash(cashBefore);
                 OpenNoEnergyPrompt();
             }
         }

@@ -75,8 +75,8 @@ namespace jalnenia
 
         private void InputHandler(Key key)
         {
-            // An alert or a tutorial on top takes the keys.
-            if ((App.AlertManager != null && App.AlertManager.IsOpen) || (App.TutorialManager != null && App.TutorialManager.IsOpen))
+            // An alert, a tutorial or a story scene on top takes the keys.
+            if ((App.AlertManager != null && App.AlertManager.IsOpen) || (App.TutorialManager != null && App.TutorialManager.IsOpen) || StoryManager.IsDialoguePlaying())
                 return;
 
             if (key == Key.Enter || key == Key.Escape)

@@ -244,8 +244,9 @@ namespace jalnenia
             restRequest.AddParameter("client_id", this.clientId);
             restRequest.AddParameter("client_secret", this.clientSecret);
             restRequest.AddParameter("grant_type", "refresh_token");
-            // Sends the refresh token as loaded from PlayerPrefs in Awake or
-            // CheckAuthenticationStatus.
+            // Sends the refresh token saved last, which after a device-code sign-in is not yet
+            // in the field that Awake and CheckAuthenticationStatus load.
+            this.twitchRefreshToken = PlayerPrefs.GetString(TWITCH_PLAYERPREF_REFRESH_TOKEN, this.twitchRefreshToken);
             restRequest.AddParameter("refresh_token", this.twitchRefreshToken);
             var checkTask = this.restClient.ExecutePostAsync<AccessTokenData>(restRequest);
             try
