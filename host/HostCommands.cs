@@ -15,11 +15,11 @@ namespace Host
 {
     /// <summary>
     /// The typed commands: key &lt;Key&gt;, click &lt;object name&gt;, type &lt;object name&gt; &lt;text&gt;,
-    /// wait &lt;seconds&gt;, scene &lt;name&gt;, show and quit. Run returns what the command prints.
+    /// scroll &lt;object name&gt; &lt;notches&gt;, wait &lt;seconds&gt;, scene &lt;name&gt;, show and quit. Run returns what the command prints.
     /// </summary>
     public static class HostCommands
     {
-        public const string Help = "key <Key>, click <object name>, type <object name> <text>, wait <seconds>, scene <name>, show, quit";
+        public const string Help = "key <Key>, click <object name>, type <object name> <text>, scroll <object name> <notches>, wait <seconds>, scene <name>, show, quit";
 
         /// <summary>Frames run paced to real time (the host) or as fast as they go (tests).</summary>
         public static bool Paced { get; set; }
@@ -52,6 +52,8 @@ namespace Host
                     return Click(argument);
                 case "type":
                     return Type(argument);
+                case "scroll":
+                    return Scroll(argument);
                 case "wait":
                     return Wait(argument);
                 case "scene":
@@ -117,6 +119,33 @@ namespace Host
             if (!input.interactable)
                 return name + " is not interactable";
             input.text = text;
+            Program.RunFrames(SettleFrames);
+            return "";
+        }
+
+        /// <summary>
+        /// The mouse wheel over the named object, as the event system sends it: to the nearest
+        /// object up from it that handles scrolling. Positive notches scroll up, negative down.
+        /// </summary>
+        private static string Scroll(string argument)
+        {
+            int space = argument.LastIndexOf(' ');
+            if (space < 0 || !float.TryParse(argument.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float notches))
+                return "scroll needs an object name and a number of notches";
+            string name = argument.Substring(0, space);
+
+            GameObject target = FindActive(name, go => true);
+            if (target == null)
+                return "no active object named " + name;
+            Transform handler = target.transform;
+            while (handler != null && handler.GetComponent<IScrollHandler>() == null)
+                handler = handler.parent;
+            if (handler == null)
+                return name + " does not scroll";
+
+            var eventData = new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0, notches) };
+            foreach (IScrollHandler scroll in handler.GetComponentsInChildren<IScrollHandler>().Where(h => ((Component)h).transform == handler))
+                scroll.OnScroll(eventData);
             Program.RunFrames(SettleFrames);
             return "";
         }

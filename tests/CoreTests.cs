@@ -3,6 +3,7 @@ using jalnenia;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class CoreTests
@@ -23,6 +24,27 @@ public class CoreTests
         Assert.False(App.GameManager.CurrentSceneController.BlockInput);
         Assert.DoesNotContain("TutorialTitle", TestGame.Run("show"));
         Assert.True(GameData.GetTutorialCompleted(TutorialType.OfficeHub.ToString()));
+    }
+
+    [Fact]
+    public void TheWheelOverARowMovesTheListUntilAnArrowKeyIsPressed()
+    {
+        TestGame.Boot("Gym");
+        if (App.TutorialManager.IsOpen)
+            TestGame.Run("key Enter");
+        StatTrainingFirstLayout list = Object.FindObjectOfType<StatTrainingFirstLayout>();
+        Slider slider = list.GetComponentInChildren<Slider>();
+        ScrollToSelected follow = list.GetComponentInChildren<ScrollToSelected>();
+        float before = slider.value;
+
+        // A row's day forwards the wheel to the list, which moves the slider and leaves the keys.
+        TestGame.Run("scroll RowDay1 -1");
+        Assert.Equal(before + 0.1f, slider.value, 3);
+        Assert.False(follow.enabled);
+        Assert.Null(App.InputManager.GetCurrentSelection());
+
+        TestGame.Run("key Down");
+        Assert.True(follow.enabled);
     }
 
     [Fact]

@@ -92,7 +92,7 @@ public class FightTests
     }
 
     [Fact]
-    public void ArrowKeysChooseTheTacticAndTheItemOnTheRoundPanels()
+    public void ArrowKeysAndTheWheelChooseTheTacticAndTheItemOnTheRoundPanels()
     {
         FightSceneController fight = OpenBookedFight();
         TestGame.Run("key Enter");
@@ -103,13 +103,14 @@ public class FightTests
         TestGame.Run("key Enter");
         Assert.Equal(FightTactic.TakeRisks, fight.PlayerController.CurrentTactic);
 
-        // The speed tutorial opens the round; after it, the items' tutorial and the panel: Down
-        // twice is the Swab, Enter takes it.
+        // The speed tutorial opens the round; after it, the items' tutorial and the panel: the
+        // wheel moves down to the Water, Down to the Swab, Enter takes it.
         Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 60f));
         TestGame.Run("key Enter");
         Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 60f));
         TestGame.Run("key Enter");
-        TestGame.Run("key Down");
+        TestGame.Run("scroll MedicalContent -1");
+        Assert.Contains("SelectedName: Water", TestGame.Run("show"));
         TestGame.Run("key Down");
         Assert.Contains("SelectedName: Swab", TestGame.Run("show"));
         TestGame.Run("key Enter");

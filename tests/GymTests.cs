@@ -157,6 +157,9 @@ public class GymTests
     public void SkillTrainingRefusesEachCaseThenSchedulesTheWeekOnTheAcceptedPrompt()
     {
         BootGym();
+        // A new boxer's stats are drawn at random; raised, every skill's requirement is met.
+        foreach (TrainingAttribute stat in System.Enum.GetValues(typeof(TrainingAttribute)))
+            boxer.AddStatValue(stat, 100);
         TestGame.Run("click SkillTraining_Button");
         if (App.TutorialManager.IsOpen)
             Key("Enter");

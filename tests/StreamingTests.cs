@@ -251,12 +251,18 @@ public class StreamingTests
         Boot("Office");
         ConnectMuxy((string)Json("muxy/pin")["pin"]);
         Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
+        // The streaming panel and then the poll panel close on Escape.
+        TestGame.Run("key Escape");
+        Assert.DoesNotContain("MuxyConnectButton", TestGame.Run("show"));
         SceneController office = App.GameManager.CurrentSceneController;
         bool blocked = office.BlockInput;
 
         App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.RandomEvent);
         JToken poll = null;
         Assert.True(Until(() => (poll = Json("muxy/polls").FirstOrDefault(p => (string)p["poll"]["poll_id"] == "random-event" && (string)p["poll"]["status"] == "active")) != null));
+        Assert.Contains("MuxyPollText", TestGame.Run("show"));
+        TestGame.Run("key Escape");
+        Assert.DoesNotContain("MuxyPollText", TestGame.Run("show"));
         string voted = (string)poll["poll"]["options"].Last;
         Assert.Equal(HttpStatusCode.OK, Send("muxy/vote", ("poll_id", "random-event"), ("option", (poll["poll"]["options"].Count() - 1).ToString()), ("viewer", "a")).StatusCode);
         Assert.True(Until(() => !App.MuxyManager.IsPollRunning));

@@ -206,6 +206,8 @@ namespace Host
             CustomButton[] tactics = Rows(t, "TacticsContent", TacticButtons, TacticNames, panel, out RectTransform tacticsContent);
             if (isStart)
                 medicalContent.gameObject.SetActive(false);
+            // The wheel over the items goes to the panel.
+            Serialized.Set(medicalContent.gameObject.AddComponent<EndOfRoundScrollRect>(), "controller", panel);
 
             // Up and down move through the tactics; EndOfRoundUI links items and tactics sideways.
             for (int i = 0; i < tactics.Length; i++)

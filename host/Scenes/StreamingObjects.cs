@@ -40,11 +40,7 @@ namespace Host
             OptionsController options = Child(root.transform, "Options").AddComponent<OptionsController>();
             GameObject panel = Child(root.transform, "MuxyApiPanel");
             panel.SetActive(false);
-            Button(options.transform, "StreamingButton", "Streaming (Twitch and Muxy)", () =>
-            {
-                options.blockOptionControls = true;
-                panel.SetActive(true);
-            });
+            Button(options.transform, "StreamingButton", "Streaming (Twitch and Muxy)", () => options.OpenPanel(panel));
 
             Transform p = panel.transform;
             MuxyApiPanel apiPanel = panel.AddComponent<MuxyApiPanel>();
