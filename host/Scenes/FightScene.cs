@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
+using static Host.SceneParts;
 
 namespace Host
 {
@@ -302,26 +303,6 @@ namespace Host
                     filled = true;
                 }
             }
-        }
-
-        private static GameObject Child(Transform parent, string name, bool active = true)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
-
-        private static T Add<T>(Transform parent, string name, bool active = true) where T : Component
-        {
-            return Child(parent, name, active).AddComponent<T>();
-        }
-
-        private static TMP_Text Text(Transform parent, string name, string text)
-        {
-            TextMeshProUGUI tmp = Add<TextMeshProUGUI>(parent, name);
-            tmp.text = text;
-            return tmp;
         }
 
         private static TextAnimatorPlayer TextPlayer(Transform parent, string name)

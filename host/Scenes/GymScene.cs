@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Host.SceneParts;
 
 namespace Host
 {
@@ -80,27 +81,6 @@ namespace Host
             {
                 if (GameData.Current != null)
                     GetComponent<DateCurrencyUI>().UpdateDate();
-            }
-        }
-
-        /// <summary>
-        /// Stands in for the new career's first recruit, as the Office scene's starter does: a career
-        /// without boxers gets its rivals and its first boxer as Sandbox.TestNewGame makes them.
-        /// </summary>
-        private class StarterBoxer : MonoBehaviour
-        {
-            private void Awake()
-            {
-                if (GameData.Current == null || GameData.GetGameMode() != GameMode.CareerMode || GameData.GetOwnedBoxers().Any())
-                    return;
-
-                for (int i = 0; i < 5; i++)
-                    GameData.AddRival(App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", true, false, false, false));
-
-                Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
-                boxer.SetLastFightDate(GameData.GetCurrentDate());
-                GameData.AddBoxer(boxer);
-                GameData.Save();
             }
         }
 
@@ -310,26 +290,6 @@ namespace Host
             Serialized.Set(item, "workoutImage", Add<Image>(item.transform, "WorkoutImage"));
             Serialized.Set(item, "lockedOverlay", Child(item.transform, "Locked"));
             return item;
-        }
-
-        private static GameObject Child(Transform parent, string name, bool active = true)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
-
-        private static T Add<T>(Transform parent, string name, bool active = true) where T : Component
-        {
-            return Child(parent, name, active).AddComponent<T>();
-        }
-
-        private static TMP_Text Text(Transform parent, string name, string text)
-        {
-            TextMeshProUGUI tmp = Add<TextMeshProUGUI>(parent, name);
-            tmp.text = text;
-            return tmp;
         }
 
         private static Button Button(Transform parent, string name, string label, UnityAction onClick)

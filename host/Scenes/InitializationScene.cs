@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Host.SceneParts;
 
 namespace Host
 {
@@ -45,13 +46,13 @@ namespace Host
         private static void BuildAlertPanel(GameObject app)
         {
             AlertManager alerts = app.AddComponent<AlertManager>();
-            GameObject panel = AddChild(app.transform, "AlertPanel");
+            GameObject panel = Child(app.transform, "AlertPanel");
             panel.SetActive(false);
 
             Serialized.Set(alerts, "panel", panel);
-            Serialized.Set(alerts, "titleText", AddText(panel.transform, "AlertTitle", ""));
-            Serialized.Set(alerts, "messageText", AddText(panel.transform, "AlertMessage", ""));
-            Serialized.Set(alerts, "costText", AddText(panel.transform, "AlertCost", ""));
+            Serialized.Set(alerts, "titleText", Text(panel.transform, "AlertTitle", ""));
+            Serialized.Set(alerts, "messageText", Text(panel.transform, "AlertMessage", ""));
+            Serialized.Set(alerts, "costText", Text(panel.transform, "AlertCost", ""));
             Button confirm = AddButton(panel.transform, "Alert_Confirm", "Continue", alerts.Confirm, false);
             Serialized.Set(alerts, "confirmButton", confirm);
             Serialized.Set(alerts, "confirmText", confirm.GetComponentInChildren<TMP_Text>(true));
@@ -65,23 +66,23 @@ namespace Host
             TutorialManager tutorials = app.AddComponent<TutorialManager>();
             Serialized.Set(tutorials, "tutorialSteps", Assets.LoadAll<TutorialStep>("Tutorials"));
 
-            GameObject popup = AddChild(app.transform, "Tutorial");
+            GameObject popup = Child(app.transform, "Tutorial");
             popup.SetActive(false);
             TutorialUI tutorialUI = popup.AddComponent<TutorialUI>();
-            Serialized.Set(tutorialUI, "textTitle", AddText(popup.transform, "TutorialTitle", ""));
-            Serialized.Set(tutorialUI, "textDescription", AddText(popup.transform, "TutorialDescription", ""));
-            Serialized.Set(tutorialUI, "goPointer", AddChild(popup.transform, "TutorialPointer"));
+            Serialized.Set(tutorialUI, "textTitle", Text(popup.transform, "TutorialTitle", ""));
+            Serialized.Set(tutorialUI, "textDescription", Text(popup.transform, "TutorialDescription", ""));
+            Serialized.Set(tutorialUI, "goPointer", Child(popup.transform, "TutorialPointer"));
             AddButton(popup.transform, "Tutorial_Next", "Next", tutorialUI.OnClickEnter, true);
             Serialized.Set(tutorials, "tutorialUI", tutorialUI);
         }
 
         private static void BuildAchievementNotification(GameObject app)
         {
-            GameObject notification = AddChild(app.transform, "AchievementNotification");
+            GameObject notification = Child(app.transform, "AchievementNotification");
             notification.SetActive(false);
             AchievementsNotification component = notification.AddComponent<AchievementsNotification>();
-            Serialized.Set(component, "achievementTitle", AddText(notification.transform, "AchievementTitle", ""));
-            GameObject icon = AddChild(notification.transform, "AchievementIcon");
+            Serialized.Set(component, "achievementTitle", Text(notification.transform, "AchievementTitle", ""));
+            GameObject icon = Child(notification.transform, "AchievementIcon");
             Serialized.Set(component, "achievementIcon", icon.AddComponent<Image>());
             Serialized.Set(component, "anim", notification.AddComponent<Animator>());
             Serialized.Set(component, "trophies", new Sprite[0]);
@@ -91,34 +92,20 @@ namespace Host
 
         private static void BuildPauseMenu(GameObject app)
         {
-            GameObject menu = AddChild(app.transform, "PauseMenu");
+            GameObject menu = Child(app.transform, "PauseMenu");
             PauseGame pause = menu.AddComponent<PauseGame>();
-            GameObject panel = AddChild(menu.transform, "PausePanel");
+            GameObject panel = Child(menu.transform, "PausePanel");
             panel.SetActive(false);
-            AddText(panel.transform, "PauseTitle", "Paused").gameObject.AddComponent<TextLocalization>();
+            Text(panel.transform, "PauseTitle", "Paused").gameObject.AddComponent<TextLocalization>();
             AddButton(panel.transform, "Pause_Resume", "Resume", pause.Resume, true);
             Serialized.Set(pause, "pausePanel", panel);
         }
 
         private static void BuildLoadingScreen(GameObject app)
         {
-            GameObject screen = AddChild(app.transform, "LoadingScreen");
+            GameObject screen = Child(app.transform, "LoadingScreen");
             LoadingScreenPanel panel = screen.AddComponent<LoadingScreenPanel>();
             AddButton(screen.transform, "LoadingScreen_Title", "Back to title", panel.GoToTitleNow, true);
-        }
-
-        internal static GameObject AddChild(Transform parent, string name)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent, false);
-            return child;
-        }
-
-        internal static TMP_Text AddText(Transform parent, string name, string text)
-        {
-            TMP_Text label = AddChild(parent, name).AddComponent<TextMeshProUGUI>();
-            label.text = text;
-            return label;
         }
 
         /// <summary>
@@ -126,8 +113,8 @@ namespace Host
         /// </summary>
         internal static Button AddButton(Transform parent, string name, string label, Action onClick, bool localized)
         {
-            Button button = AddChild(parent, name).AddComponent<Button>();
-            TMP_Text text = AddText(button.transform, name + "_Label", label);
+            Button button = Child(parent, name).AddComponent<Button>();
+            TMP_Text text = Text(button.transform, name + "_Label", label);
             if (localized)
                 text.gameObject.AddComponent<TextLocalization>();
             button.onClick.AddListener(() => onClick());

@@ -4,6 +4,7 @@ using jalnenia;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.SceneParts;
 
 namespace Host
 {
@@ -24,22 +25,22 @@ namespace Host
             root.SetActive(false);
             OfficeSceneController office = root.AddComponent<OfficeSceneController>();
 
-            Image background = AddChild(root.transform, "Background").AddComponent<Image>();
-            Image staffImage = AddChild(root.transform, "SecretaryPortrait").AddComponent<Image>();
-            Image managerImage = AddChild(root.transform, "ManagerPortrait").AddComponent<Image>();
+            Image background = Child(root.transform, "Background").AddComponent<Image>();
+            Image staffImage = Child(root.transform, "SecretaryPortrait").AddComponent<Image>();
+            Image managerImage = Child(root.transform, "ManagerPortrait").AddComponent<Image>();
 
-            GameObject dateGo = AddChild(root.transform, "DateCurrency");
+            GameObject dateGo = Child(root.transform, "DateCurrency");
             DateCurrencyUI dateCurrency = dateGo.AddComponent<DateCurrencyUI>();
-            Serialized.Set(dateCurrency, "dateText", AddText(dateGo.transform, "Date", ""));
-            Serialized.Set(dateCurrency, "cashText", AddText(dateGo.transform, "Cash", ""));
+            Serialized.Set(dateCurrency, "dateText", Text(dateGo.transform, "Date", ""));
+            Serialized.Set(dateCurrency, "cashText", Text(dateGo.transform, "Cash", ""));
 
             // The main menu: the tutorials look its buttons up by these paths.
-            GameObject mainGo = AddChild(root.transform, "OfficeMainLayout");
+            GameObject mainGo = Child(root.transform, "OfficeMainLayout");
             OfficeMainLayout mainLayout = mainGo.AddComponent<OfficeMainLayout>();
             mainGo.AddComponent<CanvasGroup>();
-            Transform content = AddChild(mainGo.transform, "Content").transform;
-            Transform common = AddChild(content, "CommonButtons").transform;
-            Transform unique = AddChild(content, "UniqueButtons").transform;
+            Transform content = Child(mainGo.transform, "Content").transform;
+            Transform common = Child(content, "CommonButtons").transform;
+            Transform unique = Child(content, "UniqueButtons").transform;
             CustomButton gym = AddButton(common, "Gym_Button", "Gym", () => App.GameManager.UnloadAndGo(SceneName.Gym));
             CustomButton schedule = AddButton(common, "Schedule_Button", "Schedule", null);
             ButtonCondition scheduleOption = schedule.gameObject.AddComponent<ButtonCondition>();
@@ -49,7 +50,7 @@ namespace Host
             CustomButton trinkets = AddButton(unique, "Trinkets_Button", "Trinkets", office.OpenTrinketsUI);
             CustomButton achievements = AddButton(unique, "Achievements_Button", "Achievements", office.OpenAchievementsUI);
             CustomButton records = AddButton(unique, "Records_Button", "Records", office.OpenRecordsUI);
-            GameObject recordStar = AddText(unique, "RecordStar", "*").gameObject;
+            GameObject recordStar = Text(unique, "RecordStar", "*").gameObject;
 
             Selectable[] menu = { gym, schedule, clockOut, recruitment, boxers, trinkets, achievements, records };
             ChainVertically(menu);
@@ -115,16 +116,16 @@ namespace Host
 
         private static ClockOutHandler BuildClockOut(Transform root)
         {
-            GameObject clockGo = AddChild(root, "ClockOut");
+            GameObject clockGo = Child(root, "ClockOut");
             ClockOutHandler handler = clockGo.AddComponent<ClockOutHandler>();
-            TMP_Text muxyStatus = AddText(clockGo.transform, "MuxyStatus", "");
+            TMP_Text muxyStatus = Text(clockGo.transform, "MuxyStatus", "");
             muxyStatus.gameObject.SetActive(false);
 
-            GameObject transitionGo = AddChild(clockGo.transform, "ClockTransition");
+            GameObject transitionGo = Child(clockGo.transform, "ClockTransition");
             ClockTransition transition = transitionGo.AddComponent<ClockTransition>();
-            GameObject overlay = AddChild(transitionGo.transform, "ClockOverlay");
-            AddText(overlay.transform, "ClockOverlayTitle", "The day is ending...");
-            TMP_Text clockDate = AddText(overlay.transform, "ClockDate", "");
+            GameObject overlay = Child(transitionGo.transform, "ClockOverlay");
+            Text(overlay.transform, "ClockOverlayTitle", "The day is ending...");
+            TMP_Text clockDate = Text(overlay.transform, "ClockDate", "");
             overlay.SetActive(false);
 
             Serialized.Set(transition, "overlay", overlay);
@@ -136,11 +137,11 @@ namespace Host
 
         private static DailyEventUI BuildDailyEvent(Transform root)
         {
-            GameObject panel = AddChild(root, "DailyEvent");
+            GameObject panel = Child(root, "DailyEvent");
             DailyEventUI ui = panel.AddComponent<DailyEventUI>();
-            Serialized.Set(ui, "titleText", AddText(panel.transform, "DailyEventTitle", ""));
-            Serialized.Set(ui, "descriptionText", AddText(panel.transform, "DailyEventDescription", ""));
-            GameObject muxyLabel = AddText(panel.transform, "DailyEventChosenByChat", "Chosen by chat").gameObject;
+            Serialized.Set(ui, "titleText", Text(panel.transform, "DailyEventTitle", ""));
+            Serialized.Set(ui, "descriptionText", Text(panel.transform, "DailyEventDescription", ""));
+            GameObject muxyLabel = Text(panel.transform, "DailyEventChosenByChat", "Chosen by chat").gameObject;
             muxyLabel.SetActive(false);
             Serialized.Set(ui, "muxyLabel", muxyLabel);
             Serialized.Set(ui, "continueButton", AddButton(panel.transform, "DailyEvent_Continue", "Continue", ui.Close));
@@ -150,17 +151,17 @@ namespace Host
 
         private static NewBoxerPromptUI BuildNewBoxerPrompt(Transform root, out NewBoxerSpritePrompt spritePrompt)
         {
-            GameObject panel = AddChild(root, "NewBoxerPrompt");
+            GameObject panel = Child(root, "NewBoxerPrompt");
             NewBoxerPromptUI ui = panel.AddComponent<NewBoxerPromptUI>();
-            Serialized.Set(ui, "titleText", AddText(panel.transform, "NewBoxerTitle", ""));
-            Serialized.Set(ui, "infoText", AddText(panel.transform, "NewBoxerInfo", ""));
+            Serialized.Set(ui, "titleText", Text(panel.transform, "NewBoxerTitle", ""));
+            Serialized.Set(ui, "infoText", Text(panel.transform, "NewBoxerInfo", ""));
 
-            GameObject spriteGo = AddChild(panel.transform, "NewBoxerSprite");
+            GameObject spriteGo = Child(panel.transform, "NewBoxerSprite");
             spritePrompt = spriteGo.AddComponent<NewBoxerSpritePrompt>();
-            Serialized.Set(spritePrompt, "portrait", AddChild(spriteGo.transform, "NewBoxerPortrait").AddComponent<Image>());
+            Serialized.Set(spritePrompt, "portrait", Child(spriteGo.transform, "NewBoxerPortrait").AddComponent<Image>());
             Serialized.Set(spritePrompt, "malePortrait", new Sprite("BoxerPortrait_Male"));
             Serialized.Set(spritePrompt, "femalePortrait", new Sprite("BoxerPortrait_Female"));
-            Serialized.Set(spritePrompt, "caption", AddText(spriteGo.transform, "NewBoxerCaption", ""));
+            Serialized.Set(spritePrompt, "caption", Text(spriteGo.transform, "NewBoxerCaption", ""));
             Serialized.Set(ui, "spritePrompt", spritePrompt);
 
             Serialized.Set(ui, "continueButton", AddButton(panel.transform, "NewBoxer_Continue", "Continue", ui.Close));
@@ -170,12 +171,12 @@ namespace Host
 
         private static NewTrinketPromptUI BuildNewTrinketPrompt(Transform root)
         {
-            GameObject panel = AddChild(root, "NewTrinketPrompt");
+            GameObject panel = Child(root, "NewTrinketPrompt");
             NewTrinketPromptUI ui = panel.AddComponent<NewTrinketPromptUI>();
-            Serialized.Set(ui, "titleText", AddText(panel.transform, "NewTrinketTitle", ""));
-            Serialized.Set(ui, "nameText", AddText(panel.transform, "NewTrinketName", ""));
-            Serialized.Set(ui, "descriptionText", AddText(panel.transform, "NewTrinketDescription", ""));
-            GameObject pollLabel = AddText(panel.transform, "NewTrinketFromPoll", "Voted by your audience").gameObject;
+            Serialized.Set(ui, "titleText", Text(panel.transform, "NewTrinketTitle", ""));
+            Serialized.Set(ui, "nameText", Text(panel.transform, "NewTrinketName", ""));
+            Serialized.Set(ui, "descriptionText", Text(panel.transform, "NewTrinketDescription", ""));
+            GameObject pollLabel = Text(panel.transform, "NewTrinketFromPoll", "Voted by your audience").gameObject;
             pollLabel.SetActive(false);
             Serialized.Set(ui, "pollLabel", pollLabel);
             Serialized.Set(ui, "continueButton", AddButton(panel.transform, "NewTrinket_Continue", "Continue", ui.Close));
@@ -185,10 +186,10 @@ namespace Host
 
         private static SummaryReportUI BuildSummaryReport(Transform root)
         {
-            GameObject panel = AddChild(root, "SummaryReport");
+            GameObject panel = Child(root, "SummaryReport");
             SummaryReportUI ui = panel.AddComponent<SummaryReportUI>();
-            Serialized.Set(ui, "titleText", AddText(panel.transform, "SummaryTitle", ""));
-            Serialized.Set(ui, "reportText", AddText(panel.transform, "SummaryText", ""));
+            Serialized.Set(ui, "titleText", Text(panel.transform, "SummaryTitle", ""));
+            Serialized.Set(ui, "reportText", Text(panel.transform, "SummaryText", ""));
             Serialized.Set(ui, "closeButton", AddButton(panel.transform, "Summary_Close", "Continue", ui.Close));
             panel.SetActive(false);
             return ui;
@@ -196,14 +197,14 @@ namespace Host
 
         private static OfficeDialogueUI BuildDialogue(Transform root)
         {
-            GameObject panel = AddChild(root, "OfficeDialogue");
+            GameObject panel = Child(root, "OfficeDialogue");
             OfficeDialogueUI ui = panel.AddComponent<OfficeDialogueUI>();
-            Serialized.Set(ui, "boxerPortrait", AddChild(panel.transform, "DialogueBoxerPortrait").AddComponent<Image>());
-            Serialized.Set(ui, "managerPortrait", AddChild(panel.transform, "DialogueManagerPortrait").AddComponent<Image>());
+            Serialized.Set(ui, "boxerPortrait", Child(panel.transform, "DialogueBoxerPortrait").AddComponent<Image>());
+            Serialized.Set(ui, "managerPortrait", Child(panel.transform, "DialogueManagerPortrait").AddComponent<Image>());
             Serialized.Set(ui, "maleBoxerSprite", new Sprite("BoxerPortrait_Male"));
             Serialized.Set(ui, "femaleBoxerSprite", new Sprite("BoxerPortrait_Female"));
-            Serialized.Set(ui, "speakerText", AddText(panel.transform, "DialogueSpeaker", ""));
-            Serialized.Set(ui, "lineText", AddText(panel.transform, "DialogueLine", ""));
+            Serialized.Set(ui, "speakerText", Text(panel.transform, "DialogueSpeaker", ""));
+            Serialized.Set(ui, "lineText", Text(panel.transform, "DialogueLine", ""));
             Serialized.Set(ui, "nextButton", AddButton(panel.transform, "Dialogue_Next", "Next", ui.Next));
             panel.SetActive(false);
             return ui;
@@ -211,10 +212,10 @@ namespace Host
 
         private static PrizedFightsStoryProgress BuildPrizedFights(Transform root)
         {
-            GameObject notice = AddChild(root, "PrizedFightNotification");
+            GameObject notice = Child(root, "PrizedFightNotification");
             PrizedFightsStoryProgress progress = notice.AddComponent<PrizedFightsStoryProgress>();
-            GameObject panel = AddChild(notice.transform, "PrizedFightQuest");
-            Serialized.Set(progress, "questText", AddText(panel.transform, "PrizedFightQuestText", ""));
+            GameObject panel = Child(notice.transform, "PrizedFightQuest");
+            Serialized.Set(progress, "questText", Text(panel.transform, "PrizedFightQuestText", ""));
             Serialized.Set(progress, "questPanel", panel);
             panel.SetActive(false);
             return progress;
@@ -226,11 +227,11 @@ namespace Host
         /// </summary>
         private static T AddListLayout<T>(Transform root, string name, string title, OfficeSceneController office) where T : LayoutController
         {
-            GameObject go = AddChild(root, name);
+            GameObject go = Child(root, name);
             go.SetActive(false);
             T layout = go.AddComponent<T>();
-            AddText(go.transform, name + "_Title", title);
-            Serialized.Set(layout, "listText", AddText(go.transform, name + "_List", ""));
+            Text(go.transform, name + "_Title", title);
+            Serialized.Set(layout, "listText", Text(go.transform, name + "_List", ""));
             CustomButton back = AddButton(go.transform, name + "_Back", "Back", office.GoToPreviousLayout);
             Serialized.Set(layout, "firstSelected", back.gameObject);
             return layout;
@@ -247,49 +248,16 @@ namespace Host
             }
         }
 
-        private static GameObject AddChild(Transform parent, string name)
-        {
-            return InitializationScene.AddChild(parent, name);
-        }
-
-        private static TMP_Text AddText(Transform parent, string name, string text)
-        {
-            return InitializationScene.AddText(parent, name, text);
-        }
-
         /// <summary>
         /// A CustomButton (the office's buttons) with a label; no action leaves it unwired.
         /// </summary>
         private static CustomButton AddButton(Transform parent, string name, string label, Action onClick)
         {
-            CustomButton button = AddChild(parent, name).AddComponent<CustomButton>();
-            AddText(button.transform, name + "_Label", label);
+            CustomButton button = Child(parent, name).AddComponent<CustomButton>();
+            Text(button.transform, name + "_Label", label);
             if (onClick != null)
                 button.onClick.AddListener(() => onClick());
             return button;
-        }
-
-        /// <summary>
-        /// Stands in for the new career's first recruit, which the first commit has no screen for:
-        /// a career without boxers gets its rivals and its first boxer as Sandbox.TestNewGame
-        /// makes them, and is saved.
-        /// </summary>
-        private class StarterBoxer : MonoBehaviour
-        {
-            private void Awake()
-            {
-                if (GameData.Current == null || GameData.GetGameMode() != GameMode.CareerMode || GameData.GetOwnedBoxers().Any())
-                    return;
-
-                for (int i = 0; i < 5; i++)
-                    GameData.AddRival(App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", true, false, false, false));
-
-                Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
-                // Three weeks without a fight count from the day the boxer joined.
-                boxer.SetLastFightDate(GameData.GetCurrentDate());
-                GameData.AddBoxer(boxer);
-                GameData.Save();
-            }
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Host
                 AddButton(root.transform, nameof(Sandbox.TestSelectFirstBoxer), sandbox.TestSelectFirstBoxer),
             };
 
-            GameObject grid = InitializationScene.AddChild(root.transform, "Grid");
+            GameObject grid = SceneParts.Child(root.transform, "Grid");
             AddButton(grid.transform, nameof(Sandbox.TestAddMoney), sandbox.TestAddMoney);
             AddButton(grid.transform, nameof(Sandbox.TestAddTrainingStats), sandbox.TestAddTrainingStats);
             AddButton(grid.transform, nameof(Sandbox.TestAddInnateSkills), sandbox.TestAddInnateSkills);
@@ -46,7 +46,7 @@ namespace Host
             GameObject therapiesOptions = AddOptions(grid.transform, "TherapiesOptions", nameof(Sandbox.TestDoTherapy),
                 therapies.Select(x => $"{x.therapyName} (-{x.stressReduce} stress, ${x.GetCost()}, {x.unlockTier})").ToArray(), sandbox.TestDoTherapy);
 
-            Text debugText = InitializationScene.AddChild(root.transform, "DebugText").AddComponent<Text>();
+            Text debugText = SceneParts.Child(root.transform, "DebugText").AddComponent<Text>();
 
             Serialized.Set(sandbox, "gameMode", GameMode.CareerMode);
             Serialized.Set(sandbox, "grid", grid);
@@ -82,7 +82,7 @@ namespace Host
         /// </summary>
         public static void BuildCareerManagers(Transform app)
         {
-            GameObject career = InitializationScene.AddChild(app, "Career");
+            GameObject career = SceneParts.Child(app, "Career");
 
             BoxersManager boxers = career.AddComponent<BoxersManager>();
             Serialized.Set(boxers, "statsTrainings", Assets.LoadAll<StatsTrainingSO>("Career/Trainings"));
@@ -104,7 +104,7 @@ namespace Host
         /// </summary>
         private static GameObject AddOptions(Transform parent, string name, string method, string[] labels, Action<int> onClick)
         {
-            GameObject panel = InitializationScene.AddChild(parent, name);
+            GameObject panel = SceneParts.Child(parent, name);
             for (int i = 0; i < labels.Length; i++)
             {
                 int index = i;

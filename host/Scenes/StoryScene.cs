@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Host.SceneParts;
 
 namespace Host
 {
@@ -28,35 +29,21 @@ namespace Host
 
         private static StoryDialogueUI BuildDialogueUI(Transform parent)
         {
-            GameObject box = AddChild(parent, "StoryDialogue");
+            GameObject box = Child(parent, "StoryDialogue");
             box.SetActive(false);
             StoryDialogueUI ui = box.AddComponent<StoryDialogueUI>();
 
-            Serialized.Set(ui, "backgroundImage", AddChild(box.transform, "StoryBackground").AddComponent<Image>());
-            GameObject portrait = AddChild(box.transform, "StoryPortrait");
+            Serialized.Set(ui, "backgroundImage", Child(box.transform, "StoryBackground").AddComponent<Image>());
+            GameObject portrait = Child(box.transform, "StoryPortrait");
             Serialized.Set(ui, "portraitImage", portrait.AddComponent<Image>());
             Serialized.Set(ui, "portraitAnimator", portrait.AddComponent<Animator>());
-            Serialized.Set(ui, "speakerText", AddText(box.transform, "StorySpeaker", ""));
-            Serialized.Set(ui, "dialogueText", AddText(box.transform, "StoryText", ""));
+            Serialized.Set(ui, "speakerText", Text(box.transform, "StorySpeaker", ""));
+            Serialized.Set(ui, "dialogueText", Text(box.transform, "StoryText", ""));
 
-            Button next = AddChild(box.transform, "Story_Continue").AddComponent<Button>();
-            AddText(next.transform, "Story_Continue_Label", "Continue");
+            Button next = Child(box.transform, "Story_Continue").AddComponent<Button>();
+            Text(next.transform, "Story_Continue_Label", "Continue");
             Serialized.Set(ui, "continueButton", next);
             return ui;
-        }
-
-        private static GameObject AddChild(Transform parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
-        private static TMP_Text AddText(Transform parent, string name, string text)
-        {
-            TextMeshProUGUI tmp = AddChild(parent, name).AddComponent<TextMeshProUGUI>();
-            tmp.text = text;
-            return tmp;
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using jalnenia;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.SceneParts;
 
 namespace Host
 {
@@ -115,14 +116,9 @@ namespace Host
             root.SetActive(true);
         }
 
-        private static GameObject Child(Transform parent, string name)
-        {
-            return InitializationScene.AddChild(parent, name);
-        }
-
         private static GameObject Text(Transform parent, string name, string text)
         {
-            return InitializationScene.AddText(parent, name, text).gameObject;
+            return SceneParts.Text(parent, name, text).gameObject;
         }
 
         private static GameObject Button(Transform parent, string name, string label, Action onClick)

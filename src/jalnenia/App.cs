@@ -23,6 +23,11 @@ namespace jalnenia
         public static StaffsManager StaffsManager => Find<StaffsManager>();
 
         /// <summary>
+        /// An alert or a tutorial is open: a pop-up under it leaves the keys to it.
+        /// </summary>
+        public static bool IsAlertOrTutorialOpen => (AlertManager != null && AlertManager.IsOpen) || (TutorialManager != null && TutorialManager.IsOpen);
+
+        /// <summary>
         /// The App object itself; looked up again once the previous one is destroyed.
         /// </summary>
         public static GameObject AppObject

@@ -79,7 +79,7 @@ namespace jalnenia
         private void InputHandler(Key key)
         {
             // An alert or a tutorial on top takes the keys.
-            if ((App.AlertManager != null && App.AlertManager.IsOpen) || (App.TutorialManager != null && App.TutorialManager.IsOpen))
+            if (App.IsAlertOrTutorialOpen)
                 return;
 
             if (key == Key.Enter || key == Key.Escape)

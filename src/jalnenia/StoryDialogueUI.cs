@@ -76,7 +76,7 @@ namespace jalnenia
             if (key != Key.Enter || PauseGame.IsGamePaused())
                 return;
             // An alert or a tutorial on top takes the keys.
-            if ((App.AlertManager != null && App.AlertManager.IsOpen) || (App.TutorialManager != null && App.TutorialManager.IsOpen))
+            if (App.IsAlertOrTutorialOpen)
                 return;
 
             Continue();

@@ -76,7 +76,7 @@ namespace jalnenia
         private void InputHandler(Key key)
         {
             // An alert, a tutorial or a story scene on top takes the keys.
-            if ((App.AlertManager != null && App.AlertManager.IsOpen) || (App.TutorialManager != null && App.TutorialManager.IsOpen) || StoryManager.IsDialoguePlaying())
+            if (App.IsAlertOrTutorialOpen || StoryManager.IsDialoguePlaying())
                 return;
 
             if (key == Key.Enter || key == Key.Escape)
