@@ -107,8 +107,6 @@ namespace jalnenia
         private void Finish()
         {
             dialogue = null;
-            // The hidden Next button must not stay selected, or the office's keys find nothing to move from.
-            App.InputManager.ClearSelection();
             Action callback = onFinished;
             onFinished = null;
             callback?.Invoke();
