@@ -133,6 +133,9 @@ namespace jalnenia
 
         public void GoToTitleNow()
         {
+            PauseGame.Instance?.Resume();
+            FindObjectOfType<TutorialUI>()?.gameObject.SetActive(false);
+            App.TutorialManager?.SetStatus(false);
             Time.timeScale = 1;
             IsComingBackFromFight = false;
             IsAnotherBoxerBooked = false;
