@@ -202,7 +202,7 @@ public class GymTests
         DailyEventManager.SkillTrainingDiscount.Activate();
         Key("Enter");
         Assert.Contains("SkillCost: $750", Show());
-        Key("Enter");
+        TestGame.Run("click Skill_Accept");
         Assert.Equal(5000 - 750, GameData.GetCash());
         Assert.False(DailyEventManager.SkillTrainingDiscount.IsActive());
         Assert.All(boxer.GetScheduledTrainings(), t => Assert.Equal(WorkoutType.SkillTraining, t.workout));

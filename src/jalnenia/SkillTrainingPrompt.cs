@@ -24,12 +24,6 @@ namespace jalnenia
         // Set on the frame the prompt opens, so the key that opened it is not also an answer.
         private bool opening;
 
-        private void Awake()
-        {
-            acceptButton.onClick.AddListener(Accept);
-            declineButton.onClick.AddListener(Decline);
-        }
-
         public void ShowMessage(Boxer boxer, int cost, Action<bool> onResult, Action onClose)
         {
             this.cost = cost;
