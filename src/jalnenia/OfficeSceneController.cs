@@ -1053,6 +1053,7 @@ namespace jalnenia
                 StartCoroutine(dailyEventUI.ReOpenPreviousSetup());
             }
 
+            dateCurrencyUI.UpdateDate();
             GameData.Save();
         }
 
