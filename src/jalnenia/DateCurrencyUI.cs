@@ -15,7 +15,7 @@ namespace jalnenia
         public void UpdateDate()
         {
             dateText.text = FormatDate(GameData.GetCurrentDate());
-            cashText.text = "$" + GameData.GetCash().ToString("N0");
+            cashText.text = "$" + GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo(LocalizationManager.GetCultureInfo()));
         }
 
         /// <summary>
