@@ -89,7 +89,14 @@ namespace jalnenia
             if (!File.Exists(SettingsPath))
                 return false;
 
-            settings = JsonConvert.DeserializeObject<SettingsData>(File.ReadAllText(SettingsPath), jsonSettings);
+            try
+            {
+                settings = JsonConvert.DeserializeObject<SettingsData>(File.ReadAllText(SettingsPath), jsonSettings);
+            }
+            catch (JsonException)
+            {
+                return false;
+            }
             return settings != null;
         }
     }
