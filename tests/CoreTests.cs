@@ -60,6 +60,19 @@ public class CoreTests
         string shown = TestGame.Run("show");
         Assert.Contains("TutorialTitle: La oficina", shown);
         Assert.Contains("\"Siguiente\"", shown);
+        Assert.Contains("Cash: $1.000", shown);
+    }
+
+    [Fact]
+    public void SettingsNotWrittenByTheGameFallBackToNewSettings()
+    {
+        TestGame.Boot("Title");
+        LocalizationManager.SetLanguage("German");
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "settings.json"), "{ \"language\": \"Spanish\" }");
+
+        TestGame.Boot("Office", newCareer: false);
+
+        Assert.Equal("English", EasyLocalizationManager.Language);
     }
 
     [Fact]

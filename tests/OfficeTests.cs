@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using jalnenia;
 using Xunit;
@@ -108,8 +109,20 @@ public class OfficeTests
 
         Assert.All(boxer.GetScheduledTrainings(), t => Assert.Equal(WorkoutType.RestDay, t.workout));
         Assert.Equal(cash, GameData.GetCash());
-        Assert.Contains("Cash: $" + cash.ToString("N0"), TestGame.Run("show"));
+        Assert.Contains("Cash: $" + cash.ToString("N0", CultureInfo.GetCultureInfo("en-US")), TestGame.Run("show"));
         Assert.Equal(0, GameData.DaysToClockOut);
+    }
+
+    [Fact]
+    public void TheOfficeShowsTheCashLeftAfterAnExtendedContract()
+    {
+        OpenOffice();
+        Staff doctor = GameData.GetDoctor();
+        doctor.isHired = true;
+        doctor.hiredDate = GameData.GetCurrentDate() - 28;
+
+        Assert.Contains(ClockOut(), s => s.Contains("contract has been extended"));
+        Assert.Contains("Cash: $" + GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo("en-US")), TestGame.Run("show"));
     }
 
     [Fact]
