@@ -152,12 +152,15 @@ public class CoreTests
     public void GoingToTitleKeepsInitializationAndClosesTheRest()
     {
         TestGame.Boot("Office");
+        PauseGame.Instance.Pause();
         TestGame.Run("click LoadingScreen_Title");
 
         Assert.Equal("Initialization", SceneManager.GetSceneAt(0).name);
         Assert.True(App.GameManager.CheckSceneOpen("Title"));
         Assert.False(App.GameManager.CheckSceneOpen("Office"));
         Assert.Null(App.GameManager.CurrentSceneController);
+        // The office's tutorial and the pause menu close with it.
+        Assert.DoesNotContain("Title:", TestGame.Run("show"));
     }
 
     [Fact]
