@@ -1,4 +1,4 @@
-// Stand-in extra (CONTRACT.md): ScriptableObject assets read from <output>/Data/<path>.json, fields
+// Stand-in extra: ScriptableObject assets read from <output>/Data/<path>.json, fields
 // filled by name (public and [SerializeField], base classes too). A Sprite takes a name (a blank
 // sprite of that name); a ScriptableObject field takes a path loaded the same way; other classes
 // are JSON objects; enums are names or numbers. An asset loaded twice is the same object, as in

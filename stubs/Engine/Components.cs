@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: components that draw nothing. Animator remembers the state it
-// plays and its parameters; ParticleSystem whether it plays; Camera.main is the first active camera.
+// Stand-in for the Unity engine: components that draw nothing. Animator remembers its parameters;
+// Camera.main is the first active camera.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,10 +10,7 @@ namespace UnityEngine
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         private readonly HashSet<string> triggers = new HashSet<string>();
 
-        public float speed { get; set; } = 1f;
-        /// <summary>Stand-in extra: the state last played.</summary>
-        public string currentState { get; private set; }
-        public void Play(string stateName) => currentState = stateName;
+        public void Play(string stateName) { }
         public void SetTrigger(string name) => triggers.Add(name);
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetInteger(string name, int value) => parameters[name] = value;
@@ -21,9 +18,8 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public sealed class Camera : Behaviour

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop (extra, see CONTRACT.md). Frame() runs one frame of
+// Stand-in for the Unity engine's player loop (extra). Frame() runs one frame of
 // 1/30 s; what follows an `await` on the frame thread runs in the next frame.
 using System;
 using System.Collections.Concurrent;
@@ -30,8 +30,6 @@ namespace UnityEngine
         {
             for (var i = 0; i < n; i++) Frame();
         }
-
-        public static void RunSeconds(float realSeconds) => RunFrames((int)Math.Round(realSeconds * Time.FramesPerSecond));
 
         /// <summary>Runs frames until the condition holds; false if maxSeconds of frames pass first.</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds)

@@ -39,7 +39,7 @@ namespace UnityEngine.EventSystems
         private void OnDisable() { if (currentSystem == this) currentSystem = null; }
     }
 
-    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
+    public enum EventTriggerType { PointerEnter = 0, PointerClick = 4 }
 
     /// <summary>Calls its entries' callbacks for the pointer events it receives.</summary>
     public class EventTrigger : MonoBehaviour, IPointerClickHandler

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: GameObject (activation, components, scene), Transform and
+// Stand-in for the Unity engine: GameObject (activation, components), Transform and
 // RectTransform (hierarchy; a world position is the parents' positions added up).
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public Scene scene => new Scene(transform.root.gameObject.sceneData);
         public bool activeSelf => activeFlag;
         public bool activeInHierarchy => !destroyed && activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input System: a Keyboard and a Mouse that the host or a test presses and
-// moves (Keyboard.Press, Mouse.Move and Mouse.Click are extras); a press lasts the next frame.
+// moves (Keyboard.Press and Mouse.Move are extras); a press lasts the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
@@ -8,14 +8,7 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Tab, Backquote, Quote, Semicolon, Comma, Period, Slash, Backslash, LeftBracket, RightBracket, Minus, Equals,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
-        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, LeftMeta, RightMeta, ContextMenu, Escape,
-        LeftArrow, RightArrow, UpArrow, DownArrow, Backspace, PageDown, PageUp, Home, End, Insert, Delete, CapsLock, NumLock, PrintScreen, ScrollLock, Pause,
-        NumpadEnter, NumpadDivide, NumpadMultiply, NumpadPlus, NumpadMinus, NumpadPeriod, NumpadEquals,
-        Numpad0, Numpad1, Numpad2, Numpad3, Numpad4, Numpad5, Numpad6, Numpad7, Numpad8, Numpad9,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        None, Enter, X, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, NumpadEnter,
     }
 
     public class Keyboard
@@ -52,7 +45,6 @@ namespace UnityEngine.InputSystem
     public class Mouse
     {
         private Vector2 pendingDelta;
-        private bool pendingLeft, pendingRight;
 
         public static Mouse current { get; } = new Mouse();
         public Vector2Control position { get; } = new Vector2Control();
@@ -63,8 +55,6 @@ namespace UnityEngine.InputSystem
         public void WarpCursorPosition(Vector2 newPosition) => position.value = newPosition;
         /// <summary>The mouse moves by delta during the next frame.</summary>
         public void Move(Vector2 d) { lock (this) pendingDelta += d; }
-        /// <summary>The left (or right) button is pressed during the next frame.</summary>
-        public void Click(bool left = true) { lock (this) { if (left) pendingLeft = true; else pendingRight = true; } }
 
         internal void BeginFrame()
         {
@@ -72,16 +62,13 @@ namespace UnityEngine.InputSystem
             {
                 delta.value = pendingDelta;
                 position.value += pendingDelta;
-                leftButton.Advance(pendingLeft);
-                rightButton.Advance(pendingRight);
                 pendingDelta = Vector2.zero;
-                pendingLeft = pendingRight = false;
             }
         }
 
         internal void Clear()
         {
-            lock (this) { pendingLeft = pendingRight = false; pendingDelta = Vector2.zero; }
+            lock (this) pendingDelta = Vector2.zero;
             BeginFrame();
             position.value = Vector2.zero;
         }

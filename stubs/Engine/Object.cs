@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Object (a destroyed object equals null and tests false),
 // Component, Behaviour, MonoBehaviour, ScriptableObject and Sprite (a blank named image).
-using System;
 using System.Collections;
 using System.Linq;
 
@@ -33,7 +32,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.sceneData = SceneManagement.SceneManager.DontDestroyScene;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
 
         /// <summary>The first component of that type on an active object.</summary>
@@ -49,7 +47,6 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
@@ -69,19 +66,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
     }
 
     public class ScriptableObject : Object
     {
-        /// <summary>A new instance; its Awake and OnEnable run if it has them.</summary>
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            var so = (T)Activator.CreateInstance(typeof(T), true);
-            Awaken(so);
-            return so;
-        }
-
+        /// <summary>Runs its Awake and OnEnable if it has them.</summary>
         internal static void Awaken(ScriptableObject so)
         {
             Life.Call(so, "Awake");
@@ -91,7 +80,6 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Sprite() { }
         public Sprite(string name) { this.name = name; }
     }
 }

@@ -67,7 +67,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneAt(int index) => new Scene(open[index]);
         public static Scene GetSceneByName(string name) => new Scene(open.FirstOrDefault(s => s.name == name));
-        public static Scene GetActiveScene() => new Scene(active);
 
         private static AsyncOperation Enqueue(Action run)
         {

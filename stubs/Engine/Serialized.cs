@@ -1,4 +1,4 @@
-// Stand-in extra (CONTRACT.md): what a scene file sets on a component's serialized fields.
+// Stand-in extra: what a scene file sets on a component's serialized fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,9 +15,6 @@ namespace UnityEngine
             var f = FindField(target.GetType(), field) ?? throw new ArgumentException(target.GetType().Name + " has no field '" + field + "'");
             f.SetValue(target, Convert(value, f.FieldType));
         }
-
-        public static T Get<T>(object target, string field) =>
-            (T)(FindField(target.GetType(), field) ?? throw new ArgumentException(target.GetType().Name + " has no field '" + field + "'")).GetValue(target);
 
         /// <summary>
         /// Fills the component's unset [SerializeField] fields of GameObject or Component type with the

@@ -26,7 +26,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
@@ -49,7 +49,6 @@ namespace UnityEngine.UI
                 if (!value && es && es.currentSelectedGameObject == gameObject) es.SetSelectedGameObject(null);
             }
         }
-        public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
     }
 
     public class Button : Selectable, IPointerClickHandler
