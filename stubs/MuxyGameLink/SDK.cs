@@ -12,8 +12,7 @@ namespace MuxyGameLink
 {
     public enum Stage
     {
-        Production,
-        Sandbox
+        Production
     }
 
     public class SDK

@@ -1,6 +1,7 @@
 // Stands in for Muxy GameLink: a websocket of JSON requests and replies (authenticate by PIN or
 // refresh token, subscriptions, broadcasts, polls); GET muxy/pin is the extension's configuration
-// page handing out a PIN, POST muxy/vote a viewer's vote, GET muxy/polls lists the polls.
+// page handing out a PIN, POST muxy/vote a viewer's vote (the poll's creator gets a poll update),
+// GET muxy/polls lists the polls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +17,7 @@ namespace StreamServer
         private class Account { public string Login, Name, Refresh; }
         private class Pin { public string Code; public Account Account; public DateTime Expires; }
         private class Session { public WebSocket Socket; public Account Account; }
-        private class Poll { public string Id, Prompt; public List<string> Options; public bool Open = true; public Dictionary<string, int> Votes = new Dictionary<string, int>(); }
+        private class Poll { public string Id, Prompt; public List<string> Options; public bool Open = true; public Session Owner; public Dictionary<string, int> Votes = new Dictionary<string, int>(); }
 
         private readonly object gate = new object();
         private readonly List<Pin> pins = new List<Pin>();
@@ -77,6 +78,7 @@ namespace StreamServer
                         return Results.Json(new { error = "poll is closed" }, statusCode: 409);
                     string viewer = p.Get("viewer");
                     poll.Votes[viewer == "" ? Guid.NewGuid().ToString() : viewer] = option;
+                    StreamServerApp.Send(poll.Owner.Socket, new { meta = new { action = "update", target = "poll" }, data = Describe(poll) });
                     return Results.Json(Describe(poll));
                 }
             });
@@ -148,7 +150,7 @@ namespace StreamServer
                     var options = (data?["options"] as JsonArray)?.Select(o => (string)o).ToList();
                     if (pollId == "" || options == null || options.Count == 0)
                         return "A poll needs an id and options";
-                    polls[pollId] = new Poll { Id = pollId, Prompt = (string)data["prompt"] ?? "", Options = options };
+                    polls[pollId] = new Poll { Id = pollId, Prompt = (string)data["prompt"] ?? "", Options = options, Owner = session };
                     return Describe(polls[pollId]);
                 case "get" when target == "poll":
                     return polls.TryGetValue(pollId, out Poll poll) ? Describe(poll) : "Unknown poll " + pollId;

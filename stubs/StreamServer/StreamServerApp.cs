@@ -1,6 +1,6 @@
 // Stands in for the services the game's streaming features talk to: Twitch (id.twitch.tv device
-// flow and tokens, Helix, PubSub) and Muxy GameLink. One small in-memory server on 127.0.0.1
-// (DESIGN.md, "The stand-in server"); every code, token and poll is made here and checked when
+// flow and tokens, Helix, PubSub) and Muxy GameLink. One small in-memory server on 127.0.0.1;
+// every code, token and poll is made here and checked when
 // it comes back.
 using System;
 using System.Collections.Generic;

@@ -19,7 +19,7 @@ namespace StreamServer
         private class User { public string Id, Login, DisplayName; public List<Reward> Rewards = new List<Reward>(); }
         private class Reward { public string Id, Title; public int Cost; }
         private class DeviceCode { public string Code, UserCode, Scopes, ClientId; public DateTime Expires; public User ApprovedBy; }
-        private class Token { public string Access, Refresh, ClientId; public User User; public DateTime Expires; }
+        private class Token { public string Access, Refresh, ClientId, Scopes; public User User; public DateTime Expires; }
         private class Listener { public WebSocket Socket; public HashSet<string> Topics = new HashSet<string>(); }
 
         private readonly object gate = new object();
@@ -46,23 +46,21 @@ namespace StreamServer
             return user;
         }
 
-        private Token Issue(User user, string clientId, string refresh = null)
+        private Token Issue(User user, string clientId, string scopes, string refresh = null)
         {
-            var token = new Token { Access = StreamServerApp.NewCode(30), Refresh = refresh ?? StreamServerApp.NewCode(50), ClientId = clientId, User = user, Expires = DateTime.UtcNow.AddSeconds(TokenSeconds) };
+            var token = new Token { Access = StreamServerApp.NewCode(30), Refresh = refresh ?? StreamServerApp.NewCode(50), ClientId = clientId, Scopes = scopes, User = user, Expires = DateTime.UtcNow.AddSeconds(TokenSeconds) };
             tokens.Add(token);
             return token;
         }
 
-        private static IResult TokenReply(Token token, string scopes)
+        private static IResult TokenReply(Token token)
         {
-            return Results.Json(new { access_token = token.Access, expires_in = TokenSeconds, refresh_token = token.Refresh, scope = scopes.Split(' ', StringSplitOptions.RemoveEmptyEntries), token_type = "bearer" });
+            return Results.Json(new { access_token = token.Access, expires_in = TokenSeconds, refresh_token = token.Refresh, scope = token.Scopes.Split(' ', StringSplitOptions.RemoveEmptyEntries), token_type = "bearer" });
         }
 
         /// <summary>The user of a valid, unexpired access token (made for clientId if given), or null.</summary>
         private User Authorize(string accessToken, string clientId = null)
         {
-            if (accessToken != null && accessToken.StartsWith("oauth:"))
-                accessToken = accessToken.Substring(6);
             Token token = tokens.FirstOrDefault(t => t.Access == accessToken && t.Expires > DateTime.UtcNow && (clientId == null || t.ClientId == clientId));
             return token?.User;
         }
@@ -116,14 +114,14 @@ namespace StreamServer
                         if (code.ApprovedBy == null)
                             return Error(400, "authorization_pending");
                         deviceCodes.Remove(code);
-                        return TokenReply(Issue(code.ApprovedBy, code.ClientId), code.Scopes);
+                        return TokenReply(Issue(code.ApprovedBy, code.ClientId, code.Scopes));
                     }
                     if (p.Get("grant_type") == "refresh_token")
                     {
                         Token old = tokens.LastOrDefault(t => t.Refresh == p.Get("refresh_token") && t.ClientId == p.Get("client_id"));
                         if (old == null)
                             return Error(400, "invalid refresh code");
-                        return TokenReply(Issue(old.User, old.ClientId, old.Refresh), "channel:read:redemptions channel:manage:redemptions");
+                        return TokenReply(Issue(old.User, old.ClientId, old.Scopes, old.Refresh));
                     }
                     return Error(400, "unsupported_grant_type");
                 }
@@ -148,7 +146,7 @@ namespace StreamServer
                         : !string.IsNullOrEmpty(id) ? users.Values.Where(u => u.Id == id) : new[] { user };
                     return Results.Json(new
                     {
-                        data = found.Select(u => new { id = u.Id, login = u.Login, display_name = u.DisplayName, type = "", broadcaster_type = "affiliate", description = "", profile_image_url = "", offline_image_url = "", view_count = 0 })
+                        data = found.Select(u => new { id = u.Id, login = u.Login, broadcaster_type = "affiliate" })
                     });
                 }
             });
@@ -202,11 +200,8 @@ namespace StreamServer
                             redemption = new
                             {
                                 id = Guid.NewGuid().ToString(),
-                                user = new { id = Math.Abs(viewer.GetHashCode()).ToString(), login = viewer.ToLowerInvariant(), display_name = viewer },
-                                channel_id = channel.Id,
-                                redeemed_at = DateTime.UtcNow.ToString("o"),
-                                reward = new { id = reward.Id, channel_id = channel.Id, title = reward.Title, prompt = "", cost = reward.Cost },
-                                status = "UNFULFILLED"
+                                user = new { display_name = viewer },
+                                reward = new { title = reward.Title }
                             }
                         }
                     };
@@ -226,11 +221,6 @@ namespace StreamServer
             try { request = JsonNode.Parse(text); }
             catch (Exception) { return; }
             string type = (string)request?["type"];
-            if (type == "PING")
-            {
-                StreamServerApp.Send(listener.Socket, new { type = "PONG" });
-                return;
-            }
             if (type != "LISTEN" && type != "UNLISTEN")
                 return;
             string nonce = (string)request["nonce"] ?? "";

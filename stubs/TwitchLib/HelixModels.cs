@@ -14,8 +14,6 @@ namespace TwitchLib.Api.Helix.Models.Users.GetUsers
     {
         [JsonProperty("id")] public string Id { get; protected set; }
         [JsonProperty("login")] public string Login { get; protected set; }
-        [JsonProperty("display_name")] public string DisplayName { get; protected set; }
-        [JsonProperty("broadcaster_type")] public string BroadcasterType { get; protected set; }
     }
 
     public class GetUsersResponse
@@ -30,7 +28,6 @@ namespace TwitchLib.Api.Helix.Models.ChannelPoints
     {
         [JsonProperty("id")] public string Id { get; protected set; }
         [JsonProperty("title")] public string Title { get; protected set; }
-        [JsonProperty("cost")] public int Cost { get; protected set; }
         [JsonProperty("is_enabled")] public bool IsEnabled { get; protected set; }
     }
 }

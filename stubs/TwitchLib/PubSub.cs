@@ -115,8 +115,6 @@ namespace TwitchLib.PubSub
         /// <summary>Sends a LISTEN (or UNLISTEN) for the topics gathered since the last call.</summary>
         public void SendTopics(string oauth = null, bool unlisten = false)
         {
-            if (oauth != null && oauth.StartsWith("oauth:"))
-                oauth = oauth.Substring(6);
             string json = JsonConvert.SerializeObject(new
             {
                 type = unlisten ? "UNLISTEN" : "LISTEN",
@@ -157,29 +155,22 @@ namespace TwitchLib.PubSub.Models.Responses.Messages.Redemption
 {
     public class RewardRedeemed
     {
-        [JsonProperty("timestamp")] public DateTime Timestamp { get; protected set; }
         [JsonProperty("redemption")] public Redemption Redemption { get; protected set; }
     }
 
     public class Redemption
     {
-        [JsonProperty("id")] public string Id { get; protected set; }
         [JsonProperty("user")] public User User { get; protected set; }
         [JsonProperty("reward")] public Reward Reward { get; protected set; }
-        [JsonProperty("status")] public string Status { get; protected set; }
     }
 
     public class User
     {
-        [JsonProperty("id")] public string Id { get; protected set; }
-        [JsonProperty("login")] public string Login { get; protected set; }
         [JsonProperty("display_name")] public string DisplayName { get; protected set; }
     }
 
     public class Reward
     {
-        [JsonProperty("id")] public string Id { get; protected set; }
         [JsonProperty("title")] public string Title { get; protected set; }
-        [JsonProperty("cost")] public int Cost { get; protected set; }
     }
 }
