@@ -167,14 +167,7 @@ namespace Host
                 return "no scene named " + name + " (scenes: " + string.Join(", ", Scenes.Names) + ")";
 
             GameData before = GameData.Current;
-            var open = new List<string>();
-            for (int i = 0; i < SceneManager.sceneCount; i++)
-                open.Add(SceneManager.GetSceneAt(i).name);
-            foreach (string scene in open.Where(s => s != SceneName.Initialization.ToString()))
-                SceneManager.UnloadSceneAsync(scene);
-
-            if (name != SceneName.Initialization.ToString())
-                SceneManager.LoadScene(name, LoadSceneMode.Additive);
+            App.GameManager.UnloadAndGo(name);
             Program.WaitLoaded(name, before);
             return "";
         }

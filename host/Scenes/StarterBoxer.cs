@@ -19,10 +19,7 @@ namespace Host
             for (int i = 0; i < 5; i++)
                 GameData.AddRival(App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", true, false, false, false));
 
-            Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
-            // Three weeks without a fight count from the day the boxer joined.
-            boxer.SetLastFightDate(GameData.GetCurrentDate());
-            GameData.AddBoxer(boxer);
+            GameData.AddBoxer(App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false));
             GameData.Save();
         }
     }

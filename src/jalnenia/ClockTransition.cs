@@ -127,7 +127,7 @@ namespace jalnenia
                     default:
                         done = WorkoutName(today.workout);
                         statChanges = DoWorkout(boxer, today);
-                        boxer.AddEnergy(-Mathf.RoundToInt(WorkoutEnergyDrain()));
+                        boxer.AddEnergy(-Mathf.RoundToInt(WorkoutEnergyDrain(0)));
                         break;
                 }
 
@@ -150,15 +150,15 @@ namespace jalnenia
         }
 
         /// <summary>
-        /// The same drain the gym shows for a workout: the base drain, 4 more with Jeanne Patel
-        /// hired and working, halved on the day of a good night's sleep.
+        /// The same drain the gym shows for a workout on that day of the schedule: the base drain,
+        /// 4 more with Jeanne Patel hired and working, day 0 halved during a good night's sleep.
         /// </summary>
-        private static float WorkoutEnergyDrain()
+        internal static float WorkoutEnergyDrain(int day)
         {
             Trainer trainer = GameData.GetTrainer();
             float drain = Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_WORKOUT) + (trainer != null && trainer.name == "Jeanne Patel" && trainer.IsHiredAndWorking ? 4 : 0);
 
-            if (DailyEventManager.AGoodNightsSleep.IsActive())
+            if (day == 0 && DailyEventManager.AGoodNightsSleep.IsActive())
                 drain /= 2f;
 
             return drain;

@@ -42,14 +42,7 @@ namespace jalnenia
                         energy -= Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_SKILL);
                         break;
                     default:
-                        // The same drain as the schedule's labels: 4 more with that trainer, day 0
-                        // halved during a good night's sleep.
-                        float val = Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_WORKOUT) + (GameData.GetTrainer().name == "Jeanne Patel" && GameData.GetTrainer().IsHiredAndWorking ? 4 : 0);
-                        if (i == 0 && DailyEventManager.AGoodNightsSleep.IsActive())
-                        {
-                            val /= 2f;
-                        }
-                        energy -= val;
+                        energy -= ClockTransition.WorkoutEnergyDrain(i);
                         break;
                 }
                 energy = Mathf.Clamp(energy, 0, 100);
