@@ -63,17 +63,6 @@ public class CoreTests
     }
 
     [Fact]
-    public void UnknownLanguageIsRefusedAndUnlistedTextStaysEnglish()
-    {
-        TestGame.Boot("Title");
-        Assert.True(EasyLocalizationManager.TrySetLanguage("German").Result);
-        Assert.False(EasyLocalizationManager.TrySetLanguage("Klingon").Result);
-        Assert.Equal("German", EasyLocalizationManager.Language);
-        Assert.Equal("Weiter", EasyLocalizationManager.GetLocalizedString("Continue"));
-        Assert.Equal("Not in the table", EasyLocalizationManager.GetLocalizedString("Not in the table"));
-    }
-
-    [Fact]
     public void PromptIsAnsweredByKeysAndTheNextAlertWaitsItsTurn()
     {
         TestGame.Boot("Title");

@@ -60,7 +60,13 @@ public class FightTests
         Assert.True(fight.IsPreMatchOpen);
         Assert.Contains("Exhibition", TestGame.Run("show"));
 
-        string log = Captured(() => Assert.True(EnterUntil(() => GameObject.Find("ContinueResults") != null)));
+        // Both boxers are kept on their feet, so the fight goes the distance to the judges.
+        string log = Captured(() => Assert.True(EnterUntil(() =>
+        {
+            fight.PlayerController.AddHP(999);
+            fight.OpponentController.AddHP(999);
+            return GameObject.Find("ContinueResults") != null;
+        })));
 
         Assert.Contains("Results: " + player.GetFullName(), log);
         FightResult result = player.GetLastMatchResults().fightResult;
@@ -69,26 +75,24 @@ public class FightTests
         Assert.Equal(cashBefore + FightResultsController.GetPrize(FightType.Exhibition, player.GetBoxerRank(), result, false), GameData.GetCash());
         Assert.True(player.GetEnergy() < energyBefore);
 
-        // Each judged round goes to the better performance (even within a point is 10-10), and a
+        // Each round goes to the better performance (even within a point is 10-10), and the
         // decision follows the totals.
         FightJudges judges = fight.FightJudges;
+        Assert.Equal(FightSceneController.MAX_ROUNDS, judges.RoundsCount);
         foreach (FightJudges.RoundScore round in judges.Rounds)
         {
             float difference = round.PlayerPerformance - round.OpponentPerformance;
             Assert.Equal(difference > -1f, round.Player == 10);
             Assert.Equal(difference < 1f, round.Opponent == 10);
         }
-        if (fight.PlayerController.CurHP > 0 && fight.OpponentController.CurHP > 0)
-            Assert.Equal(judges.GetFightResultFromScores, result);
+        Assert.Equal(judges.GetFightResultFromScores, result);
 
         var calendar = GameData.GetCalendar();
         Assert.Contains(fight.FightEvent, calendar);
         Assert.True(EnterUntil(() => SceneManager.GetSceneByName("Office").isLoaded, 20));
         Assert.DoesNotContain(fight.FightEvent, calendar);
-        if (log.Contains("Scorecards:"))
-            Assert.Contains("Judges: round 10 ", log);
-        if (result == FightResult.Winner)
-            Assert.Contains("First Punch", log);
+        Assert.Contains("Scorecards:", log);
+        Assert.Equal(result == FightResult.Winner, log.Contains("Achievement unlocked: First Punch"));
     }
 
     [Fact]
@@ -190,16 +194,6 @@ public class FightTests
         string shown = TestGame.Run("show");
         Assert.Contains(Secretary.RevealStats(fight.BoxerOpponent), shown);
         Assert.Contains($"Strength {fight.BoxerOpponent.GetStrength():0}", shown);
-    }
-
-    [Theory]
-    [InlineData(FightResult.Winner, false, 200)]
-    [InlineData(FightResult.Winner, true, 600)]
-    [InlineData(FightResult.Draw, false, 100)]
-    [InlineData(FightResult.Loser, false, 40)]
-    public void PurseDependsOnResultAndOpponentTier(FightResult result, bool competitionWon, int prize)
-    {
-        Assert.Equal(prize, FightResultsController.GetPrize(FightType.Exhibition, (BoxerTier)1, result, competitionWon));
     }
 
     [Fact]

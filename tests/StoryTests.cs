@@ -87,7 +87,7 @@ public class StoryTests
     }
 
     [Fact]
-    public void MatchHalfwayHoldsTheBoxerAtHalfHpAndPlaysTheNextSceneAtTheEndOfTheRound()
+    public void MatchHalfwayHoldsTheBoxerAtHalfHpPlaysTheNextSceneAtTheEndOfTheRoundAndTheDaySummaryWaitsForTheScene()
     {
         StoryAt("Match_Halfway");
         FightSceneController fight = OpenStoryFight();
@@ -112,6 +112,22 @@ public class StoryTests
         Assert.False(StoryManager.IsDialoguePlaying());
         Assert.DoesNotContain("Halfway there", TestGame.Run("show"));
         Assert.True(SceneManager.GetSceneByName("Fight").isLoaded);
+
+        // Back from the fight, one scene plays.
+        Assert.True(EnterUntil(() => fight.IsFightOngoing && !StoryManager.IsDialoguePlaying()));
+        fight.OpponentController.TakeHit(9999, 9999, false, false, fight.PlayerController);
+        Assert.True(EnterUntil(() => StoryManager.GetActionIdentifier("Clock_Out"), 100));
+
+        // The day ends behind the scene; its summary takes Enter only once the scene is read.
+        TestGame.Seconds(3);
+        TestGame.Run("key Enter");
+        string shown = TestGame.Run("show");
+        Assert.Contains("Clock out and rest", shown);
+        Assert.Contains("Summary Report", shown);
+        Assert.True(EnterUntil(StoryManager.GetActionIdentifier_Disqualification, 10));
+        Assert.True(EnterUntil(() => !StoryManager.IsDialoguePlaying(), 10));
+        Assert.Single(GameData.GetCalendar(), e => e.fight != null && e.fight.isStoryMode);
+        Assert.Equal("Roach", StoryManager.GetFightEventOpponent()[0]);
     }
 
     [Fact]
@@ -133,29 +149,6 @@ public class StoryTests
         Assert.Equal(FightResult.Loser, player.GetLastMatchResults().fightResult);
         Assert.True(EngineLoop.RunUntil(() => StoryManager.GetActionIdentifier("Clock_Out"), 5f));
         Assert.Contains("Disqualified", TestGame.Run("show"));
-    }
-
-    [Fact]
-    public void BackFromTheFirstStoryFightOneScenePlaysAndTheDaySummaryWaitsForIt()
-    {
-        StoryAt("Match_Halfway");
-        FightSceneController fight = OpenStoryFight();
-        fight.PlayerController.TakeHit(9999, 9999, false, false, fight.OpponentController);
-        Assert.True(EngineLoop.RunUntil(() => StoryManager.IsDialoguePlaying(), 30f));
-        Assert.True(EnterUntil(() => fight.IsFightOngoing && !StoryManager.IsDialoguePlaying()));
-        fight.OpponentController.TakeHit(9999, 9999, false, false, fight.PlayerController);
-        Assert.True(EnterUntil(() => StoryManager.GetActionIdentifier("Clock_Out"), 100));
-
-        // The day ends behind the scene; its summary takes Enter only once the scene is read.
-        TestGame.Seconds(3);
-        TestGame.Run("key Enter");
-        string shown = TestGame.Run("show");
-        Assert.Contains("Clock out and rest", shown);
-        Assert.Contains("Summary Report", shown);
-        Assert.True(EnterUntil(StoryManager.GetActionIdentifier_Disqualification, 10));
-        Assert.True(EnterUntil(() => !StoryManager.IsDialoguePlaying(), 10));
-        Assert.Single(GameData.GetCalendar(), e => e.fight != null && e.fight.isStoryMode);
-        Assert.Equal("Roach", StoryManager.GetFightEventOpponent()[0]);
     }
 
     [Fact]
