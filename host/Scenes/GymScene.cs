@@ -248,7 +248,7 @@ namespace Host
             Serialized.Set(prompt, "messageText", Text(prompt.transform, "SkillMessage", ""));
             Serialized.Set(prompt, "costText", Text(prompt.transform, "SkillCost", ""));
             Serialized.Set(prompt, "acceptButton", Button(prompt.transform, "Skill_Accept", "Train", prompt.Accept));
-            Serialized.Set(prompt, "declineButton", Button(prompt.transform, "Skill_Decline", "Cancel", prompt.Decline));
+            Button(prompt.transform, "Skill_Decline", "Cancel", prompt.Decline);
             Serialized.Set(skill, "trainingPrompt", prompt);
             Serialized.Set(skill, "learnedPrompt", Add<SkillLearnedPrompt>(t, "SkillLearnedPrompt", false));
             return skill;

@@ -16,7 +16,6 @@ namespace jalnenia
         [SerializeField] private TMP_Text messageText;
         [SerializeField] private TMP_Text costText;
         [SerializeField] private Button acceptButton;
-        [SerializeField] private Button declineButton;
 
         private int cost;
         private Action<bool> onResult;
