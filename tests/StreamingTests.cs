@@ -193,6 +193,7 @@ public class StreamingTests
     {
         JToken tokens = TokensFromServer("fiona");
         BootWithSavedTokens("Sandbox", (string)tokens["access_token"], (string)tokens["refresh_token"]);
+        GameData.SetCurrentDate(new LocalDate(27, 0, 1)); // near a month's end: the fight falls in the next month
         Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
         GameData.AddBoxer(boxer);
         Assert.True(App.MuxyManager.IsOpponentPollActive);
@@ -203,7 +204,7 @@ public class StreamingTests
 
         LocalDate today = GameData.GetCurrentDate();
         CalendarEvent booked = GameData.GetCalendar().Single(e => boxer.IsScheduledForFight(e.date));
-        int days = booked.date.Day - today.Day;
+        int days = booked.date.GetElapsedDays - today.GetElapsedDays;
         Assert.InRange(days, 3, 10);
         Assert.Contains("Viewer1", App.MuxyManager.TwitchOpponents);
         Assert.Contains($"A match has been scheduled against Viewer1 in {days} days.", TestGame.Run("show"));

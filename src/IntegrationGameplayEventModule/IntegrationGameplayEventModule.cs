@@ -128,7 +128,7 @@ namespace IntegrationGameplayEventModule
                             boxer.AddScheduleForFight(foundDate);
 
                             //Automatically add a fight day in the boxer's schedule (overrides if a workout has been scheduled)
-                            int daysFromNow = foundDate.Day - startDate.Day;
+                            int daysFromNow = foundDate.GetElapsedDays - startDate.GetElapsedDays;
 
                             //If the fight is less than 7 days from now, sync the boxer's schedule
                             if (daysFromNow < 7)
@@ -139,8 +139,8 @@ namespace IntegrationGameplayEventModule
                                 // If the boxer has scheduled trainings, then update the corresponding day
                                 if (scheduled != null)
                                 {
-                                    // daysFromNow is between 3 and 6 here, so the schedule must
-                                    // hold at least seven entries, one per day from today.
+                                    // daysFromNow counts days across a month's end, so it is 3 to 6 here
+                                    // and the schedule must hold at least seven entries, one per day from today.
                                     scheduled[daysFromNow].workout = WorkoutType.FightDay;
                                 }
 
