@@ -139,8 +139,15 @@ public class StreamingTests
         Assert.False(TwitchApiAuth.Instance.IsAuthenticated);
         Assert.Contains("TwitchWaitingText", TestGame.Run("show"));
 
+        var console = Console.Out;
+        var log = new System.IO.StringWriter();
+        Console.SetOut(log);
         Assert.Equal(HttpStatusCode.OK, Send($"activate?user_code={code}&login=dana").StatusCode);
         Assert.True(Until(() => TwitchApiAuth.Instance.IsAuthenticated && PlayerPrefs.GetString("TwitchAPIUserId") != ""));
+        // The channel's rewards are listed for the user of the login the sign-in saved.
+        bool listed = Until(() => log.ToString().Contains($"broadcaster {PlayerPrefs.GetString("TwitchAPIUserId")}[dana]"));
+        Console.SetOut(console);
+        Assert.True(listed);
         Assert.True(ValidAtHelix(SavedAccessToken()));
         Assert.Equal("dana", PlayerPrefs.GetString("TwitchAPIUsername"));
         Assert.Contains("StreamingConnectedText", TestGame.Run("show"));

@@ -87,11 +87,11 @@ namespace jalnenia
 
         private void Update()
         {
-            // Copies the auth flag only once it becomes true; the API is built again on that first
-            // change.
+            // Copies the auth flag only once it becomes true and the sign-in has saved the login;
+            // the API is built again on that first change.
             if(!this._isAuthenticated)
             {
-                this._isAuthenticated = this.twitchApiAuth.IsAuthenticated;
+                this._isAuthenticated = this.twitchApiAuth.IsAuthenticated && PlayerPrefs.GetString(TWITCH_PLAYERPREF_USERNAME, "") != "";
                 if (this._isAuthenticated)
                 {
                     Debug.Log("Twitch API is Authenticated");

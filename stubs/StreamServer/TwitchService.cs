@@ -144,7 +144,7 @@ namespace StreamServer
                     User user = Bearer(request);
                     if (user == null)
                         return Results.Json(new { error = "Unauthorized", status = 401, message = "Invalid OAuth token" }, statusCode: 401);
-                    IEnumerable<User> found = !string.IsNullOrEmpty(login) ? users.Values.Where(u => u.Login == login.ToLowerInvariant())
+                    IEnumerable<User> found = request.Query.ContainsKey("login") ? users.Values.Where(u => u.Login == login?.ToLowerInvariant())
                         : !string.IsNullOrEmpty(id) ? users.Values.Where(u => u.Id == id) : new[] { user };
                     return Results.Json(new
                     {

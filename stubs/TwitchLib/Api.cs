@@ -84,7 +84,7 @@ namespace TwitchLib.Api.Helix
         public Task<GetUsersResponse> GetUsersAsync(List<string> ids = null, List<string> logins = null, string accessToken = null)
         {
             var query = (ids ?? new List<string>()).Where(i => !string.IsNullOrEmpty(i)).Select(i => new KeyValuePair<string, string>("id", i))
-                .Concat((logins ?? new List<string>()).Where(l => !string.IsNullOrEmpty(l)).Select(l => new KeyValuePair<string, string>("login", l)));
+                .Concat((logins ?? new List<string>()).Select(l => new KeyValuePair<string, string>("login", l)));
             return StandInServer.HelixGet<GetUsersResponse>(settings, accessToken, "users", query.ToList());
         }
     }
