@@ -106,7 +106,15 @@ public class StreamingTests
     [Fact]
     public void WrongPinAlertsAndTheRightPinSavesCipheredTokensAndOpensTwitchSignIn()
     {
-        Boot("Title");
+        _ = server.Value;
+        TestGame.Boot("Title");
+        // Until MuxyManager has set up GameLink, the panel shows no status and no Connect.
+        TestGame.Run("click StreamingButton");
+        string early = TestGame.Run("show");
+        Assert.DoesNotContain("StreamingConnectedText", early);
+        Assert.DoesNotContain("MuxyConnectButton", early);
+        Until(() => false, 0.5);
+        TestGame.Seconds(3);
         ConnectMuxy("WRONG1");
         Assert.True(Until(() => App.AlertManager.IsOpen));
         Assert.Contains("Incorrect PIN", TestGame.Run("show"));

@@ -67,6 +67,9 @@ namespace Host
             };
             Button(p, "TwitchActivateButton", "Open the Twitch activation page", auth.OpenTwitchActivateURL);
             TMP_InputField codeDisplay = Child(p, "TwitchCodeDisplay").AddComponent<TMP_InputField>();
+            // Hidden as the scene holds them until ChangeStatusText shows one set or the other.
+            foreach (GameObject hidden in new List<GameObject>(disconnectButtons) { getPin, connect, disconnect })
+                hidden.SetActive(false);
 
             Serialized.Set(apiPanel, "pinButton", getPin);
             Serialized.Set(apiPanel, "disconnectButton", disconnect);
@@ -74,7 +77,7 @@ namespace Host
             GameObject pollPanel = Child(root.transform, "MuxyPollPanel");
             pollPanel.SetActive(false);
             pollPanel.AddComponent<MuxyPollPanel>();
-            Text(pollPanel.transform, "MuxyPollText", "Audience poll running: viewers vote in the Muxy extension");
+            SceneParts.Text(pollPanel.transform, "MuxyPollText", "Audience poll running: viewers vote in the Muxy extension");
 
             muxy.codeInput = pin;
             Serialized.Set(muxy, "pinInputField", pin);
@@ -116,9 +119,12 @@ namespace Host
             root.SetActive(true);
         }
 
+        /// <summary>A status or toggle text, hidden as the scene holds it until MuxyManager shows it.</summary>
         private static GameObject Text(Transform parent, string name, string text)
         {
-            return SceneParts.Text(parent, name, text).gameObject;
+            GameObject shown = SceneParts.Text(parent, name, text).gameObject;
+            shown.SetActive(false);
+            return shown;
         }
 
         private static GameObject Button(Transform parent, string name, string label, Action onClick)
