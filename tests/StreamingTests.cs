@@ -259,6 +259,12 @@ public class StreamingTests
         Assert.Equal(GameData.GetCurrentDate() + 7, GameData.TrinketTriggerDate);
         Assert.True(Until(() => App.MuxyManager.GetTrinketsQueue().Count == 1));
         Assert.Equal(offered[0], App.MuxyManager.GetTrinketsQueue()[0].Name);
+
+        // Once a first fight is behind the player (the fight completes AfterFight), the office hands it over.
+        GameData.SetTutorialCompleted(TutorialType.AfterFight.ToString());
+        TestGame.Run("scene Office");
+        Assert.True(Until(() => TestGame.Run("show").Contains("NewTrinketName: " + offered[0])));
+        Assert.Single(GameData.GetOwnedTrinkets(), t => t.Name == offered[0]);
     }
 
     [Fact]

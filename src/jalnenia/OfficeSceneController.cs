@@ -468,7 +468,7 @@ namespace jalnenia
 
         /// <summary>
         /// Each step quits early unless Muxy is authenticated, at least one boxer is owned and the
-        /// PostMatch tutorial is done. Queued trinkets, queued events and polls are applied only
+        /// AfterFight tutorial is done. Queued trinkets, queued events and polls are applied only
         /// when the Muxy save slot matches the active save slot, so audience results never reach
         /// another save.
         /// </summary>
@@ -480,7 +480,7 @@ namespace jalnenia
             if (GameData.GetOwnedBoxers().Count < 1)
                 yield break;
 
-            if (!GameData.GetTutorialCompleted("PostMatch"))
+            if (!GameData.GetTutorialCompleted(TutorialType.AfterFight.ToString()))
                 yield break;
 
             if (App.MuxyManager.GetTrinketsQueue().Count > 0)
