@@ -265,6 +265,10 @@ public class StreamingTests
         TestGame.Run("scene Office");
         Assert.True(Until(() => TestGame.Run("show").Contains("NewTrinketName: " + offered[0])));
         Assert.Single(GameData.GetOwnedTrinkets(), t => t.Name == offered[0]);
+        TestGame.Run("scene Gym");
+        TestGame.Run("scene Office");
+        Until(() => false, 1); // and only once
+        Assert.Single(GameData.GetOwnedTrinkets(), t => t.Name == offered[0]);
     }
 
     [Fact]

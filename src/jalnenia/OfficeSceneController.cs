@@ -495,6 +495,7 @@ namespace jalnenia
                         GameData.AddTrinket(trinket);
                         GameData.Save();
                     }
+                    App.MuxyManager.GetTrinketsQueue().Clear();
                 }
             }
             if (App.MuxyManager.GetEventsQueue().Count > 0)
@@ -505,6 +506,7 @@ namespace jalnenia
                     {
                         PlayDailyEvent(ev, true);
                     }
+                    App.MuxyManager.GetEventsQueue().Clear();
                 }
             }
 
