@@ -106,7 +106,15 @@ public class StreamingTests
     [Fact]
     public void WrongPinAlertsAndTheRightPinSavesCipheredTokensAndOpensTwitchSignIn()
     {
-        Boot("Title");
+        _ = server.Value;
+        TestGame.Boot("Title");
+        // Until MuxyManager has set up GameLink, the panel shows no status and no Connect.
+        TestGame.Run("click StreamingButton");
+        string early = TestGame.Run("show");
+        Assert.DoesNotContain("StreamingConnectedText", early);
+        Assert.DoesNotContain("MuxyConnectButton", early);
+        Until(() => false, 0.5);
+        TestGame.Seconds(3);
         ConnectMuxy("WRONG1");
         Assert.True(Until(() => App.AlertManager.IsOpen));
         Assert.Contains("Incorrect PIN", TestGame.Run("show"));
@@ -139,8 +147,15 @@ public class StreamingTests
         Assert.False(TwitchApiAuth.Instance.IsAuthenticated);
         Assert.Contains("TwitchWaitingText", TestGame.Run("show"));
 
+        var console = Console.Out;
+        var log = new System.IO.StringWriter();
+        Console.SetOut(log);
         Assert.Equal(HttpStatusCode.OK, Send($"activate?user_code={code}&login=dana").StatusCode);
         Assert.True(Until(() => TwitchApiAuth.Instance.IsAuthenticated && PlayerPrefs.GetString("TwitchAPIUserId") != ""));
+        // The channel's rewards are listed for the user of the login the sign-in saved.
+        bool listed = Until(() => log.ToString().Contains($"broadcaster {PlayerPrefs.GetString("TwitchAPIUserId")}[dana]"));
+        Console.SetOut(console);
+        Assert.True(listed);
         Assert.True(ValidAtHelix(SavedAccessToken()));
         Assert.Equal("dana", PlayerPrefs.GetString("TwitchAPIUsername"));
         Assert.Contains("StreamingConnectedText", TestGame.Run("show"));
@@ -192,6 +207,7 @@ public class StreamingTests
     {
         JToken tokens = TokensFromServer("fiona");
         BootWithSavedTokens("Sandbox", (string)tokens["access_token"], (string)tokens["refresh_token"]);
+        GameData.SetCurrentDate(new LocalDate(27, 0, 1)); // near a month's end: the fight falls in the next month
         Boxer boxer = App.BoxersManager.GenerateBoxer(BoxerTier.Amateur, "", "", false, false, false, false);
         GameData.AddBoxer(boxer);
         Assert.True(App.MuxyManager.IsOpponentPollActive);
@@ -202,7 +218,7 @@ public class StreamingTests
 
         LocalDate today = GameData.GetCurrentDate();
         CalendarEvent booked = GameData.GetCalendar().Single(e => boxer.IsScheduledForFight(e.date));
-        int days = booked.date.Day - today.Day;
+        int days = booked.date.GetElapsedDays - today.GetElapsedDays;
         Assert.InRange(days, 3, 10);
         Assert.Contains("Viewer1", App.MuxyManager.TwitchOpponents);
         Assert.Contains($"A match has been scheduled against Viewer1 in {days} days.", TestGame.Run("show"));
@@ -240,6 +256,16 @@ public class StreamingTests
         Assert.Equal(GameData.GetCurrentDate() + 7, GameData.TrinketTriggerDate);
         Assert.True(Until(() => App.MuxyManager.GetTrinketsQueue().Count == 1));
         Assert.Equal(offered[0], App.MuxyManager.GetTrinketsQueue()[0].Name);
+
+        // Once a first fight is behind the player (the fight completes AfterFight), the office hands it over.
+        GameData.SetTutorialCompleted(TutorialType.AfterFight.ToString());
+        TestGame.Run("scene Office");
+        Assert.True(Until(() => TestGame.Run("show").Contains("NewTrinketName: " + offered[0])));
+        Assert.Single(GameData.GetOwnedTrinkets(), t => t.Name == offered[0]);
+        TestGame.Run("scene Gym");
+        TestGame.Run("scene Office");
+        Until(() => false, 1); // and only once
+        Assert.Single(GameData.GetOwnedTrinkets(), t => t.Name == offered[0]);
     }
 
     [Fact]
