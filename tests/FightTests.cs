@@ -175,6 +175,10 @@ public class FightTests
         Assert.Contains(manager.StageResults[0], m => m.Winner == fight.BoxerOpponent);
         Assert.False(manager.IsCompetitionLastStage);
         Assert.Equal(FightResult.Winner, fight.BoxerPlayer.GetLastMatchResults().fightResult);
+
+        // The next stage is fought punch after punch.
+        Assert.True(EnterUntil(() => fight.IsFightOngoing && !App.TutorialManager.IsOpen));
+        Assert.True(EngineLoop.RunUntil(() => fight.PlayerController.PunchesThrown > 1, 10f));
     }
 
     [Fact]

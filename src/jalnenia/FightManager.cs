@@ -191,6 +191,9 @@ namespace jalnenia
             controller.PlayerKnocked = false;
             controller.MinigamePlayed = false;
             controller.ResetItemRoundUsability();
+            // The end of the stage paused the boxers' animations.
+            controller.PlayerController.Animator.Resume();
+            controller.OpponentController.Animator.Resume();
             foreach (var particle in controller.endMatchParticles)
                 particle.SetActive(false);
 
