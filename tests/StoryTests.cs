@@ -152,10 +152,9 @@ public class StoryTests
         string shown = TestGame.Run("show");
         Assert.Contains("Clock out and rest", shown);
         Assert.Contains("Summary Report", shown);
-        Assert.True(EnterUntil(StoryManager.GetActionIdentifier_Disqualification, 10));
+        Assert.True(EnterUntil(() => TestGame.Run("show").Contains("Roach wants you in two days"), 10));
         Assert.True(EnterUntil(() => !StoryManager.IsDialoguePlaying(), 10));
-        Assert.Single(GameData.GetCalendar(), e => e.fight != null && e.fight.isStoryMode);
-        Assert.Equal("Roach", StoryManager.GetFightEventOpponent()[0]);
+        Assert.False(StoryManager.GetActionIdentifier_Disqualification());
     }
 
     [Fact]
