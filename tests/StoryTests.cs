@@ -193,4 +193,17 @@ public class StoryTests
         Assert.Null(StoryManager.GetFightEventOpponent());
         Assert.False(StoryManager.GetActionIdentifier_Disqualification());
     }
+
+    [Fact]
+    public void TheTitleFightWonByKOPlaysTheLastSceneAndTheStoryEndsInTheOffice()
+    {
+        StoryAt("Win_By_KO");
+        FightSceneController fight = OpenStoryFight();
+        fight.OpponentController.TakeHit(9999, 9999, false, false, fight.PlayerController);
+
+        Assert.True(EngineLoop.RunUntil(() => TestGame.Run("show").Contains("Martinez is down"), 5f));
+        Assert.True(EnterUntil(() => !StoryManager.IsActive(), 100));
+        Assert.True(SceneManager.GetSceneByName("Office").isLoaded);
+    }
+
 }

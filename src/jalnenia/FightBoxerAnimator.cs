@@ -93,6 +93,12 @@ namespace jalnenia
             running = false;
             OnAnimationFinished?.Invoke();
 
+            // The KO clip's animation event: a knockout that has ended the match goes on to the
+            // fight scene's PauseKOAnimation.
+            FightSceneController fight = finished == BoxerAnim.KO ? FindObjectOfType<FightSceneController>() : null;
+            if (fight != null && !fight.IsMatchOngoing)
+                fight.StartCoroutine(fight.PauseKOAnimation());
+
             // Nothing took over from the finished animation (a KO stays down).
             if (!running && CurrentAnim == finished)
                 OnNoAnimationsRunning?.Invoke();

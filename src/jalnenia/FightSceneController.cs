@@ -1356,6 +1356,8 @@ namespace jalnenia
 
         internal IEnumerator PauseKOAnimation()
         {
+            // The knockout's EndRound may have ended the match already; it is not ended twice.
+            bool matchEnded = !IsMatchOngoing;
             if (!StoryManager.IsDialoguePlaying())
                 App.AudioManager.PlaySfx($"Large Crowd Applause 0{Random.Range(1, 6)}", 0.8f);
             
@@ -1376,7 +1378,8 @@ namespace jalnenia
                 StoryModeWin();
             }
             
-            EndMatch();
+            if (!matchEnded)
+                EndMatch();
         }
         
         internal IEnumerator EndMatchAnimations(bool KO = false)
