@@ -206,4 +206,12 @@ public class StoryTests
         Assert.True(SceneManager.GetSceneByName("Office").isLoaded);
     }
 
+    [Fact]
+    public void AStorySavedBesideACareerSaveLoadsAsTheStory()
+    {
+        TestGame.Boot("Office");
+        TestGame.Boot("Story", false);
+        TestGame.Boot("Story", false);
+        Assert.Equal(GameMode.StoryMode, GameData.GetGameMode());
+    }
 }

@@ -58,6 +58,18 @@ namespace Host
             {
                 if (GameData.Current == null || GameData.GetGameMode() != GameMode.StoryMode)
                 {
+                    // The game's first load is the career's, which MuxyManager answers by loading
+                    // the career again; the story is loaded after it, so it stays.
+                    try
+                    {
+                        await DataManager.LoadAllAsync(GameMode.CareerMode);
+                    }
+                    catch (System.Exception)
+                    {
+                        DataManager.NewGame(GameMode.CareerMode);
+                        await DataManager.LoadAllAsync(GameMode.CareerMode);
+                    }
+
                     try
                     {
                         await DataManager.LoadAllAsync(GameMode.StoryMode);
