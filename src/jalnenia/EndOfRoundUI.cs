@@ -342,6 +342,9 @@ namespace jalnenia
 		protected virtual void UpdateSelection(bool force = false, bool apply = true)
 		{
 			var currentSelection = App.InputManager.GetCurrentSelection();
+			// A tutorial or prompt over the panel clears the selection: nothing to show until it is back.
+			if (currentSelection == null)
+				return;
 			if (force || currentSelection != App.InputManager.LastSelection)
 			{
 				var tempIndex = 0;
