@@ -17,7 +17,6 @@ namespace UnityEngine.InputSystem
         private readonly HashSet<Key> pending = new HashSet<Key>();
 
         public static Keyboard current { get; } = new Keyboard();
-        public ButtonControl anyKey { get; } = new ButtonControl();
         public KeyControl this[Key key] => keys.TryGetValue(key, out var c) ? c : keys[key] = new KeyControl();
 
         /// <summary>The key is pressed during the next frame, then released.</summary>
@@ -29,7 +28,6 @@ namespace UnityEngine.InputSystem
             {
                 foreach (var k in pending) _ = this[k];
                 foreach (var kv in keys) kv.Value.Advance(pending.Contains(kv.Key));
-                anyKey.Advance(pending.Count > 0);
                 pending.Clear();
             }
         }
@@ -38,7 +36,6 @@ namespace UnityEngine.InputSystem
         {
             lock (pending) pending.Clear();
             foreach (var k in keys.Values) k.Advance(false);
-            anyKey.Advance(false);
         }
     }
 

@@ -17,7 +17,7 @@ namespace StreamServer
         private const int TokenSeconds = 14400;
 
         private class User { public string Id, Login, DisplayName; public List<Reward> Rewards = new List<Reward>(); }
-        private class Reward { public string Id, Title; public int Cost; }
+        private class Reward { public string Id, Title; }
         private class DeviceCode { public string Code, UserCode, Scopes, ClientId; public DateTime Expires; public User ApprovedBy; }
         private class Token { public string Access, Refresh, ClientId, Scopes; public User User; public DateTime Expires; }
         private class Listener { public WebSocket Socket; public HashSet<string> Topics = new HashSet<string>(); }
@@ -39,8 +39,8 @@ namespace StreamServer
             if (!users.TryGetValue(login, out User user))
             {
                 user = new User { Id = Random.Shared.Next(10000000, 99999999).ToString(), Login = login, DisplayName = char.ToUpper(login[0]) + login.Substring(1) };
-                user.Rewards.Add(new Reward { Id = Guid.NewGuid().ToString(), Title = "Play As Opponent", Cost = 5000 });
-                user.Rewards.Add(new Reward { Id = Guid.NewGuid().ToString(), Title = "Hydrate", Cost = 100 });
+                user.Rewards.Add(new Reward { Id = Guid.NewGuid().ToString(), Title = "Play As Opponent" });
+                user.Rewards.Add(new Reward { Id = Guid.NewGuid().ToString(), Title = "Hydrate" });
                 users[login] = user;
             }
             return user;
@@ -162,7 +162,7 @@ namespace StreamServer
                         return Results.Json(new { error = "Forbidden", status = 403, message = "The ID in broadcaster_id must match the user ID found in the request's OAuth token." }, statusCode: 403);
                     return Results.Json(new
                     {
-                        data = user.Rewards.Select(r => new { broadcaster_id = user.Id, broadcaster_login = user.Login, broadcaster_name = user.DisplayName, id = r.Id, title = r.Title, prompt = "", cost = r.Cost, is_enabled = true })
+                        data = user.Rewards.Select(r => new { id = r.Id, title = r.Title, is_enabled = true })
                     });
                 }
             });
@@ -196,10 +196,8 @@ namespace StreamServer
                         type = "reward-redeemed",
                         data = new
                         {
-                            timestamp = DateTime.UtcNow.ToString("o"),
                             redemption = new
                             {
-                                id = Guid.NewGuid().ToString(),
                                 user = new { display_name = viewer },
                                 reward = new { title = reward.Title }
                             }
@@ -210,7 +208,7 @@ namespace StreamServer
                     var targets = listeners.Where(l => l.Topics.Contains(topic)).ToList();
                     foreach (Listener l in targets)
                         StreamServerApp.Send(l.Socket, new { type = "MESSAGE", data = new { topic, message } });
-                    return Results.Json(new { redemption_id = redemption.data.redemption.id, delivered = targets.Count });
+                    return Results.Json(new { delivered = targets.Count });
                 }
             });
         }

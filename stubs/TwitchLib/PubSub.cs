@@ -97,7 +97,7 @@ namespace TwitchLib.PubSub
             JObject inner = JObject.Parse((string)message["data"]["message"]);
             if (topic.StartsWith("channel-points-channel-v1.") && (string)inner["type"] == "reward-redeemed")
             {
-                var args = new OnChannelPointsRewardRedeemedArgs(topic.Substring(topic.IndexOf('.') + 1), inner["data"].ToObject<RewardRedeemed>());
+                var args = new OnChannelPointsRewardRedeemedArgs(inner["data"].ToObject<RewardRedeemed>());
                 Raise(() => OnChannelPointsRewardRedeemed?.Invoke(this, args));
             }
         }
@@ -140,13 +140,11 @@ namespace TwitchLib.PubSub.Events
 {
     public class OnChannelPointsRewardRedeemedArgs : EventArgs
     {
-        public OnChannelPointsRewardRedeemedArgs(string channelId, RewardRedeemed rewardRedeemed)
+        public OnChannelPointsRewardRedeemedArgs(RewardRedeemed rewardRedeemed)
         {
-            ChannelId = channelId;
             RewardRedeemed = rewardRedeemed;
         }
 
-        public string ChannelId { get; }
         public RewardRedeemed RewardRedeemed { get; }
     }
 }
