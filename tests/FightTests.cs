@@ -108,10 +108,17 @@ public class FightTests
         Assert.Equal(FightTactic.TakeRisks, fight.PlayerController.CurrentTactic);
 
         // The speed tutorial opens the round; after it, the items' tutorial and the panel: the
-        // wheel moves down to the Water, Down to the Swab, Enter takes it.
-        Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 60f));
+        // wheel moves down to the Water, Down to the Swab, Enter takes it. Both boxers are kept on
+        // their feet, so round 1 ends on the panel and not in a knockdown.
+        Func<bool> tutorialOpen = () =>
+        {
+            fight.PlayerController.AddHP(999);
+            fight.OpponentController.AddHP(999);
+            return App.TutorialManager.IsOpen;
+        };
+        Assert.True(EngineLoop.RunUntil(tutorialOpen, 60f));
         TestGame.Run("key Enter");
-        Assert.True(EngineLoop.RunUntil(() => App.TutorialManager.IsOpen, 60f));
+        Assert.True(EngineLoop.RunUntil(tutorialOpen, 60f));
         TestGame.Run("key Enter");
         TestGame.Run("scroll MedicalContent -1");
         Assert.Contains("SelectedName: Water", TestGame.Run("show"));
@@ -169,9 +176,17 @@ public class FightTests
         Assert.Same(manager.Entrants[1], fight.BoxerOpponent);
 
         Assert.True(EnterUntil(() => fight.IsFightOngoing && !App.TutorialManager.IsOpen));
+        // Punches land before the knockout; the next stage's first round counts only its own.
+        Assert.True(EngineLoop.RunUntil(() =>
+        {
+            fight.PlayerController.AddHP(999);
+            fight.OpponentController.AddHP(999);
+            return fight.PlayerController.PunchesSuccessInRound > 0;
+        }, 30f));
         fight.OpponentController.AddHP(-9999);
         fight.KnockedOut();
         Assert.True(EnterUntil(() => manager.CurrentStage == 1 && fight.IsPreMatchOpen, 400));
+        Assert.Equal(0, fight.PlayerController.PunchesSuccessInRound);
 
         Assert.Equal(8, manager.Entrants.Count);
         Assert.Same(fight.BoxerPlayer, manager.Entrants[0]);

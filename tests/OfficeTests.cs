@@ -120,9 +120,23 @@ public class OfficeTests
         Staff doctor = GameData.GetDoctor();
         doctor.isHired = true;
         doctor.hiredDate = GameData.GetCurrentDate() - 28;
+        GameData.SetCash(5000);
 
-        Assert.Contains(ClockOut(), s => s.Contains("contract has been extended"));
-        Assert.Contains("Cash: $" + GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo("en-US")), TestGame.Run("show"));
+        // The summary and the office write the cash in the game's English, not the machine's German.
+        CultureInfo machine = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try
+        {
+            List<string> seen = ClockOut();
+            string cash = "Cash: $" + GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo("en-US"));
+            Assert.Contains(seen, s => s.Contains("contract has been extended"));
+            Assert.Contains(cash, seen.Last(s => s.Contains("SummaryText")));
+            Assert.Contains(cash, TestGame.Run("show"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = machine;
+        }
     }
 
     [Fact]

@@ -224,6 +224,15 @@ public class StreamingTests
         Assert.Contains($"A match has been scheduled against Viewer1 in {days} days.", TestGame.Run("show"));
         if (days < 7 && boxer.GetScheduledTrainings() != null)
             Assert.Equal(WorkoutType.FightDay, boxer.GetScheduledTrainings()[days].workout);
+
+        // The next redemption sees that fight, in the next month, as taken and books another day.
+        // It waits for the first one's Reconnect: a renewed token and a new socket that listens.
+        TestGame.Run("click Alert_Confirm");
+        Assert.True(Until(() => SavedAccessToken() != (string)tokens["access_token"]));
+        Until(() => false, 1);
+        Assert.True(Until(() => (int)Json("redeem", ("channel", "fiona"), ("viewer", "Viewer2"), ("reward", "Play As Opponent"))["delivered"] > 0, 5));
+        Assert.True(Until(() => GameData.GetCalendar().Count(e => boxer.IsScheduledForFight(e.date)) == 2));
+        Assert.Contains("Viewer2", App.MuxyManager.TwitchOpponents);
     }
 
     [Fact]
@@ -288,9 +297,9 @@ public class StreamingTests
         Assert.DoesNotContain("MuxyPollText", TestGame.Run("show"));
         string voted = (string)poll["poll"]["options"].Last;
         Assert.Equal(HttpStatusCode.OK, Send("muxy/vote", ("poll_id", "random-event"), ("option", (poll["poll"]["options"].Count() - 1).ToString()), ("viewer", "a")).StatusCode);
-        Assert.True(Until(() => !App.MuxyManager.IsPollRunning));
-
-        string shown = TestGame.Run("show");
+        // The poll's result comes in a callback that may arrive after the running flag clears.
+        string shown = "";
+        Assert.True(Until(() => !App.MuxyManager.IsPollRunning && (shown = TestGame.Run("show")).Contains("DailyEventTitle")));
         Assert.Contains("DailyEventTitle: " + voted.Substring(0, voted.IndexOf('_')), shown);
         Assert.Contains("Chosen by chat", shown);
         TestGame.Run("click DailyEvent_Continue");

@@ -78,14 +78,14 @@ namespace IntegrationGameplayEventModule
 
                 int minDays = 3;
                 int maxDays = 10;
-                // Day numbers are offset without rolling over the month, so the window is 3 to 10
-                // days ahead within the same month, e.g. day 25 gives 28 to 35.
+                // LocalDate rolls day numbers past the month's end into the next month, so the
+                // window is 3 to 10 days ahead, e.g. day 25 gives day 28 to the next month's day 7.
                 LocalDate timeMin = new LocalDate(startDate.Day + minDays, startDate.Month, startDate.Year);
                 LocalDate timeMax = new LocalDate(startDate.Day + maxDays, startDate.Month, startDate.Year);
 
-                // Recurring fights and calendar entries are filtered by current month only, while
-                // tournaments are queried by date range.
-                datesScheduled = App.GameManager.RecurringFights.Where(f => f.date.Month == startDate.Month && f.date.Day >= startDate.Day + minDays && f.date.Day <= startDate.Day + maxDays)
+                // Recurring fights, calendar entries and tournaments are all taken between timeMin
+                // and timeMax by date, across a month's end.
+                datesScheduled = App.GameManager.RecurringFights.Where(f => f.date >= timeMin && f.date <= timeMax)
                     .Select(f => new LocalDate(f.date.Day, f.date.Month, f.date.Year)).ToList();
 
                 //Fetch all scheduled tournament dates
@@ -98,7 +98,7 @@ namespace IntegrationGameplayEventModule
                 }
 
                 // Also checks for fight events scheduled by the player
-                List<LocalDate> onDemandFightDates = GameData.GetCalendar().Where(f => f.date.Month == startDate.Month && f.date.Day >= startDate.Day + minDays && f.date.Day <= startDate.Day + maxDays)
+                List<LocalDate> onDemandFightDates = GameData.GetCalendar().Where(f => f.date >= timeMin && f.date <= timeMax)
                 .Select(f => new LocalDate(f.date.Day, f.date.Month, f.date.Year)).ToList();
                 datesScheduled.AddRange(onDemandFightDates);
 

@@ -281,6 +281,7 @@ namespace jalnenia
         {
             PunchesThrown = 0;
             PunchesSuccess = 0;
+            PunchesSuccessInRound = 0;
             EvadedInMatch = 0;
             EvadedInRound = 0;
             HighestDamage = 0;

@@ -2,6 +2,7 @@ namespace jalnenia
 {
     using System;
     using System.Collections;
+    using System.Globalization;
     using System.Text;
     using TMPro;
     using UnityEngine;
@@ -44,7 +45,7 @@ namespace jalnenia
             StringBuilder report = new StringBuilder();
             foreach (string line in ClockTransition.DayReport)
                 report.AppendLine(line);
-            report.Append(LocalizationManager.RealtimeTextLocalization("Cash")).Append(": $").Append(GameData.GetCash().ToString("N0"));
+            report.Append(LocalizationManager.RealtimeTextLocalization("Cash")).Append(": $").Append(GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo(LocalizationManager.GetCultureInfo())));
             reportText.text = report.ToString();
 
             if (App.GameManager.CurrentSceneController != null)
