@@ -40,6 +40,14 @@ public class FightTests
         return condition();
     }
 
+    /// <summary>Heals both boxers, so that no punch knocks one down; true, to start a condition.</summary>
+    private static bool OnTheirFeet(FightSceneController fight)
+    {
+        fight.PlayerController.AddHP(999);
+        fight.OpponentController.AddHP(999);
+        return true;
+    }
+
     private static string Captured(Action action)
     {
         TextWriter original = Console.Out;
@@ -61,12 +69,7 @@ public class FightTests
         Assert.Contains("Exhibition", TestGame.Run("show"));
 
         // Both boxers are kept on their feet, so the fight goes the distance to the judges.
-        string log = Captured(() => Assert.True(EnterUntil(() =>
-        {
-            fight.PlayerController.AddHP(999);
-            fight.OpponentController.AddHP(999);
-            return GameObject.Find("ContinueResults") != null;
-        })));
+        string log = Captured(() => Assert.True(EnterUntil(() => OnTheirFeet(fight) && GameObject.Find("ContinueResults") != null)));
 
         Assert.Contains("Results: " + player.GetFullName(), log);
         FightResult result = player.GetLastMatchResults().fightResult;
@@ -110,15 +113,9 @@ public class FightTests
         // The speed tutorial opens the round; after it, the items' tutorial and the panel: the
         // wheel moves down to the Water, Down to the Swab, Enter takes it. Both boxers are kept on
         // their feet, so round 1 ends on the panel and not in a knockdown.
-        Func<bool> tutorialOpen = () =>
-        {
-            fight.PlayerController.AddHP(999);
-            fight.OpponentController.AddHP(999);
-            return App.TutorialManager.IsOpen;
-        };
-        Assert.True(EngineLoop.RunUntil(tutorialOpen, 60f));
+        Assert.True(EngineLoop.RunUntil(() => OnTheirFeet(fight) && App.TutorialManager.IsOpen, 60f));
         TestGame.Run("key Enter");
-        Assert.True(EngineLoop.RunUntil(tutorialOpen, 60f));
+        Assert.True(EngineLoop.RunUntil(() => OnTheirFeet(fight) && App.TutorialManager.IsOpen, 60f));
         TestGame.Run("key Enter");
         TestGame.Run("scroll MedicalContent -1");
         Assert.Contains("SelectedName: Water", TestGame.Run("show"));
@@ -177,12 +174,7 @@ public class FightTests
 
         Assert.True(EnterUntil(() => fight.IsFightOngoing && !App.TutorialManager.IsOpen));
         // Punches land before the knockout; the next stage's first round counts only its own.
-        Assert.True(EngineLoop.RunUntil(() =>
-        {
-            fight.PlayerController.AddHP(999);
-            fight.OpponentController.AddHP(999);
-            return fight.PlayerController.PunchesSuccessInRound > 0;
-        }, 30f));
+        Assert.True(EngineLoop.RunUntil(() => OnTheirFeet(fight) && fight.PlayerController.PunchesSuccessInRound > 0, 30f));
         fight.OpponentController.AddHP(-9999);
         fight.KnockedOut();
         Assert.True(EnterUntil(() => manager.CurrentStage == 1 && fight.IsPreMatchOpen, 400));
