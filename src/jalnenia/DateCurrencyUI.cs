@@ -15,7 +15,15 @@ namespace jalnenia
         public void UpdateDate()
         {
             dateText.text = FormatDate(GameData.GetCurrentDate());
-            cashText.text = "$" + GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo(LocalizationManager.GetCultureInfo()));
+            cashText.text = "$" + FormatCash(GameData.GetCash());
+        }
+
+        /// <summary>
+        /// The cash in the game language's culture, as "1,000" in English and "1.000" in Spanish.
+        /// </summary>
+        public static string FormatCash(int cash)
+        {
+            return cash.ToString("N0", CultureInfo.GetCultureInfo(LocalizationManager.GetCultureInfo()));
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ namespace jalnenia
 {
     using System;
     using System.Collections;
-    using System.Globalization;
     using System.Text;
     using TMPro;
     using UnityEngine;
@@ -45,7 +44,7 @@ namespace jalnenia
             StringBuilder report = new StringBuilder();
             foreach (string line in ClockTransition.DayReport)
                 report.AppendLine(line);
-            report.Append(LocalizationManager.RealtimeTextLocalization("Cash")).Append(": $").Append(GameData.GetCash().ToString("N0", CultureInfo.GetCultureInfo(LocalizationManager.GetCultureInfo())));
+            report.Append(LocalizationManager.RealtimeTextLocalization("Cash")).Append(": $").Append(DateCurrencyUI.FormatCash(GameData.GetCash()));
             reportText.text = report.ToString();
 
             if (App.GameManager.CurrentSceneController != null)
