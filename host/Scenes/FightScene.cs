@@ -229,7 +229,7 @@ namespace Host
             Text(Button(t, isStart ? "StartFight" : "ReturnToFight", panel.ReturnToFight).transform, "Label", "Fight!");
 
             Serialized.Set(panel, "animator", go.AddComponent<Animator>());
-            Serialized.Set(panel, "maxDuration", 15f);
+            Serialized.Set(panel, "maxDuration", 20f);
             Serialized.Set(panel, "disableTime", 0.5f);
             Serialized.Set(panel, "timerTextPlayer", timer.GetComponent<TextAnimatorPlayer>());
             Serialized.Set(panel, "timerTMPro", timer.GetComponent<TextMeshProUGUI>());
