@@ -131,6 +131,14 @@ public class StreamingTests
         // The Twitch half follows: a device code is requested and shown.
         Assert.True(Until(() => !string.IsNullOrEmpty(TwitchApiAuth.Instance.UserCode)));
         Assert.Contains("input TwitchCodeDisplay: \"" + TwitchApiAuth.Instance.UserCode + "\"", TestGame.Run("show"));
+
+        // A refresh-token reconnect in the same session sends the token the PIN sign-in got; the
+        // server knows it, so the token stays saved and the pending keep-alive does not disconnect.
+        App.MuxyManager.OnClickAuthWithRefreshToken();
+        Until(() => false, 0.5);
+        TestGame.Seconds(20);
+        Assert.True(App.MuxyManager.IsMuxyAuthenticated);
+        Assert.Equal(refresh, PlayerPrefs.GetString("MuxyGameLinkRefreshToken"));
     }
 
     [Fact]
@@ -242,7 +250,10 @@ public class StreamingTests
         ConnectMuxy((string)Json("muxy/pin")["pin"]);
         Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
         App.MuxyManager.ResetToDefault();
-        Assert.False(App.MuxyManager.IsTacticPollActive);
+        Assert.False(App.MuxyManager.IsTacticPollActive || App.MuxyManager.IsOpponentItemPollActive);
+        // The control toggle switches the tactic and the item polls together.
+        App.MuxyManager.StartEnemyControlPoll();
+        Assert.True(App.MuxyManager.IsTacticPollActive && App.MuxyManager.IsOpponentItemPollActive);
 
         // The swab is on cooldown, so the item poll offers three choices and Ice Pack keeps slot 3.
         App.MuxyManager.TriggerPoll(MuxyManager.PollTypes.TacticAndItem, false, true);

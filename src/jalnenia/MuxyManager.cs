@@ -202,13 +202,13 @@ namespace jalnenia
 
 		/// <summary>
 		/// Polls every 3 seconds while the Muxy waiting text is visible. From the sixth check
-		/// (attempts reaches 5, about 15 seconds in) each pass disconnects, and disconnecting hides
-		/// that text, which ends the loop.
+		/// (attempts reaches 5, about 15 seconds in) each pass disconnects unless GameLink has
+		/// authenticated meanwhile, and disconnecting hides that text, which ends the loop.
 		/// </summary>
 		IEnumerator PendingKeepAlive() {
 			int attempts = 0;
 			while (muxyWaitingText.activeSelf) {
-				if (attempts >= 5)
+				if (attempts >= 5 && !GameLink.IsAuthenticated())
 					DisconnectMuxyGameLink();
 				yield return new WaitForSeconds(3f);
 				attempts++;
@@ -484,9 +484,8 @@ namespace jalnenia
 					string temp = message.Substring(start);
 					muxyAR = new MuxyAuthResponse();
 					muxyAR.root = JsonConvert.DeserializeObject<MuxyAuthResponse.Root>(temp);
-					// This local shadows the field muxyRefreshToken; the field is not updated
-					// here, and OnClickAuthWithRefreshToken keeps using the value read at startup.
-					string muxyRefreshToken = muxyAR.root.data.refresh;
+					// The field keeps the new token for OnClickAuthWithRefreshToken.
+					muxyRefreshToken = muxyAR.root.data.refresh;
 
 					if (muxyAR.root.data.jwt != null) {
 						SaveTwitchInfo(muxyAR.root);
@@ -534,8 +533,9 @@ namespace jalnenia
 		/// </summary>
 		public void ResetToDefault() {
 			isOpponentControlActive = true;
-			// StartEnemyControlPoll flips the tactic flag too; left as it was, a reset turned it on.
+			// StartEnemyControlPoll flips the tactic and item flags too; left as they were, a reset turned them on.
 			isTacticPollActive = true;
+			isOpponentItemPollActive = true;
 			isEventPollActive = true;
 			isTrinketPollActive = true;
 			IsOpponentPollActive = true;
@@ -561,13 +561,14 @@ namespace jalnenia
 		}
 
 		/// <summary>
-		/// Both flags are toggled independently; if they ever differ the saved item and tactic keys
-		/// disagree, and CheckSavedToggles then restores control as off.
+		/// The three flags are toggled independently; if they ever differ the saved item and tactic
+		/// keys disagree, and CheckSavedToggles then restores control as off.
 		/// </summary>
 		public void StartEnemyControlPoll() {
 			if (App.TutorialManager.IsOpen) return;
 			isOpponentControlActive = !isOpponentControlActive;
 			isTacticPollActive = !isTacticPollActive;
+			isOpponentItemPollActive = !isOpponentItemPollActive;
 
 			tacticAndItemPollToggleOn.SetActive(isOpponentControlActive);
 			tacticAndItemPollToggleOff.SetActive(!isOpponentControlActive);
