@@ -117,6 +117,7 @@ namespace IntegrationGameplayEventModule
 
                 if (foundDay)
                 {
+                    bool booked = false;
                     foreach (Boxer boxer in GameData.GetOwnedBoxers())
                     {
                         // Only the first owned boxer who is free that day gets the fight; the loop
@@ -150,6 +151,7 @@ namespace IntegrationGameplayEventModule
 
                             Debug.Log("Booked successfully");
                             App.AlertManager.ShowAlert("Viewer Opponent", $"A match has been scheduled against {twitchApiData.redeemerUsername} in {daysFromNow} days.", "Continue");
+                            booked = true;
                             break;
                         }
                         else
@@ -157,9 +159,9 @@ namespace IntegrationGameplayEventModule
                             Debug.Log("Boxer is already booked");
                         }
                     }
-                    // This alert fires even when every boxer was already booked and nothing was
-                    // scheduled.
-                    App.AlertManager.ShowAlert("Play As Opponent", "A fight has been booked by a Twitch viewer", "Continue", null, null, false, true);
+                    // Only a fight that was scheduled is announced.
+                    if (booked)
+                        App.AlertManager.ShowAlert("Play As Opponent", "A fight has been booked by a Twitch viewer", "Continue", null, null, false, true);
                 }
                 else
                 {
