@@ -204,6 +204,13 @@ public class StreamingTests
         Assert.True(Until(() => SavedAccessToken() != second));
         Assert.True(ValidAtHelix(SavedAccessToken()));
 
+        // A refresh the server refuses during the session signs Twitch out and asks for a new sign-in.
+        ConnectMuxy((string)Json("muxy/pin")["pin"]);
+        Assert.True(Until(() => App.MuxyManager.IsConnected));
+        PlayerPrefs.SetString(RefreshKey, "revoked");
+        TwitchApiAuth.Instance.Reconnect();
+        Assert.True(Until(() => !TwitchApiAuth.Instance.IsAuthenticated && !string.IsNullOrEmpty(TwitchApiAuth.Instance.UserCode), 5));
+
         // A refresh token the server does not know leaves the game signed out.
         BootWithSavedTokens("Title", first, "not-a-refresh-token");
         Until(() => false, 2);

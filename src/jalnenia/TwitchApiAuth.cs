@@ -284,6 +284,10 @@ namespace jalnenia
                             {
                                 this.twitchIntegrationStatus = TwitchIntegrationStatus.AuthorizationPending;
                             }
+                            // A refused refresh signs Twitch out; with Muxy signed in, OpenPollSettings
+                            // then asks for a new device-code sign-in.
+                            UpdateMenu(this.twitchIntegrationStatus);
+                            App.MuxyManager.OpenPollSettings();
                         }
                     }
                 }
