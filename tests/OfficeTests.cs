@@ -114,7 +114,7 @@ public class OfficeTests
     }
 
     [Fact]
-    public void TheOfficeShowsTheCashLeftAfterAnExtendedContract()
+    public void TheOfficeShowsTheCashLeftAfterAnExtendedContractAndTheSurprisePackage()
     {
         OpenOffice();
         Staff doctor = GameData.GetDoctor();
@@ -137,6 +137,15 @@ public class OfficeTests
         {
             CultureInfo.CurrentCulture = machine;
         }
+
+        // December 10: the surprise package fell due yesterday; paid, its next date is in January.
+        GameData.SetCurrentDate(new LocalDate(10, 11, 0));
+        GameData.SetSurprisePackage(GameData.GetCurrentDate() - 1, true);
+        ClockOut();
+        Assert.Equal(GameData.GetCurrentDate() + 28, GameData.SuprisePackageData.Item1);
+        int paid = GameData.GetCash();
+        ClockOut();
+        Assert.Equal(paid, GameData.GetCash());
     }
 
     [Fact]
@@ -319,6 +328,13 @@ public class OfficeTests
         Assert.DoesNotContain("RecordsLayout_List", shown);
         Assert.DoesNotContain("RecordStar", shown);
         Assert.False(GameData.OfficeRecordStar());
+
+        // A menu button assigned for the highlight is the one selected.
+        UnityEngine.GameObject trinkets = UnityEngine.GameObject.Find("Trinkets_Button");
+        Office.AssignedHighlightButton = trinkets;
+        Office.HighlightAButtonInMenu();
+        TestGame.Seconds(0.5f);
+        Assert.Same(trinkets, App.InputManager.GetCurrentSelection());
     }
 
     [Fact]

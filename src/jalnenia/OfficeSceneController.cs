@@ -572,14 +572,11 @@ namespace jalnenia
                     // passed.
                     TimeSpan timeSpan = GameData.GetCurrentDate().ToDateTime().Subtract(boxer.GetLastFightDate().ToDateTime());
 
-                    if (boxer.GetLastMatchResults() != null)
-                    {
-                        if (boxer.GetLastMatchResults().fightType.Equals(FightType.ChampionFight) &&
+                    if (boxer.GetLastMatchResults() != null && boxer.GetLastMatchResults().fightType.Equals(FightType.ChampionFight) &&
                    boxer.GetLastMatchResults().fightResult.Equals(FightResult.Winner) && !boxer.GetCongratulated())
-                        {
-                            PlayBoxerDialogue(boxer, "Championship Won");
-                            boxer.SetCongratulated(true);
-                        }
+                    {
+                        PlayBoxerDialogue(boxer, "Championship Won");
+                        boxer.SetCongratulated(true);
                     }
                     else if (timeSpan.TotalDays > 21)
                     {
@@ -696,9 +693,8 @@ namespace jalnenia
             if (GameData.GetGameMode() == GameMode.StoryMode)
                 return;
 
-            // The loop indexes a list that TurnOwnedBoxerToRival may shrink, so with two
-            // burned-out boxers next to each other the second one can be skipped until the next
-            // day.
+            // TurnOwnedBoxerToRival takes the boxer out of the list, so the index stays on the
+            // boxer that moved into its place.
             for (int i = 0; i < boxers.Count; i++)
             {
                 var boxer = boxers[i];
@@ -706,6 +702,7 @@ namespace jalnenia
                 {
                     dailyMessages.Add(new DailyMessage("Boxer Alert", boxer.GetFullName() + "\nhas left the agency due to burn-out.", false, "Continue", "", null));
                     GameData.TurnOwnedBoxerToRival(boxer);
+                    i--;
                 }
             }
 
@@ -1018,12 +1015,9 @@ namespace jalnenia
                         Debug.Log($"{GameData.SuprisePackageData.Item1.Day}" +
                                 $" / {GameData.SuprisePackageData.Item1.Month} < {GameData.GetCurrentDate().Day}" +
                                 $" / {GameData.GetCurrentDate().Month}");
-                        // The package is due when the stored day of the same month is already
-                        // past, or when its month is earlier. On payment the next due date moves
-                        // 28 days ahead of today and 50 is debited.
-                        if ((GameData.SuprisePackageData.Item1.Month == curDate.Month)
-                            && (GameData.SuprisePackageData.Item1.Day < curDate.Day)
-                            || (GameData.SuprisePackageData.Item1.Month < curDate.Month))
+                        // The package is due once its stored date is past. On payment the next
+                        // due date moves 28 days ahead of today and 50 is debited.
+                        if (GameData.SuprisePackageData.Item1 < curDate)
 
                         {
                             App.GameManager.DebitMoney(50);
@@ -1142,7 +1136,8 @@ namespace jalnenia
         {
             if (AssignedHighlightButton != null)
             {
-                Scheduler(() => App.InputManager.StoreSelection(AssignedHighlightButton), 0.1f);
+                GameObject button = AssignedHighlightButton;
+                Scheduler(() => App.InputManager.StoreSelection(button), 0.1f);
                 AssignedHighlightButton = null;
             }
             else
