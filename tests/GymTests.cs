@@ -141,6 +141,19 @@ public class GymTests
         Assert.Equal(WorkoutType.Archery, boxer.GetScheduledTrainings()[0].workout);
         Assert.Equal(GameData.STARTING_CASH - cost, GameData.GetCash());
 
+        // A skill or fight day in the week is kept, and costs nothing.
+        foreach (WorkoutType kept in new[] { WorkoutType.SkillTraining, WorkoutType.FightDay })
+        {
+            Training[] week = Enumerable.Range(0, 7).Select(_ => new Training(WorkoutType.RestDay)).ToArray();
+            week[0] = new Training(kept);
+            boxer.SetTrainingsSchedule(week);
+            Key("X");
+            Key("Enter");
+            Assert.Same(gym.statTrainingSecondLayout, gym.CurrentLayout);
+            Assert.Equal(kept, boxer.GetScheduledTrainings()[0].workout);
+            Assert.Equal(GameData.STARTING_CASH - cost, GameData.GetCash());
+        }
+
         // Too tired for the preset: the week stays as it was.
         boxer.SetTrainingsSchedule(Enumerable.Range(0, 7).Select(_ => new Training(WorkoutType.RestDay)).ToArray());
         boxer.AddEnergy(-100);

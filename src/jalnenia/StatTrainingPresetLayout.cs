@@ -228,11 +228,7 @@ namespace jalnenia
             // charged nor credited.
             for (i = 0; i < presetTrainings.Length && currentEnergy + energyCost >= 0; i++)
             {
-                // A skill day being replaced by a stat day charges the full stat day cost.
-                if (currentTrainings[i].workout == WorkoutType.SkillTraining && presetTrainings[i].workout != WorkoutType.SkillTraining)
-                {
-                    App.GameManager.DebitMoney(CalculateCost(presetTrainings[i]));
-                }
+                // Fight and skill days in the live schedule are kept below, so they move no money.
                 // A stat day replaced by a skill day refunds the current day's cost.
                 if (currentTrainings[i].workout != WorkoutType.SkillTraining && presetTrainings[i].workout == WorkoutType.SkillTraining)
                 {
@@ -241,7 +237,8 @@ namespace jalnenia
 
                 // Between two stat days only the difference moves. Example: current 40, preset 75
                 // debits 35.
-                if (currentTrainings[i].workout != WorkoutType.SkillTraining && presetTrainings[i].workout != WorkoutType.SkillTraining)
+                if (currentTrainings[i].workout != WorkoutType.SkillTraining && currentTrainings[i].workout != WorkoutType.FightDay &&
+                    presetTrainings[i].workout != WorkoutType.SkillTraining)
                 {
                     if (CalculateCost(presetTrainings[i]) > CalculateCost(currentTrainings[i]))
                     {

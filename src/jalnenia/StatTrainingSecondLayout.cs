@@ -886,7 +886,7 @@ namespace jalnenia
                         energyDrain += Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_SKILL);
                         break;
                     default:
-                        energyDrain += Mathf.Abs(val);
+                        energyDrain += Mathf.Abs(val) * (i == 0 && DailyEventManager.AGoodNightsSleep.IsActive() ? 0.5f : 1f);
                         break;
                 }
 
