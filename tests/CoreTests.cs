@@ -24,6 +24,17 @@ public class CoreTests
         Assert.False(App.GameManager.CurrentSceneController.BlockInput);
         Assert.DoesNotContain("TutorialTitle", TestGame.Run("show"));
         Assert.True(GameData.GetTutorialCompleted(TutorialType.OfficeHub.ToString()));
+
+        // A pop-up kept open with its action, set up again with only a step, runs the action no
+        // more and closes on Enter.
+        int runs = 0;
+        App.TutorialManager.ShowTutorial(TutorialType.ClockingOut, null, () => runs++, false);
+        TutorialUI popUp = Object.FindObjectOfType<TutorialUI>();
+        TestGame.Run("key Enter");
+        popUp.Setup(Assets.LoadAll<TutorialStep>("Tutorials")[0]);
+        TestGame.Run("key Enter");
+        Assert.Equal(1, runs);
+        Assert.False(popUp.gameObject.activeSelf);
     }
 
     [Fact]

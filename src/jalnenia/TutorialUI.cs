@@ -49,6 +49,8 @@ namespace jalnenia
     public void Setup(TutorialStep tutorialStep)
     {
       this.tutorialStep = tutorialStep;
+      disableTutorial = true;
+      onNextAction = null;
 
       if (tutorialStep == null)
       {
@@ -75,6 +77,8 @@ namespace jalnenia
     public void Setup(TutorialStep tutorialStep, ButtonCondition button = null)
     {
       this.tutorialStep = tutorialStep;
+      disableTutorial = true;
+      onNextAction = null;
 
       if (tutorialStep == null)
       {
@@ -162,7 +166,7 @@ namespace jalnenia
       {
         reselectButton = button;
       }
-      else if (App.InputManager.LastSelection != null)
+      else
       {
         reselectButton = App.InputManager.LastSelection;
       }
@@ -188,9 +192,12 @@ namespace jalnenia
       {
         buttonTutorial.Recalculate();
         // Reselection goes through the scheduler, so it runs after the current input is handled.
+        // The button is used once; a later tutorial does not reselect it.
+        GameObject button = buttonTutorial.gameObject;
+        buttonTutorial = null;
         App.GameManager.CurrentSceneController.Scheduler(() =>
         {
-          App.InputManager.StoreSelection(buttonTutorial.gameObject);
+          App.InputManager.StoreSelection(button);
         });
       }
       else if (reselectButton != null)
