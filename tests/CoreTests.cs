@@ -215,6 +215,13 @@ public class CoreTests
         Mouse.current.Move(new Vector2(3, 0));
         EngineLoop.Frame();
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
+
+        // Once destroyed, it no longer hides the cursor.
+        TestGame.Run("wait 1");
+        Object.Destroy(Object.FindObjectOfType<MouseDisabler>());
+        EngineLoop.Frame();
+        TestGame.Run("key Enter");
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
     }
 
     [Fact]

@@ -54,6 +54,12 @@ namespace jalnenia
       prevPosition = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
     }
 
+    private void OnDestroy()
+    {
+      if (App.InputManager != null)
+        App.InputManager.OnInput -= InputHandler;
+    }
+
     void InputHandler(Key key)
     {
       // Needs a stretch of mouse inactivity before key input can hide the cursor, so mixed use
