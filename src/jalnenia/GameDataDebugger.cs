@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 namespace jalnenia
@@ -5,10 +6,11 @@ namespace jalnenia
   public class GameDataDebugger : MonoBehaviour
   {
     [SerializeField] private GameObject[] activateObjects;
+    private bool loaded;
     
     /// <summary>
     /// Falls back to a new career save when loading throws, so that GameData.Current is set for the
-    /// objects enabled in Start.
+    /// objects enabled in Start, which waits for the load.
     /// </summary>
     private async void Awake()
     {
@@ -20,13 +22,15 @@ namespace jalnenia
       {
         DataManager.NewGame(GameMode.CareerMode);
       }
+      loaded = true;
       
       if(GameData.Current != null) 
         Debug.Log("Initialization of data is complete.");
     }
 
-    private void Start()
+    private IEnumerator Start()
     {
+      yield return new WaitUntil(() => loaded);
       foreach (var o in activateObjects)
       {
         o.SetActive(true);
