@@ -21,9 +21,9 @@ namespace jalnenia
     [SerializeField] protected int firstOccurenceYear;
     /// <summary>
     /// Interval is in days and must be above zero: the modulo and division below throw on zero, and
-    /// GetAllOccurrences would return one date forever.
+    /// GetAllOccurrences would return one date forever. A new asset starts at one day.
     /// </summary>
-    [SerializeField, Range(0, 360)] protected int interval;
+    [SerializeField, Range(1, 360)] protected int interval = 1;
     [SerializeField] protected string qualifyingTournament;
 
     public string TournamentName => tournamentName;
