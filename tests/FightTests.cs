@@ -41,7 +41,7 @@ public class FightTests
     }
 
     /// <summary>Heals both boxers, so that no punch knocks one down; true, to start a condition.</summary>
-    private static bool OnTheirFeet(FightSceneController fight)
+    internal static bool OnTheirFeet(FightSceneController fight)
     {
         fight.PlayerController.AddHP(999);
         fight.OpponentController.AddHP(999);

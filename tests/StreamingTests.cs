@@ -278,6 +278,39 @@ public class StreamingTests
     }
 
     [Fact]
+    public void AKnockdownAsTheRoundEndsLeavesTheOpponentsPollToThePanelAfterTheMinigame()
+    {
+        Boot("Sandbox");
+        UnityEngine.Object.FindObjectOfType<Sandbox>().TestNewGame();
+        foreach (TutorialType tutorial in new[] { TutorialType.FightSpeed, TutorialType.TacticsAndEndOfRound, TutorialType.Items, TutorialType.KnockedOutMinigame })
+            GameData.SetTutorialCompleted(tutorial.ToString());
+        ConnectMuxy((string)Json("muxy/pin")["pin"]);
+        Assert.True(Until(() => App.MuxyManager.IsMuxyAuthenticated));
+        App.MuxyManager.ResetToDefault();
+        App.MuxyManager.StartEnemyControlPoll();
+        TestGame.Run("click Test");
+        TestGame.Run("scene Fight");
+        FightSceneController fight = UnityEngine.Object.FindObjectOfType<FightSceneController>();
+        int clock = 20;
+        fight.RoundTimer += t => clock = t;
+        bool Enter() { TestGame.Run("key Enter"); return false; }
+
+        // The player goes down with two seconds left: the round ends under the knockdown minigame.
+        Assert.True(Until(() => (fight.IsFightOngoing || Enter()) && FightTests.OnTheirFeet(fight) && clock == 2, 60));
+        TestGame.Seconds(0.1f);
+        fight.PlayerController.TakeHit(9999, 9999, false, false, fight.OpponentController);
+        Assert.True(Until(() => fight.koMinigame.minigameEnabled));
+        Assert.True(Until(() => clock == 0));
+        Assert.True(fight.koMinigame.minigameEnabled);
+        Assert.False(App.MuxyManager.IsPollRunning);
+
+        // Mashed back up, the next panel opens the poll.
+        Assert.True(Until(() => fight.MinigamePlayed || Enter()));
+        Assert.True(Until(() => App.MuxyManager.IsPollRunning && TestGame.Run("show").Contains("before round 2")));
+        Assert.True(fight.PlayerController.CurHP > 0);
+    }
+
+    [Fact]
     public void AVotedDailyEventIsShownInTheOfficeAsChosenByChat()
     {
         Boot("Office");

@@ -156,7 +156,10 @@ namespace jalnenia
 			if (!App.MuxyManager.IsTacticPollActive)
 				return;
 
-			while (fightSceneController.koMinigame.minigameEnabled) { }
+			// A knockdown minigame under the panel closes it (the player has no HP left); the poll
+			// waits for the panel that follows the minigame.
+			if (fightSceneController.koMinigame.minigameEnabled)
+				return;
 
 			if (!fightSceneController.IsMatchOngoing)
 				return;
