@@ -17,6 +17,7 @@ namespace jalnenia
         private Trinket? _trinket;
         private bool isOpponent;
         private FightBoxerController? controller;
+        private bool applyStaffFightEffects;
 
         public float CriticalChance { get; set; }
 
@@ -51,6 +52,7 @@ namespace jalnenia
             _trinket = GameData.GetOwnedTrinkets().FirstOrDefault(x =>
                 x.EquippedBoxerId == _boxer.GetId() && x.EquippedDate == GameData.GetCurrentDate());
             this.isOpponent = isOpponent;
+            applyStaffFightEffects = !controller.appliedStaffFightEffects;
 
             CriticalChance = boxerSettings.GetCritChance(GetUpdatedStat(BoxerAttributes.Accuracy));
             BlockChance = boxerSettings.GetBlockChance(GetUpdatedStat(BoxerAttributes.Blocking));
@@ -82,9 +84,10 @@ namespace jalnenia
         {
             float val = _boxer.GetStatModifierOnNextFight();
 
-            // Trainer bonuses apply only to the player's boxer in career mode. Once
-            // appliedStaffFightEffects is set on the controller, later calls skip them.
-            if (GameData.GetGameMode() == GameMode.CareerMode && !controller.appliedStaffFightEffects && !isOpponent)
+            // Trainer bonuses apply only to the player's boxer in career mode, to every stat of the
+            // model built before appliedStaffFightEffects is set on the controller; a later model
+            // skips them.
+            if (GameData.GetGameMode() == GameMode.CareerMode && applyStaffFightEffects && !isOpponent)
             {
                 Trainer trainer = GameData.GetTrainer();
 
@@ -147,7 +150,7 @@ namespace jalnenia
                 float ePenalty = (30 - (int)_boxer.GetEnergy()) * 2;
                 ePenalty += 25;
                 ePenalty *= 0.01f;
-                stat *= ePenalty;
+                stat *= 1 - ePenalty;
             }
 
             // Each spoiled unit cuts the stat by 5%, compounded, so 2 units give 0.95² = 0.9025.
