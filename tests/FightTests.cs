@@ -140,6 +140,9 @@ public class FightTests
         if (App.TutorialManager.IsOpen)
             TestGame.Run("key Enter");
         Assert.True(EngineLoop.RunUntil(() => fight.koMinigame.minigameEnabled, 5f));
+        // The time bar drains over the minigame's three seconds.
+        TestGame.Seconds(1);
+        Assert.Equal((3 - fight.koMinigame.elapsedTime) / 3, GameObject.Find("TimeBar").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
         Assert.True(EngineLoop.RunUntil(() => !fight.koMinigame.minigameEnabled, 5f));
 
         Assert.True(fight.MinigamePlayed);

@@ -76,7 +76,7 @@ namespace jalnenia
         // Unscaled time keeps the three-second limit independent of fight speed or pause.
         elapsedTime += Time.unscaledDeltaTime;
         float timeRemaining = TOTAL_TIME - elapsedTime;
-        timeBar.fillAmount = timeRemaining;
+        timeBar.fillAmount = timeRemaining / TOTAL_TIME;
       }
 
       // Needs {button} in the text; once it has been replaced, later frames find nothing left to
