@@ -203,9 +203,12 @@ public class FightTests
         FightSceneController fight = OpenBookedFight();
         Assert.Contains("Unknown - a secretary would scout the opponent.", TestGame.Run("show"));
 
+        // The fight set up again against a southpaw: an exhibition opponent keeps that stance.
         GameData.GetSecretary().name = "Rita Jones";
         GameData.GetSecretary().isHired = true;
-        fight.PreMatch.Show(fight, () => { });
+        fight.BoxerOpponent.SetOrthodox(false);
+        fight.PrepareFight(fight.BoxerOpponent);
+        Assert.False(fight.BoxerOpponent.IsOrthodox());
 
         string shown = TestGame.Run("show");
         Assert.Contains(Secretary.RevealStats(fight.BoxerOpponent), shown);

@@ -439,7 +439,7 @@ namespace jalnenia
             maleOpponentController.gameObject.SetActive(!BoxerOpponent.GetIsFemale());
             femaleOpponentController.gameObject.SetActive(BoxerOpponent.GetIsFemale());
             
-            if (fightEvent.fight.fightType != FightType.LocalMatch || fightEvent.fight.fightType != FightType.Exhibition)
+            if (fightEvent.fight.fightType != FightType.LocalMatch && fightEvent.fight.fightType != FightType.Exhibition)
             {
                 BoxerOpponent.SetOrthodox(true);
             }
