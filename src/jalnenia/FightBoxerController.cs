@@ -247,6 +247,10 @@ namespace jalnenia
             boxerAnimator.SetupSpritesheets(boxer);
             boxerAnimator.Play(BoxerAnim.Idle, true);
 
+            // SetupBoxer runs again for each later stage; the handlers come off first, so they run
+            // once.
+            boxerAnimator.OnAnimationFinished -= BoxerAnimator_OnAnimationFinished;
+            boxerAnimator.OnNoAnimationsRunning -= BoxerAnimator_OnNoAnimationsRunning;
             boxerAnimator.OnAnimationFinished += BoxerAnimator_OnAnimationFinished;
             boxerAnimator.OnNoAnimationsRunning += BoxerAnimator_OnNoAnimationsRunning;
 
