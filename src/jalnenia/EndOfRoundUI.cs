@@ -211,10 +211,8 @@ namespace jalnenia
 			if (App.InputManager != null)
 			{
 				App.InputManager.OnInput -= InputHandler;
+				App.InputManager.ClearSelection();
 			}
-
-			// This runs even when InputManager is null, unlike the guarded lines above it.
-			App.InputManager.ClearSelection();
 		}
 
 
