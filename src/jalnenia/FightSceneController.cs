@@ -974,7 +974,8 @@ namespace jalnenia
                 if (StoryManager.IsFightConditionCompleted())
                 {
                     // Once the story fight condition is met, every punch fails in this block:
-                    // about 70% as a miss and 30% as an evade.
+                    // about 70% as a miss and 30% as an evade. The scripted odds below are not
+                    // rolled over it.
                     if (UnityEngine.Random.value > 0.3f)
                     {
                         didMiss = true;
@@ -985,7 +986,7 @@ namespace jalnenia
                     }
                 }
                 
-                if (attacker == PlayerController)
+                else if (attacker == PlayerController)
                 {
                     if (StoryManager.GetActionIdentifier_Disqualification())
                     {
