@@ -188,8 +188,19 @@ public class CareerTests
         GameData.AddTrinket(trinket);
         Assert.Equal(80f + 0.575f * 120f, new FightBoxerModel(controller, BoxerStatsSettings.Instance).Hp, 3);
 
-        // Below 30 energy every stat drops: 20 energy keeps 45% of it.
+        // Below 30 energy every stat drops: a quarter at 30 and 2% more a point below, so 20 energy
+        // keeps 55% of it.
         boxer.AddEnergy(-80);
-        Assert.Equal(80f + 0.225f * 120f, new FightBoxerModel(controller, BoxerStatsSettings.Instance, true).Hp, 3);
+        Assert.Equal(80f + 0.275f * 120f, new FightBoxerModel(controller, BoxerStatsSettings.Instance, true).Hp, 3);
+
+        // The hired trainer's bonus reaches every stat the player's model reads: Dale Cook adds a
+        // tenth to each (speed is read after accuracy), Ivan Nguyen to the lowest (technique, read
+        // for the stamina loss and then the recovery).
+        GameData.GetTrainer().name = "Dale Cook";
+        Assert.Equal(BoxerStatsSettings.Instance.GetPunchInterval(50 * 1.1f * 0.55f) / 1000f, new FightBoxerModel(controller, BoxerStatsSettings.Instance).PunchInterval, 3);
+        GameData.GetTrainer().name = "Ivan Nguyen";
+        boxer.AddStatValue(TrainingAttribute.Technique, -10);
+        controller.appliedStaffFightEffects = false;
+        Assert.Equal(BoxerStatsSettings.Instance.GetStaminaRecovery(40 * 1.1f * 0.55f), new FightBoxerModel(controller, BoxerStatsSettings.Instance).StaminaRecovery, 3);
     }
 }

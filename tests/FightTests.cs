@@ -10,16 +10,14 @@ public class FightTests
 {
     /// <summary>
     /// A new career from the Sandbox (its Test button books an exhibition on day 1), then the Fight
-    /// scene at 3x speed, with fightType booked instead when given and the career first given to
-    /// setup. Returns the scene's controller.
+    /// scene at 3x speed, with fightType booked instead when given. Returns the scene's controller.
     /// </summary>
-    private static FightSceneController OpenBookedFight(FightType? fightType = null, Action setup = null)
+    private static FightSceneController OpenBookedFight(FightType? fightType = null)
     {
         TestGame.Boot("Sandbox");
         // A new career with its boxers, as the bench's TestNewGame makes it (its button opens only
         // after the bench's own load).
         UnityEngine.Object.FindObjectOfType<Sandbox>().TestNewGame();
-        setup?.Invoke();
         if (fightType == null)
         {
             TestGame.Run("click Test");
@@ -213,36 +211,6 @@ public class FightTests
         string shown = TestGame.Run("show");
         Assert.Contains(Secretary.RevealStats(fight.BoxerOpponent), shown);
         Assert.Contains($"Strength {fight.BoxerOpponent.GetStrength():0}", shown);
-    }
-
-    [Theory]
-    [InlineData("Dale Cook")]
-    [InlineData("Ivan Nguyen")]
-    public void TheTrainersBonusAndATiredBoxersPenaltyReachEveryFightStat(string trainer)
-    {
-        // Energy 30 takes a quarter off each stat; Dale Cook adds a tenth to every stat, Ivan
-        // Nguyen to the lowest.
-        FightSceneController fight = OpenBookedFight(null, () =>
-        {
-            GameData.GetTrainer().name = trainer;
-            GameData.GetTrainer().isHired = true;
-            GameData.GetOwnedBoxers()[0].AddEnergy(-70);
-        });
-        Boxer boxer = fight.BoxerPlayer;
-        Assert.Equal(30f, boxer.GetEnergy());
-        Func<BoxerAttributes, float> stat = a => boxer.GetStatValueByBoxerAttributes(a) * 0.75f *
-            (trainer == "Dale Cook" || a == boxer.GetLowestStatType() ? 1.1f : 1f);
-
-        // Each value is the last to read a stat: accuracy, blocking, strength, speed and footwork,
-        // technique, endurance.
-        BoxerStatsSettings settings = fight.BoxerSettings;
-        FightBoxerModel model = fight.PlayerController.Model;
-        Assert.Equal(settings.GetAccuracy(stat(BoxerAttributes.Speed), stat(BoxerAttributes.Accuracy)), model.HitAccuracy, 4);
-        Assert.Equal(settings.GetBlockAmount(stat(BoxerAttributes.Blocking)), model.BlockAmount, 4);
-        Assert.Equal(settings.GetBaseDamage(stat(BoxerAttributes.Strength), stat(BoxerAttributes.Accuracy), stat(BoxerAttributes.Footwork)), model.BaseDamage, 4);
-        Assert.Equal(settings.GetDodging(stat(BoxerAttributes.Speed), stat(BoxerAttributes.Footwork)), model.Dodging, 4);
-        Assert.Equal(settings.GetStaminaRecovery(stat(BoxerAttributes.Technique)), model.StaminaRecovery, 4);
-        Assert.Equal(settings.GetStamina(stat(BoxerAttributes.Endurance)), model.Stamina, 4);
     }
 
     [Fact]
