@@ -41,7 +41,7 @@ public class FightTests
     }
 
     /// <summary>Heals both boxers, so that no punch knocks one down; true, to start a condition.</summary>
-    private static bool OnTheirFeet(FightSceneController fight)
+    internal static bool OnTheirFeet(FightSceneController fight)
     {
         fight.PlayerController.AddHP(999);
         fight.OpponentController.AddHP(999);
@@ -138,6 +138,9 @@ public class FightTests
         if (App.TutorialManager.IsOpen)
             TestGame.Run("key Enter");
         Assert.True(EngineLoop.RunUntil(() => fight.koMinigame.minigameEnabled, 5f));
+        // The time bar drains over the minigame's three seconds.
+        TestGame.Seconds(1);
+        Assert.Equal((3 - fight.koMinigame.elapsedTime) / 3, GameObject.Find("TimeBar").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
         Assert.True(EngineLoop.RunUntil(() => !fight.koMinigame.minigameEnabled, 5f));
 
         Assert.True(fight.MinigamePlayed);
@@ -198,9 +201,12 @@ public class FightTests
         FightSceneController fight = OpenBookedFight();
         Assert.Contains("Unknown - a secretary would scout the opponent.", TestGame.Run("show"));
 
+        // The fight set up again against a southpaw: an exhibition opponent keeps that stance.
         GameData.GetSecretary().name = "Rita Jones";
         GameData.GetSecretary().isHired = true;
-        fight.PreMatch.Show(fight, () => { });
+        fight.BoxerOpponent.SetOrthodox(false);
+        fight.PrepareFight(fight.BoxerOpponent);
+        Assert.False(fight.BoxerOpponent.IsOrthodox());
 
         string shown = TestGame.Run("show");
         Assert.Contains(Secretary.RevealStats(fight.BoxerOpponent), shown);
