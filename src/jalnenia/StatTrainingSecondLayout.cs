@@ -868,7 +868,6 @@ namespace jalnenia
 
             float energyGain = 0;
             float energyDrain = 0;
-            float val = Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_WORKOUT) + (GameData.GetTrainer().name == "Jeanne Patel" && GameData.GetTrainer().IsHiredAndWorking ? 4 : 0);
             Training[] scheduledTrainings = Controller.SelectedBoxer.GetScheduledTrainings().ToArray();
 
             scheduledTrainings[dayIndex] = new Training(workoutType);
@@ -886,7 +885,7 @@ namespace jalnenia
                         energyDrain += Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_SKILL);
                         break;
                     default:
-                        energyDrain += Mathf.Abs(val) * (i == 0 && DailyEventManager.AGoodNightsSleep.IsActive() ? 0.5f : 1f);
+                        energyDrain += ClockTransition.WorkoutEnergyDrain(i);
                         break;
                 }
 
