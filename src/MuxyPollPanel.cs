@@ -25,9 +25,9 @@ public class MuxyPollPanel : MonoBehaviour
         jalnenia.App.InputManager.OnInput -= InputHandler;
     }
 
-    void InputHandler(Key obj)
+    void InputHandler(Key key)
     {
-        switch (obj)
+        switch (key)
         {
             // Enter and Escape both only dismiss the panel.
             case Key.Enter:

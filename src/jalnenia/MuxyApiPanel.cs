@@ -39,9 +39,9 @@ namespace jalnenia
       App.InputManager.OnInput -= InputHandler;
     }
 
-    private void InputHandler(Key obj)
+    private void InputHandler(Key key)
     {
-      if (obj == Key.Escape)
+      if (key == Key.Escape)
         EscapeButton();
     }
     
