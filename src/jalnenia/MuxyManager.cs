@@ -481,9 +481,8 @@ namespace jalnenia
 
 					// Extract responses from message.
 					int start = message.IndexOf("{");
-					string temp = message.Substring(start);
 					muxyAR = new MuxyAuthResponse();
-					muxyAR.root = JsonConvert.DeserializeObject<MuxyAuthResponse.Root>(temp);
+					muxyAR.root = JsonConvert.DeserializeObject<MuxyAuthResponse.Root>(message.Substring(start));
 					// The field keeps the new token for OnClickAuthWithRefreshToken.
 					muxyRefreshToken = muxyAR.root.data.refresh;
 

@@ -392,10 +392,9 @@ namespace jalnenia
                 return null;
             }
             this.restClient = new RestClient(this.idUrl);
-            string codeFromAccessTokenString = accessTokenDetails.GetDecryptedToken();
             // Every value, including the secret and the tokens, is placed in the query string
             // without URL encoding.
-            RestRequest restRequest = new RestRequest(string.Format("oauth2/token?grant_type={0}&access_token={1}&refresh_token={2}&client_id={3}&client_secret={4}", new object[] { this.grantType, codeFromAccessTokenString, accessTokenDetails.refreshToken, this.clientId, this.clientSecret }), Method.POST);
+            RestRequest restRequest = new RestRequest(string.Format("oauth2/token?grant_type={0}&access_token={1}&refresh_token={2}&client_id={3}&client_secret={4}", new object[] { this.grantType, accessTokenDetails.GetDecryptedToken(), accessTokenDetails.refreshToken, this.clientId, this.clientSecret }), Method.POST);
 
             var checkTask = this.restClient.ExecutePostAsync<AccessTokenData>(restRequest);
             try
