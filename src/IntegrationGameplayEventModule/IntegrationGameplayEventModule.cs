@@ -132,7 +132,7 @@ namespace IntegrationGameplayEventModule
                             int daysFromNow = foundDate.GetElapsedDays - startDate.GetElapsedDays;
 
                             //If the fight is less than 7 days from now, sync the boxer's schedule
-                            if (daysFromNow < 7)
+                            if (daysFromNow < Boxer.DAYS_IN_SCHEDULE)
                             {
                                 // Find the boxer's scheduled trainings
                                 Training[] scheduled = boxer.GetScheduledTrainings();

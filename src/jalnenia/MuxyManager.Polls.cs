@@ -37,7 +37,7 @@ namespace jalnenia
 				randomEvents.Clear();
 				GenerateRandomEvents();
 				AddPoll(settings, types, PollTypes.RandomEvent, "random-event", "Pick today's event at the gym", randomEvents);
-				GameData.SetEventTriggerDate(GameData.GetCurrentDate() + 28);
+				GameData.SetEventTriggerDate(GameData.GetCurrentDate() + LocalDate.DAYS_PER_MONTH);
 			}
 			if (pollType == PollTypes.RandomTrinket) {
 				randomTrinkets.Clear();
