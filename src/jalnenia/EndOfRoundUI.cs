@@ -665,19 +665,19 @@ namespace jalnenia
 			// Wear-off takes back half of what was granted. For example, 30 HP granted means 15 is
 			// removed over at least three seconds.
 			var wearOffAmount = boxer.MaxHP * regenAmount * .5f;
-			float wearOffElapsed = 0;
+			float amountWornOff = 0;
 			boxer.StopSwabParticle();
 
 			// The loop runs until both the three seconds have passed and the full amount has been
 			// removed. Each frame removes at most 1 HP and never more than what is still owed.
-			for (var timeElapsed = 0f; timeElapsed < wearOffTime || wearOffElapsed < wearOffAmount; timeElapsed += Time.deltaTime)
+			for (var timeElapsed = 0f; timeElapsed < wearOffTime || amountWornOff < wearOffAmount; timeElapsed += Time.deltaTime)
 			{
 				var hpBeforeSubtraction = boxer.CurHP;
 				var amountToSubtract = wearOffAmount * Time.deltaTime / wearOffTime;
-				boxer.AddHP(-Mathn.AtMost(Mathn.AtMost(amountToSubtract, wearOffAmount - wearOffElapsed), 1));
+				boxer.AddHP(-Mathn.AtMost(Mathn.AtMost(amountToSubtract, wearOffAmount - amountWornOff), 1));
 				// The drop is measured from CurHP rather than from the requested amount, so any
 				// clamping inside AddHP still counts toward the total.
-				wearOffElapsed += hpBeforeSubtraction - boxer.CurHP;
+				amountWornOff += hpBeforeSubtraction - boxer.CurHP;
 				// Wear-off stops once HP falls below 5.
 				if (boxer.CurHP < 5)
 					yield break;
@@ -700,15 +700,15 @@ namespace jalnenia
 			// Stamina wears off the same way as HP but without the per-frame cap of 1 or the
 			// low-value stop.
 			var wearOffAmount = boxer.MaxST * regenAmount * .5f;
-			float wearOffElapsed = 0;
+			float amountWornOff = 0;
 			boxer.StopIceParticle();
 
-			for (var timeElapsed = 0f; timeElapsed < wearOffTime || wearOffElapsed < wearOffAmount; timeElapsed += Time.deltaTime)
+			for (var timeElapsed = 0f; timeElapsed < wearOffTime || amountWornOff < wearOffAmount; timeElapsed += Time.deltaTime)
 			{
-				var hpBeforeSubtraction = boxer.CurST;
+				var stBeforeSubtraction = boxer.CurST;
 				var amountToSubtract = wearOffAmount * Time.deltaTime / wearOffTime;
-				boxer.CurST -= Mathn.AtMost(amountToSubtract, wearOffAmount - wearOffElapsed);
-				wearOffElapsed += hpBeforeSubtraction - boxer.CurST;
+				boxer.CurST -= Mathn.AtMost(amountToSubtract, wearOffAmount - amountWornOff);
+				amountWornOff += stBeforeSubtraction - boxer.CurST;
 
 				yield return null;
 			}

@@ -393,7 +393,7 @@ namespace jalnenia
         // Called by the boxer that attacked this one during his attack.
         public void TakeHit(float damage, float unblockedDamage, bool blocked, bool isCrit, FightBoxerController attacker)
         {
-            bool showBlockedDamage = false;
+            bool skipHitEffects = false;
 
             //Punch sound
             int clipNum = Random.Range(1, 6);
@@ -409,7 +409,7 @@ namespace jalnenia
                 MinigameHP = CurHP;
                 if (!sceneController.MinigamePlayed)
                 {
-                    showBlockedDamage = true;
+                    skipHitEffects = true;
                 }
             }
 
@@ -455,7 +455,7 @@ namespace jalnenia
 
             // Only the player's side returns early, which skips the HP flash, particles, combo
             // count and damage numbers.
-            if (showBlockedDamage && !isOpponent)
+            if (skipHitEffects && !isOpponent)
                 return;
 
             if (hpAnimator != null)
@@ -674,9 +674,9 @@ namespace jalnenia
                 for (int i = enduranceStrategy.StrategySets.Length - 1; i >= 0; i--)
                 {
                     EnduranceStrategySet strategySet = enduranceStrategy.StrategySets[i];
-                    float endurancePercentage = boxerModel.Hp * strategySet.EndurancePercentage;
+                    float hpThreshold = boxerModel.Hp * strategySet.EndurancePercentage;
 
-                    if (CurHP < endurancePercentage)
+                    if (CurHP < hpThreshold)
                     {
                         CurrentTactic = strategySet.Tactic;
                         break;

@@ -1823,12 +1823,12 @@ namespace jalnenia
         public void ForceFightProgression(bool enable)
         {
             // Keeps the previous state so the timer is restarted only on a real resume.
-            var currentFightState = IsFightOngoing;
+            var wasFightOngoing = IsFightOngoing;
             IsFightOngoing = enable;
 
             // A new timer coroutine starts only when progression goes from stopped to running.
             // Calling this twice with true does not start two clocks.
-            if (enable && !currentFightState)
+            if (enable && !wasFightOngoing)
             {
                 StartCoroutine(RunTimer());   
             }
