@@ -498,14 +498,14 @@ namespace jalnenia
 
 		protected virtual void OnPlayerTacticChosen(int selection)
 		{
-			var temp = fightSceneController.PlayerController.CurrentTactic;
-			var tempVar2 = (FightTactic)selection;
+			var previousTactic = fightSceneController.PlayerController.CurrentTactic;
+			var chosenTactic = (FightTactic)selection;
 			// The opponent is notified with the previous tactic, and only when the tactic actually
 			// changes.
-			if (temp != tempVar2)
+			if (previousTactic != chosenTactic)
 			{
-				fightSceneController.PlayerController.CurrentTactic = tempVar2;
-				fightSceneController.OpponentController.CheckOtherBoxerTacticsStrategy(temp);
+				fightSceneController.PlayerController.CurrentTactic = chosenTactic;
+				fightSceneController.OpponentController.CheckOtherBoxerTacticsStrategy(previousTactic);
 			}
 		}
 		public virtual void OnPlayerItemChosen(int selection) => OnItemChosen(fightSceneController.PlayerController, ref playerRegenCoroutine, selection);
@@ -740,17 +740,17 @@ namespace jalnenia
 		public void OnScroll(PointerEventData eventData)
 		{
 			// Scrolling up moves toward index 0 and scrolling down toward index 3.
-			var val = eventData.scrollDelta.normalized.y > 0 ? -1 : 1;
+			var direction = eventData.scrollDelta.normalized.y > 0 ? -1 : 1;
 			switch (currentPanelId)
             {
 				case 0:
-					medicalIndex = Mathf.Clamp(medicalIndex +  val, 0, 3);
+					medicalIndex = Mathf.Clamp(medicalIndex +  direction, 0, 3);
 					var hpAvailable = CanPlayerUseItem(ITEM_HP_BOOST);
 					var stAvailable = CanPlayerUseItem(ITEM_ST_BOOST);
 					
 					// When scrolling down into the boosts, unavailable ones are skipped. If
 					// neither boost is available, the index stops at 1.
-					if(medicalIndex > 1 && val == 1)
+					if(medicalIndex > 1 && direction == 1)
                     {
 						if(!hpAvailable && !stAvailable)
                         {
@@ -765,7 +765,7 @@ namespace jalnenia
 							medicalIndex = ITEM_ST_BOOST;
 						}
 					}
-					else if(medicalIndex > 1 && val == -1)
+					else if(medicalIndex > 1 && direction == -1)
                     {
 						if (!hpAvailable && stAvailable)
 						{
@@ -776,7 +776,7 @@ namespace jalnenia
 					Select(GetMedicalObj(medicalIndex));
 					break;
 				case 1:
-					tacticalIndex = Mathf.Clamp(tacticalIndex + val, 0, 3);
+					tacticalIndex = Mathf.Clamp(tacticalIndex + direction, 0, 3);
 					Select(GetTacticObj(tacticalIndex));
 					break;
 			}

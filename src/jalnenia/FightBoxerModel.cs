@@ -82,7 +82,7 @@ namespace jalnenia
 
         private float GetUpdatedStat(BoxerAttributes statType)
         {
-            float val = _boxer.GetStatModifierOnNextFight();
+            float statModifier = _boxer.GetStatModifierOnNextFight();
 
             // Trainer bonuses apply only to the player's boxer in career mode, to every stat of the
             // model built before appliedStaffFightEffects is set on the controller; a later model
@@ -98,13 +98,13 @@ namespace jalnenia
                         case "Anthony Robinson":
                             if (statType == _boxer.GetHighestStatType())
                             {
-                                val += trainer.paidDouble ? 0.1f : 0.05f;
+                                statModifier += trainer.paidDouble ? 0.1f : 0.05f;
                                 anthonyModifiedHighest = true;
                             }
 
                             if (statType == _boxer.GetLowestStatType())
                             {
-                                val -= 0.05f;
+                                statModifier -= 0.05f;
                                 anthonyModifiedLowest = true;
                             }
 
@@ -117,13 +117,13 @@ namespace jalnenia
 
                             break;
                         case "Dale Cook":
-                            val += trainer.paidDouble ? 0.2f : 0.1f;
+                            statModifier += trainer.paidDouble ? 0.2f : 0.1f;
                             controller.appliedStaffFightEffects = true;
                             break;
                         case "Ivan Nguyen":
                             if (statType == _boxer.GetLowestStatType())
                             {
-                                val += trainer.paidDouble ? 0.2f : 0.1f;
+                                statModifier += trainer.paidDouble ? 0.2f : 0.1f;
                                 controller.appliedStaffFightEffects = true;
                             }
 
@@ -133,16 +133,16 @@ namespace jalnenia
             }
 
             // The modifier multiplies the raw stat, so 1.1 raises a stat of 50 to 55.
-            float stat = _boxer.GetStatValueByBoxerAttributes(statType) * val;
+            float stat = _boxer.GetStatValueByBoxerAttributes(statType) * statModifier;
 
             if (_trinket != null && !isOpponent)
             {
-                float _statBonus = _trinket.GetStatBonus(statType, stat);
+                float statBonus = _trinket.GetStatBonus(statType, stat);
                 // The event raises the trinket bonus by a quarter, so a bonus of 8 becomes 10.
                 if (DailyEventManager.AnEerieFeeling.IsActive())
-                    stat += _statBonus + _statBonus * 0.25f;
+                    stat += statBonus + statBonus * 0.25f;
                 else
-                    stat += _statBonus;
+                    stat += statBonus;
             }
 
             if (_boxer.GetEnergy() <= 30f)

@@ -48,7 +48,7 @@ namespace jalnenia
 
     private void Update()
     {
-      string p = playText.text;
+      string text = playText.text;
 
       string inputButtonUITag = "";
 
@@ -81,8 +81,8 @@ namespace jalnenia
 
       // Needs {button} in the text; once it has been replaced, later frames find nothing left to
       // replace.
-      p = p.Replace("{button}", inputButtonUITag);
-      playText.text = p;
+      text = text.Replace("{button}", inputButtonUITag);
+      playText.text = text;
 
       // end makes sure the loss fires only once per activation.
       if (elapsedTime > TOTAL_TIME && !end)
