@@ -300,23 +300,23 @@ namespace jalnenia
         {
             // Checks run in priority order: item 2 below 40% HP, item 3 below 40% stamina, item 0
             // below 80% HP, item 1 below 80% stamina, then item 0 for any missing HP.
-            if (CurHP < MaxHP * 0.4f && canUseItem(2))
-                return 2;
+            if (CurHP < MaxHP * 0.4f && canUseItem(EndOfRoundUI.ITEM_HP_BOOST))
+                return EndOfRoundUI.ITEM_HP_BOOST;
 
-            if (CurST < MaxST * 0.4f && canUseItem(3))
-                return 3;
+            if (CurST < MaxST * 0.4f && canUseItem(EndOfRoundUI.ITEM_ST_BOOST))
+                return EndOfRoundUI.ITEM_ST_BOOST;
 
-            if (CurHP < MaxHP * 0.8f && canUseItem(0))
-                return 0;
+            if (CurHP < MaxHP * 0.8f && canUseItem(EndOfRoundUI.ITEM_INSTANT_HP_REGEN))
+                return EndOfRoundUI.ITEM_INSTANT_HP_REGEN;
 
-            if (CurST < MaxST * 0.8f && canUseItem(1))
-                return 1;
+            if (CurST < MaxST * 0.8f && canUseItem(EndOfRoundUI.ITEM_INSTANT_ST_REGEN))
+                return EndOfRoundUI.ITEM_INSTANT_ST_REGEN;
 
-            if (CurHP < MaxHP * 1f && canUseItem(0))
-                return 0;
+            if (CurHP < MaxHP * 1f && canUseItem(EndOfRoundUI.ITEM_INSTANT_HP_REGEN))
+                return EndOfRoundUI.ITEM_INSTANT_HP_REGEN;
 
             // The fallback returns 1 without checking canUseItem.
-            return 1;
+            return EndOfRoundUI.ITEM_INSTANT_ST_REGEN;
         }
 
         public void BeginFight()

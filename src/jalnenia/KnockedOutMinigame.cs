@@ -164,7 +164,7 @@ namespace jalnenia
       minigameProgress += value;
       minigameProgress = Mathf.Clamp(minigameProgress, 0, GOAL);
 
-      progressBar.fillAmount = minigameProgress / 100;
+      progressBar.fillAmount = minigameProgress / GOAL;
 
       if (minigameProgress >= GOAL && minigameEnabled)
       {
