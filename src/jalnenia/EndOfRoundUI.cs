@@ -498,14 +498,14 @@ namespace jalnenia
 
 		protected virtual void OnPlayerTacticChosen(int selection)
 		{
-			var temp = fightSceneController.PlayerController.CurrentTactic;
-			var tempVar2 = (FightTactic)selection;
+			var previousTactic = fightSceneController.PlayerController.CurrentTactic;
+			var chosenTactic = (FightTactic)selection;
 			// The opponent is notified with the previous tactic, and only when the tactic actually
 			// changes.
-			if (temp != tempVar2)
+			if (previousTactic != chosenTactic)
 			{
-				fightSceneController.PlayerController.CurrentTactic = tempVar2;
-				fightSceneController.OpponentController.CheckOtherBoxerTacticsStrategy(temp);
+				fightSceneController.PlayerController.CurrentTactic = chosenTactic;
+				fightSceneController.OpponentController.CheckOtherBoxerTacticsStrategy(previousTactic);
 			}
 		}
 		public virtual void OnPlayerItemChosen(int selection) => OnItemChosen(fightSceneController.PlayerController, ref playerRegenCoroutine, selection);
@@ -665,19 +665,19 @@ namespace jalnenia
 			// Wear-off takes back half of what was granted. For example, 30 HP granted means 15 is
 			// removed over at least three seconds.
 			var wearOffAmount = boxer.MaxHP * regenAmount * .5f;
-			float wearOffElapsed = 0;
+			float amountWornOff = 0;
 			boxer.StopSwabParticle();
 
 			// The loop runs until both the three seconds have passed and the full amount has been
 			// removed. Each frame removes at most 1 HP and never more than what is still owed.
-			for (var timeElapsed = 0f; timeElapsed < wearOffTime || wearOffElapsed < wearOffAmount; timeElapsed += Time.deltaTime)
+			for (var timeElapsed = 0f; timeElapsed < wearOffTime || amountWornOff < wearOffAmount; timeElapsed += Time.deltaTime)
 			{
 				var hpBeforeSubtraction = boxer.CurHP;
 				var amountToSubtract = wearOffAmount * Time.deltaTime / wearOffTime;
-				boxer.AddHP(-Mathn.AtMost(Mathn.AtMost(amountToSubtract, wearOffAmount - wearOffElapsed), 1));
+				boxer.AddHP(-Mathn.AtMost(Mathn.AtMost(amountToSubtract, wearOffAmount - amountWornOff), 1));
 				// The drop is measured from CurHP rather than from the requested amount, so any
 				// clamping inside AddHP still counts toward the total.
-				wearOffElapsed += hpBeforeSubtraction - boxer.CurHP;
+				amountWornOff += hpBeforeSubtraction - boxer.CurHP;
 				// Wear-off stops once HP falls below 5.
 				if (boxer.CurHP < 5)
 					yield break;
@@ -700,15 +700,15 @@ namespace jalnenia
 			// Stamina wears off the same way as HP but without the per-frame cap of 1 or the
 			// low-value stop.
 			var wearOffAmount = boxer.MaxST * regenAmount * .5f;
-			float wearOffElapsed = 0;
+			float amountWornOff = 0;
 			boxer.StopIceParticle();
 
-			for (var timeElapsed = 0f; timeElapsed < wearOffTime || wearOffElapsed < wearOffAmount; timeElapsed += Time.deltaTime)
+			for (var timeElapsed = 0f; timeElapsed < wearOffTime || amountWornOff < wearOffAmount; timeElapsed += Time.deltaTime)
 			{
-				var hpBeforeSubtraction = boxer.CurST;
+				var stBeforeSubtraction = boxer.CurST;
 				var amountToSubtract = wearOffAmount * Time.deltaTime / wearOffTime;
-				boxer.CurST -= Mathn.AtMost(amountToSubtract, wearOffAmount - wearOffElapsed);
-				wearOffElapsed += hpBeforeSubtraction - boxer.CurST;
+				boxer.CurST -= Mathn.AtMost(amountToSubtract, wearOffAmount - amountWornOff);
+				amountWornOff += stBeforeSubtraction - boxer.CurST;
 
 				yield return null;
 			}
@@ -740,17 +740,17 @@ namespace jalnenia
 		public void OnScroll(PointerEventData eventData)
 		{
 			// Scrolling up moves toward index 0 and scrolling down toward index 3.
-			var val = eventData.scrollDelta.normalized.y > 0 ? -1 : 1;
+			var direction = eventData.scrollDelta.normalized.y > 0 ? -1 : 1;
 			switch (currentPanelId)
             {
 				case 0:
-					medicalIndex = Mathf.Clamp(medicalIndex +  val, 0, 3);
+					medicalIndex = Mathf.Clamp(medicalIndex +  direction, 0, 3);
 					var hpAvailable = CanPlayerUseItem(ITEM_HP_BOOST);
 					var stAvailable = CanPlayerUseItem(ITEM_ST_BOOST);
 					
 					// When scrolling down into the boosts, unavailable ones are skipped. If
 					// neither boost is available, the index stops at 1.
-					if(medicalIndex > 1 && val == 1)
+					if(medicalIndex > 1 && direction == 1)
                     {
 						if(!hpAvailable && !stAvailable)
                         {
@@ -765,7 +765,7 @@ namespace jalnenia
 							medicalIndex = ITEM_ST_BOOST;
 						}
 					}
-					else if(medicalIndex > 1 && val == -1)
+					else if(medicalIndex > 1 && direction == -1)
                     {
 						if (!hpAvailable && stAvailable)
 						{
@@ -776,7 +776,7 @@ namespace jalnenia
 					Select(GetMedicalObj(medicalIndex));
 					break;
 				case 1:
-					tacticalIndex = Mathf.Clamp(tacticalIndex + val, 0, 3);
+					tacticalIndex = Mathf.Clamp(tacticalIndex + direction, 0, 3);
 					Select(GetTacticObj(tacticalIndex));
 					break;
 			}
