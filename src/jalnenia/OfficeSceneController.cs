@@ -633,17 +633,17 @@ namespace jalnenia
 
         private void CheckUnlockedTrainings()
         {
-            var boxers = GameData.GetUnlockedTrainings();
+            var unlockedTrainings = GameData.GetUnlockedTrainings();
 
-            if (boxers == null)
+            if (unlockedTrainings == null)
                 return;
 
-            for (int i = 0; i < boxers.Count; i++)
+            for (int i = 0; i < unlockedTrainings.Count; i++)
             {
-                var boxer = boxers[i];
+                var unlocked = unlockedTrainings[i];
 
                 string alertMessage = LocalizationManager.RealtimeTextLocalization("{unlocked.boxerName} has unlocked {unlocked.workoutName} training.")
-                    .Replace("{unlocked.boxerName}", boxer.boxerName).Replace("{unlocked.workoutName}", LocalizationManager.RealtimeTextLocalization(boxer.workoutName));
+                    .Replace("{unlocked.boxerName}", unlocked.boxerName).Replace("{unlocked.workoutName}", LocalizationManager.RealtimeTextLocalization(unlocked.workoutName));
                 DailyMessage dailyMessage = new DailyMessage("Training Unlocked", alertMessage, false, "Continue", "", null);
                 dailyMessages.Add(dailyMessage);
             }
@@ -654,26 +654,26 @@ namespace jalnenia
         private void CheckLearnedSkills()
         {
 
-            var boxers = GameData.GetLearnedSkillNotifications();
+            var learnedSkills = GameData.GetLearnedSkillNotifications();
             StringBuilder alertMessage;
-            if (boxers == null)
+            if (learnedSkills == null)
                 return;
 
-            for (int i = 0; i < boxers.Count; i++)
+            for (int i = 0; i < learnedSkills.Count; i++)
             {
-                var boxer = boxers[i];
+                var learned = learnedSkills[i];
 
-                if (!string.IsNullOrEmpty(boxer.lastName))
+                if (!string.IsNullOrEmpty(learned.lastName))
                 {
                     alertMessage = new StringBuilder(LocalizationManager.RealtimeTextLocalization("{lastName}, {firstName} learned {skillName}."));
-                    alertMessage = alertMessage.Replace("{lastName}", boxer.lastName).Replace("{firstName}", boxer.firstName).Replace("{skillName}", boxer.skillName);
-                    alertMessage.Append("\n").Append(boxer.skillDescription);
+                    alertMessage = alertMessage.Replace("{lastName}", learned.lastName).Replace("{firstName}", learned.firstName).Replace("{skillName}", learned.skillName);
+                    alertMessage.Append("\n").Append(learned.skillDescription);
                 }
                 else
                 {
                     alertMessage = new StringBuilder(LocalizationManager.RealtimeTextLocalization("{firstName} learned {skillName}."));
-                    alertMessage = alertMessage.Replace("{firstName}", boxer.firstName).Replace("{skillName}", boxer.skillName);
-                    alertMessage.Append("\n").Append(boxer.skillDescription);
+                    alertMessage = alertMessage.Replace("{firstName}", learned.firstName).Replace("{skillName}", learned.skillName);
+                    alertMessage.Append("\n").Append(learned.skillDescription);
                 }
 
 
