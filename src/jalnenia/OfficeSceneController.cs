@@ -1082,21 +1082,21 @@ namespace jalnenia
         }
 
         /// <summary>
-        /// Any other anim value leaves currentScene from the previous call, which is null on the
+        /// Any other dialogueName value leaves currentScene from the previous call, which is null on the
         /// first call. Today becomes the boxer's last fight date, which resets the 21-day no-fight
         /// timer.
         /// </summary>
-        private void PlayBoxerDialogue(Boxer boxer, string anim)
+        private void PlayBoxerDialogue(Boxer boxer, string dialogueName)
         {
             App.InputManager.StoreCurrentSelection();
             BlockInput = true;
             storyDialogueUI.gameObject.SetActive(true);
 
-            if (anim.Equals("No Fights"))
+            if (dialogueName.Equals("No Fights"))
             {
                 currentScene = noFightsDialogues[UnityEngine.Random.Range(0, noFightsDialogues.Length)];
             }
-            else if (anim.Equals("Championship Won"))
+            else if (dialogueName.Equals("Championship Won"))
             {
                 currentScene = championshipWonDialogues[UnityEngine.Random.Range(0, championshipWonDialogues.Length)];
             }
