@@ -14,7 +14,7 @@ namespace jalnenia
 
         [SerializeField] private Sprite[] trophies;
 
-        private List<Achievement> achievement = new();
+        private List<Achievement> queuedAchievements = new();
 
         /// <summary>
         /// While a notification is showing, new achievements wait in the queue and are shown later
@@ -24,7 +24,7 @@ namespace jalnenia
         {
             if (gameObject.activeInHierarchy)
             {
-                achievement.Add(ach);
+                queuedAchievements.Add(ach);
                 return;
             }
             else
@@ -55,10 +55,10 @@ namespace jalnenia
             gameObject.SetActive(false);
             // Setup runs after deactivation so it takes the show path; the entry is removed right
             // after it is shown.
-            if (achievement.Count > 0)
+            if (queuedAchievements.Count > 0)
             {
-                Setup(achievement[0]);
-                achievement.RemoveAt(0);
+                Setup(queuedAchievements[0]);
+                queuedAchievements.RemoveAt(0);
             }
         }
     }
