@@ -753,7 +753,7 @@ namespace jalnenia
         {
             LocalDate curDate = GameData.GetCurrentDate();
 
-            if (staff != null && staff.isHired && curDate >= staff.hiredDate + 28)
+            if (staff != null && staff.isHired && curDate >= staff.hiredDate + LocalDate.DAYS_PER_MONTH)
                 list.Add(staff);
         }
 
@@ -1021,7 +1021,7 @@ namespace jalnenia
 
                         {
                             App.GameManager.DebitMoney(50);
-                            GameData.SetSurprisePackage(GameData.GetCurrentDate() + 28, true);
+                            GameData.SetSurprisePackage(GameData.GetCurrentDate() + LocalDate.DAYS_PER_MONTH, true);
                             Debug.Log($"Pay time! Next payment is {GameData.SuprisePackageData.Item1.Day}" +
                                 $" / {GameData.SuprisePackageData.Item1.Month} < {GameData.GetCurrentDate().Day}" +
                                 $" / {GameData.GetCurrentDate().Month}");
