@@ -633,17 +633,17 @@ namespace jalnenia
 
         private void CheckUnlockedTrainings()
         {
-            var boxers = GameData.GetUnlockedTrainings();
+            var unlockedTrainings = GameData.GetUnlockedTrainings();
 
-            if (boxers == null)
+            if (unlockedTrainings == null)
                 return;
 
-            for (int i = 0; i < boxers.Count; i++)
+            for (int i = 0; i < unlockedTrainings.Count; i++)
             {
-                var boxer = boxers[i];
+                var unlocked = unlockedTrainings[i];
 
                 string alertMessage = LocalizationManager.RealtimeTextLocalization("{unlocked.boxerName} has unlocked {unlocked.workoutName} training.")
-                    .Replace("{unlocked.boxerName}", boxer.boxerName).Replace("{unlocked.workoutName}", LocalizationManager.RealtimeTextLocalization(boxer.workoutName));
+                    .Replace("{unlocked.boxerName}", unlocked.boxerName).Replace("{unlocked.workoutName}", LocalizationManager.RealtimeTextLocalization(unlocked.workoutName));
                 DailyMessage dailyMessage = new DailyMessage("Training Unlocked", alertMessage, false, "Continue", "", null);
                 dailyMessages.Add(dailyMessage);
             }
@@ -654,26 +654,26 @@ namespace jalnenia
         private void CheckLearnedSkills()
         {
 
-            var boxers = GameData.GetLearnedSkillNotifications();
+            var learnedSkills = GameData.GetLearnedSkillNotifications();
             StringBuilder alertMessage;
-            if (boxers == null)
+            if (learnedSkills == null)
                 return;
 
-            for (int i = 0; i < boxers.Count; i++)
+            for (int i = 0; i < learnedSkills.Count; i++)
             {
-                var boxer = boxers[i];
+                var learned = learnedSkills[i];
 
-                if (!string.IsNullOrEmpty(boxer.lastName))
+                if (!string.IsNullOrEmpty(learned.lastName))
                 {
                     alertMessage = new StringBuilder(LocalizationManager.RealtimeTextLocalization("{lastName}, {firstName} learned {skillName}."));
-                    alertMessage = alertMessage.Replace("{lastName}", boxer.lastName).Replace("{firstName}", boxer.firstName).Replace("{skillName}", boxer.skillName);
-                    alertMessage.Append("\n").Append(boxer.skillDescription);
+                    alertMessage = alertMessage.Replace("{lastName}", learned.lastName).Replace("{firstName}", learned.firstName).Replace("{skillName}", learned.skillName);
+                    alertMessage.Append("\n").Append(learned.skillDescription);
                 }
                 else
                 {
                     alertMessage = new StringBuilder(LocalizationManager.RealtimeTextLocalization("{firstName} learned {skillName}."));
-                    alertMessage = alertMessage.Replace("{firstName}", boxer.firstName).Replace("{skillName}", boxer.skillName);
-                    alertMessage.Append("\n").Append(boxer.skillDescription);
+                    alertMessage = alertMessage.Replace("{firstName}", learned.firstName).Replace("{skillName}", learned.skillName);
+                    alertMessage.Append("\n").Append(learned.skillDescription);
                 }
 
 
@@ -753,7 +753,7 @@ namespace jalnenia
         {
             LocalDate curDate = GameData.GetCurrentDate();
 
-            if (staff != null && staff.isHired && curDate >= staff.hiredDate + 28)
+            if (staff != null && staff.isHired && curDate >= staff.hiredDate + LocalDate.DAYS_PER_MONTH)
                 list.Add(staff);
         }
 
@@ -1021,7 +1021,7 @@ namespace jalnenia
 
                         {
                             App.GameManager.DebitMoney(50);
-                            GameData.SetSurprisePackage(GameData.GetCurrentDate() + 28, true);
+                            GameData.SetSurprisePackage(GameData.GetCurrentDate() + LocalDate.DAYS_PER_MONTH, true);
                             Debug.Log($"Pay time! Next payment is {GameData.SuprisePackageData.Item1.Day}" +
                                 $" / {GameData.SuprisePackageData.Item1.Month} < {GameData.GetCurrentDate().Day}" +
                                 $" / {GameData.GetCurrentDate().Month}");
@@ -1082,21 +1082,21 @@ namespace jalnenia
         }
 
         /// <summary>
-        /// Any other anim value leaves currentScene from the previous call, which is null on the
+        /// Any other dialogueName value leaves currentScene from the previous call, which is null on the
         /// first call. Today becomes the boxer's last fight date, which resets the 21-day no-fight
         /// timer.
         /// </summary>
-        private void PlayBoxerDialogue(Boxer boxer, string anim)
+        private void PlayBoxerDialogue(Boxer boxer, string dialogueName)
         {
             App.InputManager.StoreCurrentSelection();
             BlockInput = true;
             storyDialogueUI.gameObject.SetActive(true);
 
-            if (anim.Equals("No Fights"))
+            if (dialogueName.Equals("No Fights"))
             {
                 currentScene = noFightsDialogues[UnityEngine.Random.Range(0, noFightsDialogues.Length)];
             }
-            else if (anim.Equals("Championship Won"))
+            else if (dialogueName.Equals("Championship Won"))
             {
                 currentScene = championshipWonDialogues[UnityEngine.Random.Range(0, championshipWonDialogues.Length)];
             }
