@@ -79,7 +79,7 @@ namespace jalnenia
                 App.TutorialManager.ShowTutorial(TutorialType.StatTraining, null, null, true);
             }
 
-            CheckIfStatTrainingTutorialIsDone();
+            CheckIfClockingOutTutorialIsDone();
 
             if (!presetButton)
             {
@@ -103,7 +103,7 @@ namespace jalnenia
 
             Training[] trainings = boxer.GetScheduledTrainings();
 
-            CheckIfStatTrainingTutorialIsDone();
+            CheckIfClockingOutTutorialIsDone();
             SetScheduleButtonsInteractable(true);
 
             //Set labels, costs and Icon
@@ -838,7 +838,7 @@ namespace jalnenia
             }
         }
 
-        private void CheckIfStatTrainingTutorialIsDone()
+        private void CheckIfClockingOutTutorialIsDone()
         {
             // Story mode always counts as clocked out; other modes count as clocked out only once
             // the clocking-out tutorial is completed.
