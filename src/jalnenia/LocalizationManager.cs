@@ -102,15 +102,15 @@ namespace jalnenia
 
     public static void LocalizeAll()
     {
-      foreach (var task in textLocalizations)
-        task.Translate();
+      foreach (var textLocalization in textLocalizations)
+        textLocalization.Translate();
     }
 
     public static void RevertLocalization()
     {
-      foreach (var task in textLocalizations)
+      foreach (var textLocalization in textLocalizations)
       {
-        task.Revert();
+        textLocalization.Revert();
       }
     }
 

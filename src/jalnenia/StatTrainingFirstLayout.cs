@@ -97,9 +97,9 @@ namespace jalnenia
             
             // Rows are destroyed on disable so the next enable rebuilds them from the current
             // boxer list.
-            foreach (var moveSet in trainingSchedules)
+            foreach (var trainingSchedule in trainingSchedules)
             {
-                Destroy(moveSet.gameObject);
+                Destroy(trainingSchedule.gameObject);
             }
             trainingSchedules.Clear();
         }

@@ -43,13 +43,13 @@ namespace jalnenia
                 App.InputManager.OnInput += InputHandler;
         }
 
-        private void InputHandler(Key obj)
+        private void InputHandler(Key key)
         {
             // Keys are ignored while an alert is open so they don't act behind it.
             if(App.AlertManager.IsOpen)
                 return;
             
-            switch (obj)
+            switch (key)
             {
                 case Key.X:
                     OpenSavePrompt();
@@ -322,7 +322,7 @@ namespace jalnenia
         /// </summary>
         public int CalculateCost(Training statTraining)
         {
-            int cost = 0;
+            int majorIncreaseCost = 0;
             int minorIncreaseCost = 0;
             
             if (statTraining.minorIncrease != TrainingAttributes.None)
@@ -360,34 +360,34 @@ namespace jalnenia
                 var statValue = Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.majorIncrease);
                 if (0 <= statValue && statValue < 30)
                 {
-                    cost = 15;
+                    majorIncreaseCost = 15;
                 }
                 else if (30 <= statValue && statValue < 45)
                 {
-                    cost = 35;
+                    majorIncreaseCost = 35;
                 }
                 else if (45 <= statValue && statValue < 60)
                 {
-                    cost = 65;
+                    majorIncreaseCost = 65;
                 }
                 else if (60 <= statValue && statValue < 75)
                 {
-                    cost = 95;
+                    majorIncreaseCost = 95;
                 }
                 else if (75 <= statValue && statValue < 90)
                 {
-                    cost = 135;
+                    majorIncreaseCost = 135;
                 }
                 else if (statValue >= 90)
                 {
-                    cost = 180;
+                    majorIncreaseCost = 180;
                 }
             }
             
-            var trainingText = $"Minor Increase: {statTraining.minorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.minorIncrease)} | Major Increase: {statTraining.majorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.majorIncrease)} | Minor Cost: {minorIncreaseCost} | Major Cost: {cost}";
+            var trainingText = $"Minor Increase: {statTraining.minorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.minorIncrease)} | Major Increase: {statTraining.majorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.majorIncrease)} | Minor Cost: {minorIncreaseCost} | Major Cost: {majorIncreaseCost}";
             Debug.Log(trainingText);
 
-            return cost + minorIncreaseCost;
+            return majorIncreaseCost + minorIncreaseCost;
         }
 
         public void ExitPreset()
