@@ -119,13 +119,12 @@ namespace jalnenia
             // copy data to selectedSchedule
             for (int i = 0; i < trainings.Length; i++)
             {
-                var temp = new Training(trainings[i].workout)
+                selectedTrainingSchedule[i] = new Training(trainings[i].workout)
                 {
                     majorIncrease = trainings[i].majorIncrease,
                     minorIncrease = trainings[i].minorIncrease,
                     minorDecrease = trainings[i].minorDecrease
                 };
-                selectedTrainingSchedule[i] = temp;
             }
             RefreshDisplay(boxer);
         }
@@ -384,8 +383,7 @@ namespace jalnenia
                 }
             }
             
-            var trainingText = $"Minor Increase: {statTraining.minorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.minorIncrease)} | Major Increase: {statTraining.majorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.majorIncrease)} | Minor Cost: {minorIncreaseCost} | Major Cost: {majorIncreaseCost}";
-            Debug.Log(trainingText);
+            Debug.Log($"Minor Increase: {statTraining.minorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.minorIncrease)} | Major Increase: {statTraining.majorIncrease} - {Controller.SelectedBoxer.GetStatValueByBoxerAttributes(statTraining.majorIncrease)} | Minor Cost: {minorIncreaseCost} | Major Cost: {majorIncreaseCost}");
 
             return majorIncreaseCost + minorIncreaseCost;
         }

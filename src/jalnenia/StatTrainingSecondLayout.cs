@@ -198,7 +198,7 @@ namespace jalnenia
             // The row count comes from every training asset, skill training included, while the
             // grid holds one item fewer, so IsWorkoutIndexInsideRange is what keeps the pointer on
             // existing items.
-            workoutMaxRows = Mathf.CeilToInt((float)App.BoxersManager.StatsTrainings.Length / (float)workoutMaxColumns);
+            workoutMaxRows = Mathf.CeilToInt((float)App.BoxersManager.StatsTrainings.Length / workoutMaxColumns);
 
             // Scrolls the workout list back to the top each time the screen is built.
             content.position = new Vector3(content.position.x, 0.0f, content.position.z);
