@@ -132,7 +132,7 @@ namespace jalnenia
         private void RefreshDisplay(Boxer boxer)
         {
             // Assumes presets holds at least three items.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < Boxer.PRESETS; i++)
             {
                 presets[i].ReplacePreset(boxer.GetPresetTrainings(i));
             }

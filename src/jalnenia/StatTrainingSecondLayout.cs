@@ -107,7 +107,7 @@ namespace jalnenia
             SetScheduleButtonsInteractable(true);
 
             //Set labels, costs and Icon
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Boxer.DAYS_IN_SCHEDULE; i++)
             {
                 dayTexts[i].gameObject.SetActive(false);
                 // Null for fight, skill and rest days when no asset exists for them; only the
