@@ -79,7 +79,7 @@ namespace jalnenia
                 App.TutorialManager.ShowTutorial(TutorialType.StatTraining, null, null, true);
             }
 
-            CheckIfStatTrainingTutorialIsDone();
+            CheckIfClockingOutTutorialIsDone();
 
             if (!presetButton)
             {
@@ -103,11 +103,11 @@ namespace jalnenia
 
             Training[] trainings = boxer.GetScheduledTrainings();
 
-            CheckIfStatTrainingTutorialIsDone();
+            CheckIfClockingOutTutorialIsDone();
             SetScheduleButtonsInteractable(true);
 
             //Set labels, costs and Icon
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Boxer.DAYS_IN_SCHEDULE; i++)
             {
                 dayTexts[i].gameObject.SetActive(false);
                 // Null for fight, skill and rest days when no asset exists for them; only the
@@ -198,7 +198,7 @@ namespace jalnenia
             // The row count comes from every training asset, skill training included, while the
             // grid holds one item fewer, so IsWorkoutIndexInsideRange is what keeps the pointer on
             // existing items.
-            workoutMaxRows = Mathf.CeilToInt((float)App.BoxersManager.StatsTrainings.Length / (float)workoutMaxColumns);
+            workoutMaxRows = Mathf.CeilToInt((float)App.BoxersManager.StatsTrainings.Length / workoutMaxColumns);
 
             // Scrolls the workout list back to the top each time the screen is built.
             content.position = new Vector3(content.position.x, 0.0f, content.position.z);
@@ -838,7 +838,7 @@ namespace jalnenia
             }
         }
 
-        private void CheckIfStatTrainingTutorialIsDone()
+        private void CheckIfClockingOutTutorialIsDone()
         {
             // Story mode always counts as clocked out; other modes count as clocked out only once
             // the clocking-out tutorial is completed.
