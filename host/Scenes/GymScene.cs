@@ -122,11 +122,11 @@ namespace Host
 
             // The week: one button a day, siblings in day order (SelectSchedule uses the index).
             GameObject schedule = Child(t, "Schedule");
-            var days = new Button[7];
-            var dayTexts = new TMP_Text[7];
-            var images = new Image[7];
-            var costs = new TMP_Text[7];
-            for (int i = 0; i < 7; i++)
+            var days = new Button[Boxer.DAYS_IN_SCHEDULE];
+            var dayTexts = new TMP_Text[Boxer.DAYS_IN_SCHEDULE];
+            var images = new Image[Boxer.DAYS_IN_SCHEDULE];
+            var costs = new TMP_Text[Boxer.DAYS_IN_SCHEDULE];
+            for (int i = 0; i < Boxer.DAYS_IN_SCHEDULE; i++)
             {
                 CustomButton day = Add<CustomButton>(schedule.transform, DayNames[i]);
                 costs[i] = Text(day.transform, "EnergyCost", "--");
@@ -203,9 +203,9 @@ namespace Host
             {
                 PresetItems item = Add<PresetItems>(t, "Preset" + (i + 1));
                 Serialized.Set(item, "controller", gym);
-                var images = new Image[7];
-                var texts = new TMP_Text[7];
-                for (int d = 0; d < 7; d++)
+                var images = new Image[Boxer.DAYS_IN_SCHEDULE];
+                var texts = new TMP_Text[Boxer.DAYS_IN_SCHEDULE];
+                for (int d = 0; d < Boxer.DAYS_IN_SCHEDULE; d++)
                 {
                     texts[d] = Text(item.transform, "Preset" + (i + 1) + DayNames[d], "");
                     images[d] = texts[d].gameObject.AddComponent<Image>();
@@ -267,9 +267,9 @@ namespace Host
 
             GameObject days = Child(row.transform, "Days");
             days.AddComponent<TrainingScheduleItemScrollHelper>();
-            var images = new Image[7];
-            var texts = new TMP_Text[7];
-            for (int i = 0; i < 7; i++)
+            var images = new Image[Boxer.DAYS_IN_SCHEDULE];
+            var texts = new TMP_Text[Boxer.DAYS_IN_SCHEDULE];
+            for (int i = 0; i < Boxer.DAYS_IN_SCHEDULE; i++)
             {
                 texts[i] = Text(days.transform, "Row" + DayNames[i], "");
                 images[i] = texts[i].gameObject.AddComponent<Image>();
