@@ -109,8 +109,7 @@ namespace Host
 
             GameObject debugger = new GameObject("GameDataDebugger");
             debugger.SetActive(false);
-            GameDataDebugger dataDebugger = debugger.AddComponent<GameDataDebugger>();
-            Serialized.Set(dataDebugger, "activateObjects", new[] { starter, root });
+            Serialized.Set(debugger.AddComponent<GameDataDebugger>(), "activateObjects", new[] { starter, root });
             debugger.SetActive(true);
         }
 

@@ -72,8 +72,7 @@ namespace Host
 
             GameObject debugger = new GameObject("GameDataDebugger");
             debugger.SetActive(false);
-            GameDataDebugger dataDebugger = debugger.AddComponent<GameDataDebugger>();
-            Serialized.Set(dataDebugger, "activateObjects", new[] { root });
+            Serialized.Set(debugger.AddComponent<GameDataDebugger>(), "activateObjects", new[] { root });
             debugger.SetActive(true);
         }
 
