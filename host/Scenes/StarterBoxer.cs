@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Stands in for the new career's first recruit, which the first commit has no screen for: a
+    /// Stands in for the new career's first recruit, which the game here has no screen for: a
     /// career without boxers gets its rivals and its first boxer as Sandbox.TestNewGame makes them,
     /// and is saved. The Office and Gym scenes carry it.
     /// </summary>

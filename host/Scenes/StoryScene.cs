@@ -47,7 +47,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Stands in for starting a story from the title screen, which the first commit has no
+        /// Stands in for starting a story from the title screen, which the game here has no
         /// screen for: loads the story save, or starts a story career, gives it its boxer when it
         /// has none (as OfficeScene's starter does for a new career) and plays the next scene when
         /// the story lets it.
