@@ -136,14 +136,8 @@ namespace jalnenia
                         trainingImages[i].sprite = statsTrainingSO.trainingImage;
                         // A workout costs the base drain, plus 4 more while one specific trainer
                         // is hired and working. Day 0 is halved while the good night's sleep event
-                        // is active. This formula is repeated in SubmitWorkout and in
-                        // ClockTransition.WorkoutEnergyDrain, and all three must stay in step.
-                        float val = Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_WORKOUT) + (GameData.GetTrainer().name == "Jeanne Patel" && GameData.GetTrainer().IsHiredAndWorking ? 4 : 0);
-                        if (i == 0 && DailyEventManager.AGoodNightsSleep.IsActive())
-                        {
-                            val /= 2f;
-                        }
-                        energyCosts[i].text = $"-{val}";
+                        // is active.
+                        energyCosts[i].text = $"-{ClockTransition.WorkoutEnergyDrain(i)}";
                         energyCosts[i].color = textColorDecrease;
                         break;
                 }
@@ -420,12 +414,7 @@ namespace jalnenia
                 case WorkoutType.SkillTraining:
                     break;
                 default:
-                    float val = Mathf.Abs(App.GameManager.ENERGY_DECREASE_PER_WORKOUT) + (GameData.GetTrainer().name == "Jeanne Patel" && GameData.GetTrainer().IsHiredAndWorking ? 4 : 0);
-                    if (DailyEventManager.AGoodNightsSleep.IsActive() && dayIndex == 0)
-                    {
-                        val /= 2;
-                    }
-                    energyCosts[dayIndex].text = $"-{val}";
+                    energyCosts[dayIndex].text = $"-{ClockTransition.WorkoutEnergyDrain(dayIndex)}";
                     energyCosts[dayIndex].color = textColorDecrease;
                     break;
             }
